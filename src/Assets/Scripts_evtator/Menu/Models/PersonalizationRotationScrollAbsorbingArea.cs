@@ -1,0 +1,6 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+public class PersonalizationRotationScrollAbsorbingArea : PersonalizationRotationArea, IDragHandler {
+	public void OnDrag(PointerEventData eventData) { }
+}

@@ -1,0 +1,69 @@
+using UnityEngine;
+
+namespace Telvano.RTween
+{
+    public class RTweenPosition : RTweenBase
+    {
+        public Vector3 From;
+        public Vector3 To;
+
+        private Vector3 targetPos;
+        private Vector3 initPos;
+        public bool IsLocal;
+        public bool Relative = true;
+
+        public override void Init()
+        {
+
+
+            if (Relative)
+            {
+                To = RMath.TransformPointUnscaled(this.transform, To);
+                From = RMath.TransformPointUnscaled(this.transform, From);
+
+            }
+
+            if (playOnInit)
+            {
+                Play();
+            }
+
+
+
+        }
+
+
+
+        public override void GoTo(float lerpDelta)
+        {
+            float deltaValue = GetEasedDelta(0, 1, lerpDelta);
+            Vector3 newFrom;
+            Vector3 newTo;
+            if (Relative)
+            {
+                newFrom = RMath.TransformPointUnscaled(this.transform, To);
+                newTo = RMath.TransformPointUnscaled(this.transform, From);
+            }
+            else
+            {
+                newFrom = To;
+                newTo = From;
+            }
+            targetPos = Vector3.Lerp(newFrom, newTo, deltaValue);
+
+            transform.position = targetPos;
+        }
+
+
+
+
+        public override void ExecuteTween(float lerpDelta)
+        {
+            targetPos = Vector3.Lerp(From, To, lerpDelta);
+            if (!IsLocal)
+                transform.position = targetPos;
+            else
+                transform.localPosition = targetPos;
+        }
+    }
+}
