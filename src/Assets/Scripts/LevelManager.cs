@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System;
 using Telvano.Debugging;
 using Telvano.TelvanoCore.Quality;
-using Telvano.SoccerCORE.SoccerCore;
+using static Telvano.SoccerCORE.SoccerCore;
 using Telvano.SS.CameraSystem;
 using UnityEngine;
 using Telvano.SS.AI;
@@ -482,7 +482,7 @@ public class LevelManager : MatchCore
         for (int i = 0; i <= m_sequenceIndex; i++)
         {
             sequence = m_currentLevelData.Sequences[i];
-            if (sequence.sequenceType == SCSequenceType.FamousGamePlay)
+            if (sequence.sequenceType == SCSequenceType.PlayerGamePlay)
                 famousPlaysCounter++;
         }
 
@@ -561,7 +561,7 @@ public class LevelManager : MatchCore
         if (m_currentLevelData.Sequences[m_sequenceIndex].sequenceType != SCSequenceType.Interlude)
         {
             // Si es la primera secuencia de juego
-            if (m_currentLevelData.Sequences[m_sequenceIndex].sequenceType == Telvano.SoccerCORE.SoccerCore.SCSequenceType.FamousGamePlay &&
+            if (m_currentLevelData.Sequences[m_sequenceIndex].sequenceType == Telvano.SoccerCORE.SoccerCore.SCSequenceType.PlayerGamePlay &&
                 m_sequenceIndex < m_firstGameplaySequenceIndex)
             {
                 m_firstGameplaySequenceIndex = m_sequenceIndex;
@@ -931,7 +931,7 @@ public class LevelManager : MatchCore
 
     private void OnBallReadyToLaunch()
     {
-        if (AIManager.Instance.AgentWithBall.AgentType == SCTypes.AgentType.Home)
+        if (AIManager.Instance.AgentWithBall.AgentType == SCTypes.AgentType.Atacante)
         {
             if (m_sequenceActionsCount < 1)
             {

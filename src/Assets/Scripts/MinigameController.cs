@@ -56,7 +56,7 @@ public abstract class BaseMinigameFight : MonoBehaviour
         if (MinigameConfig.GetConfig() == null)
         {
             MinigameConfig.SetFightConfig(m_attackerAgent.transform.position, m_defenderAgent.transform.position);
-            SCEvents.Subscribe(SCEvents.SCEventTypes.ResetPlay, MinigameConfig.ClearConfig);
+            SCEvents.Subscribe(SCEvents.SCEventTypes.SequenceEnd, MinigameConfig.ClearConfig);
         }
         else
         {
@@ -132,7 +132,7 @@ public static class MinigameConfig
     public static void ClearConfig()
     {
         s_fightConfig = null;
-        SCEvents.Unsubscribe(SCEvents.SCEventTypes.ResetPlay, ClearConfig);
+        SCEvents.Unsubscribe(SCEvents.SCEventTypes.SequenceEnd, ClearConfig);
     }
 
     public static void SetGoalkeeperMinigameConfig(ActionPoint ap, Agent agent, PorteroIA goalkeeper, 

@@ -1531,7 +1531,7 @@ namespace Telvano.SS.AI
 
         public void TryTackle(Agent targetAgent)
         {
-            if (!IsTackling && !AIManager.Instance.IsSomeoneTackling && Rol <= SCTypes.AgentRol.MAXPLAYER_LF && targetAgent.CurrentAgentStatus == AgentStatus.SHOOTING)
+            if (!IsTackling && !AIManager.Instance.IsSomeoneTackling && Rol <= SCTypes.AgentRol.DC && targetAgent.CurrentAgentStatus == AgentStatus.SHOOTING)
             {
                 float distance = Vector3.Distance(m_transform.position, targetAgent.transform.position);
 

@@ -487,7 +487,7 @@ public class LaunchLevelGUI : MonoBehaviour
             {
                 SSHSound.NoEnergy();
                 DeltaDnaData.SetCurrentScreen (DeltaDnaTypes.Screens.EnergyShop);
-                PopupLauncher.ShopPopup(SSHMenu.Instance.MapUI.Bubble02, ShopContent.ShopProduct.ProductType.energies, () => { DeltaDnaData.SetCurrentScreen (DeltaDnaTypes.Screens.Map); });
+                PopupLauncher.ShopPopup(SSHMenu.Instance.MapUI.Bubble02, ShopContent.ShopProduct.ProductType.ENERGY, () => { DeltaDnaData.SetCurrentScreen (DeltaDnaTypes.Screens.Map); });
             }
 		});
 	}

@@ -5,7 +5,7 @@ using UnityEngine.SceneManagement;
 using Telvano;
 using Telvano.Debugging;
 using Telvano.SS.CameraSystem;
-using Telvano.SoccerCORE.SoccerCore;
+using static Telvano.SoccerCORE.SoccerCore;
 using Telvano.SS.General;
 using Telvano.SS.Ball;
 using Telvano.ST.Soccer_HD.CharacterManager;
@@ -43,8 +43,8 @@ public class SSHEditorLauncher : MonoBehaviour
 
 		SCEvents.Subscribe(SCEvents.SCEventTypes.ReplayTimeStart, OnRetryTimeStart);
 
-		SCEvents.Subscribe(SCEvents.SCEventTypes.GameBallGoal, OnBallGoal);
-		SCEvents.Subscribe(SCEvents.SCEventTypes.GameStart, OnSequenceLoaded);
+		SCEvents.Subscribe(SCEvents.SCEventTypes.BallGoal, OnBallGoal);
+		SCEvents.Subscribe(SCEvents.SCEventTypes.SequenceLoaded, OnSequenceLoaded);
 
         StartCoroutine(Launch());
 	}

@@ -1,4 +1,4 @@
-using Telvano.SoccerCORE.SoccerCore;
+using static Telvano.SoccerCORE.SoccerCore;
 using UnityEngine;
 
 // Values constants for global SSHero use

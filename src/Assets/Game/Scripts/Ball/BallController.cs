@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using Telvano.SS.CameraSystem;
 using Telvano.SS.AI;
 using Telvano.Debugging;
-using SCTypes;
+using static SCTypes;
 using Telvano.SoccerCORE;
 using Telvano.TimeManagement;
 using System.Linq;
@@ -879,7 +879,7 @@ namespace Telvano.SS.Ball
             ShootDistance = shootDistance;
 
             //Ball curve
-            if (m_shootingAgent.CurrentAgentShootMode == AgentShootMode.NORMAL)
+            if (m_shootingAgent.CurrentAgentShootMode == Agent.AgentShootMode.DEFAULT)
             {
                 if (swipeMode == Telvano.SS.Ball.SwipeMode.Shoot)
                 {
@@ -1111,7 +1111,7 @@ namespace Telvano.SS.Ball
             var targetDist = Vector3.Distance(transform.position, TargetPos);
 
             //Ball curve
-            if (m_shootingAgent.CurrentAgentShootMode == AgentShootMode.NORMAL)
+            if (m_shootingAgent.CurrentAgentShootMode == Agent.AgentShootMode.DEFAULT)
             {
                 if (swipeMode == Telvano.SS.Ball.SwipeMode.Shoot)
                 {

@@ -371,7 +371,7 @@ namespace Telvano.SS.AI
                 jsonActionPoint.Add("MinigameType", MinigameController.MinigameType.None.ToString());
             }
 
-            if(ForceGoalkeeperDificulty  != SoccerCore.SCSequenceDifficulty.STANDART)
+            if(ForceGoalkeeperDificulty  != SoccerCore.SCSequenceDifficulty.NONE)
                 jsonActionPoint.Add("ForceGoalKeeperDificulty", ((int)ForceGoalkeeperDificulty).ToString());
 
             return jsonActionPoint;
@@ -458,7 +458,7 @@ namespace Telvano.SS.AI
 
             ForceGoalkeeperDificulty = !string.IsNullOrEmpty(jsonActionPoint["ForceGoalKeeperDificulty"])
                 ? (SCSequenceDifficulty) int.Parse(jsonActionPoint["ForceGoalKeeperDificulty"])
-                : SCSequenceDifficulty.STANDART;
+                : SCSequenceDifficulty.NONE;
 
             JSONArray mustBeVisibleAgentsArray = jsonActionPoint["MustBeVisibleAgents"].AsArray;
             if (mustBeVisibleAgentsArray != null)

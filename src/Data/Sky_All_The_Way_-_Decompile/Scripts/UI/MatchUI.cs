@@ -587,7 +587,7 @@ public class MatchUI : MonoBehaviour
 				m_pauseButtonContainer.SetActive(value: true);
 			}, delegate
 			{
-				LevelManager.Instance.EndLevel(success: false);
+				LevelManager.Instance.EndLevel(cleared: false);
 				if (!LevelManager.Instance.IsFirstLevelShoot())
 				{
 					SSHProgressData.Instance.DecreaseEnergy();

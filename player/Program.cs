@@ -1,0 +1,110 @@
+// The Unity player's part: loads the game's first scene, runs the frame loop and reads each input line as a person's action.
+using System;
+using System.Globalization;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+static class Program
+{
+    const float Frame = 1f / 30f;
+
+    static void Main()
+    {
+        SceneManager.LoadScene(SSHeroValues.GLOBAL_SCENE_NAME);
+        EngineLoop.Run(2f, Frame);
+        string line;
+        while ((line = Console.ReadLine()) != null)
+        {
+            string[] words = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0)
+                continue;
+            if (words[0] == "quit")
+                break;
+            try
+            {
+                Act(words);
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine("! " + ex.Message);
+            }
+        }
+        EngineLoop.Quit();
+    }
+
+    static float Number(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
+
+    static void Act(string[] words)
+    {
+        switch (words[0])
+        {
+            case "wait":
+                EngineLoop.Run(Number(words[1]), Frame);
+                break;
+            case "tap":
+                Tap(string.Join(" ", words.Skip(1)));
+                EngineLoop.Run(0.5f, Frame);
+                break;
+            case "swipe":
+                Swipe(new Vector3(Number(words[1]), Number(words[2])), new Vector3(Number(words[3]), Number(words[4])));
+                break;
+            case "screen":
+                Screen();
+                break;
+            default:
+                Console.WriteLine("! unknown action: " + words[0] + " (tap <path>, swipe x1 y1 x2 y2, wait <seconds>, screen, quit)");
+                break;
+        }
+    }
+
+    static GameObject Find(string path)
+    {
+        string[] parts = path.Split(new[] { '/' }, 2);
+        foreach (GameObject root in Enumerable.Range(0, SceneManager.sceneCount).SelectMany(i => SceneManager.GetSceneAt(i).GetRootGameObjects()))
+            if (root.name == parts[0])
+            {
+                Transform t = parts.Length == 1 ? root.transform : root.transform.Find(parts[1]);
+                if (t != null && t.gameObject.activeInHierarchy)
+                    return t.gameObject;
+            }
+        GameObject found = GameObject.Find(path);
+        if (found == null)
+            throw new ArgumentException("nothing active at " + path);
+        return found;
+    }
+
+    static void Tap(string path)
+    {
+        GameObject target = Find(path);
+        var data = new PointerEventData(EventSystem.current) { position = Vector2.zero };
+        ExecuteEvents.Execute<IPointerDownHandler>(target, data, (h, d) => h.OnPointerDown((PointerEventData)d));
+        ExecuteEvents.Execute<IPointerUpHandler>(target, data, (h, d) => h.OnPointerUp((PointerEventData)d));
+        ExecuteEvents.Execute<IPointerClickHandler>(target, data, (h, d) => h.OnPointerClick((PointerEventData)d));
+    }
+
+    static void Swipe(Vector3 from, Vector3 to)
+    {
+        const int steps = 10;
+        Input.SetMouse(from, true);
+        EngineLoop.Frame(Frame);
+        for (int i = 1; i <= steps; i++)
+        {
+            Input.SetMouse(Vector3.Lerp(from, to, i / (float)steps), true);
+            EngineLoop.Frame(Frame);
+        }
+        Input.SetMouse(to, false);
+        EngineLoop.Run(0.5f, Frame);
+    }
+
+    static void Screen()
+    {
+        foreach (Text text in UnityEngine.Object.FindObjectsOfType<Text>())
+            if (!string.IsNullOrEmpty(text.text))
+                Console.WriteLine(Path(text.transform) + ": " + text.text);
+    }
+
+    static string Path(Transform t) { return t.parent == null ? t.name : Path(t.parent) + "/" + t.name; }
+}

@@ -1,0 +1,10 @@
+namespace Telvano.SS.Ball
+{
+    public enum SwipeMode
+    {
+        Default,
+        Pass,
+        Shoot,
+        MoveBall
+    }
+}

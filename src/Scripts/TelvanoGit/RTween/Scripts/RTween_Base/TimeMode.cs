@@ -1,0 +1,8 @@
+namespace Telvano.RTween
+{
+    public enum TimeMode
+    {
+        ScaledTime,
+        UnscaledTime
+    }
+}

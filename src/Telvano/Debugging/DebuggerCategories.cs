@@ -1,0 +1,7 @@
+namespace Telvano.Debugging
+{
+    public static class DebuggerCategories
+    {
+        public const string PLAYFAB = "PLAYFAB";
+    }
+}

@@ -1,0 +1,11 @@
+namespace Telvano
+{
+    public enum EasingType
+    {
+        Linear,
+        SinIn,
+        SinOut,
+        SinInOut,
+        Custom
+    }
+}

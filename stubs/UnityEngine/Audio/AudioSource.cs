@@ -1,0 +1,44 @@
+// Stand-in for UnityEngine.AudioClip, AudioSource and AudioListener (Unity engine is not here): plain holders of clip, volume and playing state; no sound is made.
+namespace UnityEngine
+{
+    public class AudioClip : Object
+    {
+        public float length { get; internal set; }
+    }
+
+    public class AudioSource : Behaviour
+    {
+        public AudioClip clip { get; set; }
+        public float volume { get; set; } = 1f;
+        public float pitch { get; set; } = 1f;
+        public bool loop { get; set; }
+        public bool mute { get; set; }
+        public float time { get; set; }
+        public bool isPlaying { get; private set; }
+        public Audio.AudioMixerGroup outputAudioMixerGroup { get; set; }
+
+        public void Play()
+        {
+            time = 0f;
+            isPlaying = true;
+        }
+
+        public void PlayDelayed(float delay) { Play(); }
+
+        public void PlayOneShot(AudioClip clip, float volumeScale = 1f) { isPlaying = true; }
+
+        public void Stop()
+        {
+            time = 0f;
+            isPlaying = false;
+        }
+
+        public void Pause() { isPlaying = false; }
+
+        public void UnPause() { isPlaying = true; }
+    }
+
+    public class AudioListener : Behaviour
+    {
+    }
+}

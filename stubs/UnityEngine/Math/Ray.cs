@@ -1,0 +1,20 @@
+// Stand-in for UnityEngine.Ray (Unity engine is not here): real ray, direction kept normalized.
+namespace UnityEngine
+{
+    public struct Ray
+    {
+        Vector3 m_origin;
+        Vector3 m_direction;
+
+        public Ray(Vector3 origin, Vector3 direction)
+        {
+            m_origin = origin;
+            m_direction = direction.normalized;
+        }
+
+        public Vector3 origin { get { return m_origin; } set { m_origin = value; } }
+        public Vector3 direction { get { return m_direction; } set { m_direction = value.normalized; } }
+
+        public Vector3 GetPoint(float distance) { return m_origin + m_direction * distance; }
+    }
+}

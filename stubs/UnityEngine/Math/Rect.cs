@@ -1,0 +1,29 @@
+// Stand-in for UnityEngine.Rect (Unity engine is not here): real axis-aligned 2D rectangle.
+using System;
+
+namespace UnityEngine
+{
+    [Serializable]
+    public struct Rect
+    {
+        public float x;
+        public float y;
+        public float width;
+        public float height;
+
+        public Rect(float x, float y, float width, float height)
+        {
+            this.x = x;
+            this.y = y;
+            this.width = width;
+            this.height = height;
+        }
+
+        public Vector2 size { get { return new Vector2(width, height); } }
+
+        public bool Contains(Vector2 point)
+        {
+            return point.x >= x && point.x < x + width && point.y >= y && point.y < y + height;
+        }
+    }
+}
