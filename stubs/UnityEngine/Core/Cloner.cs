@@ -64,6 +64,8 @@ namespace UnityEngine
             {
                 var copy = (Component)Activator.CreateInstance(c.GetType(), true);
                 go.AttachComponent(copy);
+                if (c is Behaviour b)
+                    ((Behaviour)copy).SetEnabledSilently(b.enabled);
                 map[c] = copy;
             }
             foreach (Transform child in src.transform.m_Children)
@@ -101,6 +103,13 @@ namespace UnityEngine
                     copy.SetValue(CopyValue(a.GetValue(i), map, all), i);
                 return copy;
             }
+            if (v is IDictionary dict && v.GetType().IsGenericType)
+            {
+                var copy = (IDictionary)Activator.CreateInstance(v.GetType());
+                foreach (DictionaryEntry entry in dict)
+                    copy[entry.Key] = CopyValue(entry.Value, map, all);
+                return copy;
+            }
             if (v is IList list && v.GetType().IsGenericType)
             {
                 var copy = (IList)Activator.CreateInstance(v.GetType());
@@ -108,7 +117,7 @@ namespace UnityEngine
                     copy.Add(CopyValue(item, map, all));
                 return copy;
             }
-            if ((v.GetType().Attributes & TypeAttributes.Serializable) != 0 && v.GetType().GetConstructor(Type.EmptyTypes) != null && !(v is IDictionary))
+            if ((v.GetType().Attributes & TypeAttributes.Serializable) != 0 && v.GetType().GetConstructor(Type.EmptyTypes) != null)
             {
                 if (map.TryGetValue(v, out object done))
                     return done;

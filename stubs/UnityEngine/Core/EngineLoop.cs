@@ -22,7 +22,6 @@ namespace UnityEngine
             public MonoBehaviour target;
             public string method;
             public float time;
-            public float repeat;
         }
 
         /// Runs one frame of dt unscaled seconds.
@@ -265,19 +264,9 @@ namespace UnityEngine
             o.m_Destroyed = true;
         }
 
-        internal static void AddInvoke(MonoBehaviour target, string method, float time, float repeat)
+        internal static void AddInvoke(MonoBehaviour target, string method, float time)
         {
-            s_Invokes.Add(new Invocation { target = target, method = method, time = Time.time + time, repeat = repeat });
-        }
-
-        internal static void CancelInvoke(MonoBehaviour target, string method)
-        {
-            s_Invokes.RemoveAll(i => i.target == target && (method == null || i.method == method));
-        }
-
-        internal static bool IsInvoking(MonoBehaviour target, string method)
-        {
-            return s_Invokes.Any(i => i.target == target && (method == null || i.method == method));
+            s_Invokes.Add(new Invocation { target = target, method = method, time = Time.time + time });
         }
 
         static void RunInvokes()
@@ -291,10 +280,7 @@ namespace UnityEngine
                 }
                 if (Time.time < i.time || !i.target.gameObject.activeInHierarchy)
                     continue;
-                if (i.repeat > 0f)
-                    i.time += i.repeat;
-                else
-                    s_Invokes.Remove(i);
+                s_Invokes.Remove(i);
                 Call(i.target, i.method, null, out _);
             }
         }

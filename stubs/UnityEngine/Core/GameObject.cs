@@ -39,7 +39,6 @@ namespace UnityEngine
         public int layer { get; set; }
         public string tag { get { return m_Tag; } set { m_Tag = value; } }
         public bool activeSelf { get { return m_ActiveSelf; } }
-        public bool isStatic { get; set; }
         public SceneManagement.Scene scene { get { return new SceneManagement.Scene(transform.root.gameObject.m_Scene); } }
 
         public bool activeInHierarchy
@@ -121,7 +120,7 @@ namespace UnityEngine
 
         public T GetComponentInParent<T>() { return GetComponentsInParent<T>().FirstOrDefault(); }
 
-        public T[] GetComponentsInParent<T>(bool includeInactive = false)
+        T[] GetComponentsInParent<T>(bool includeInactive = false)
         {
             var list = new List<T>();
             for (Transform t = transform; t != null; t = t.parent)
@@ -153,12 +152,6 @@ namespace UnityEngine
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
         }
 
-        public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            foreach (GameObject g in Hierarchy(false).ToArray())
-                g.SendMessage(methodName, parameter, SendMessageOptions.DontRequireReceiver);
-        }
-
         public static GameObject Find(string name)
         {
             if (name.Contains("/"))
@@ -176,14 +169,7 @@ namespace UnityEngine
             return SceneManagement.SceneManager.AllGameObjects().FirstOrDefault(g => g.name == name && g.activeInHierarchy);
         }
 
-        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
 
-        public static GameObject FindGameObjectWithTag(string tag) { return FindGameObjectsWithTag(tag).FirstOrDefault(); }
-
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            return SceneManagement.SceneManager.AllGameObjects().Where(g => g.m_Tag == tag && g.activeInHierarchy).ToArray();
-        }
 
         public static GameObject CreatePrimitive(PrimitiveType type)
         {

@@ -39,14 +39,6 @@ namespace UnityEngine
             return loaded;
         }
 
-        public static T[] LoadAll<T>(string path) where T : Object
-        {
-            string dir = Path.Combine(DataRoot, "Resources", path);
-            if (!Directory.Exists(dir))
-                return new T[0];
-            return Directory.GetFiles(dir).Select(f => Load<T>(Path.Combine(path, Path.GetFileNameWithoutExtension(f)))).Where(o => o != null).ToArray();
-        }
-
         static Object LoadUncached(string path, Type type)
         {
             string basePath = Path.Combine(DataRoot, "Resources", path);

@@ -9,16 +9,14 @@ namespace UnityEngine
     {
         public static float timeScale { get; set; } = 1f;
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float maximumDeltaTime { get; set; } = 0.3333333f;
+        const float maximumDeltaTime = 0.3333333f;
         public static float deltaTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
         public static float time { get; private set; }
         public static float unscaledTime { get; private set; }
         public static float fixedTime { get; private set; }
         public static float realtimeSinceStartup { get { return unscaledTime; } }
-        public static float timeSinceLevelLoad { get { return time - s_LevelLoadTime; } }
         public static int frameCount { get; private set; }
-        static float s_LevelLoadTime;
         static float s_SavedDelta;
         static bool s_InFixed;
 
@@ -45,13 +43,12 @@ namespace UnityEngine
             deltaTime = s_SavedDelta;
         }
 
-        internal static void LevelLoaded() { s_LevelLoadTime = time; }
 
         internal static void ResetClock()
         {
             timeScale = 1f;
             fixedDeltaTime = 0.02f;
-            deltaTime = unscaledDeltaTime = time = unscaledTime = fixedTime = s_LevelLoadTime = 0f;
+            deltaTime = unscaledDeltaTime = time = unscaledTime = fixedTime = 0f;
             frameCount = 0;
         }
     }
@@ -60,7 +57,6 @@ namespace UnityEngine
 
     public static class Debug
     {
-        public static bool isDebugBuild { get { return true; } }
 
         public static void Log(object message) { Write(LogType.Log, message); }
         public static void Log(object message, Object context) { Write(LogType.Log, message); }
@@ -69,9 +65,7 @@ namespace UnityEngine
         public static void LogError(object message) { Write(LogType.Error, message); }
         public static void LogError(object message, Object context) { Write(LogType.Error, message); }
         public static void LogException(Exception exception) { Write(LogType.Exception, exception); }
-        public static void LogFormat(string format, params object[] args) { Write(LogType.Log, string.Format(format, args)); }
         public static void DrawLine(Vector3 start, Vector3 end, Color color = default, float duration = 0f, bool depthTest = true) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color = default, float duration = 0f) { }
 
         static void Write(LogType type, object message)
         {
@@ -83,7 +77,6 @@ namespace UnityEngine
 
     public enum RuntimePlatform { OSXEditor = 0, WindowsEditor = 7, LinuxPlayer = 13, IPhonePlayer = 8, Android = 11 }
 
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
 
     public static class Application
     {
@@ -92,13 +85,10 @@ namespace UnityEngine
         public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
         public static bool isEditor { get { return false; } }
         public static bool isPlaying { get { return true; } }
-        public static bool isMobilePlatform { get { return false; } }
         public static int targetFrameRate { get; set; } = -1;
         public static string version { get; set; } = "1.0.0";
         public static string productName { get; set; } = "Soccer Hero";
         public static string identifier { get; set; } = "com.telvano.soccerhero";
-        public static string systemLanguage { get { return "English"; } }
-        public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
 
         /// Where PlayerPrefs and the backend stand-in keep their files: GAME_PERSISTENT_DATA_PATH, else a folder in the user's local data.
         public static string persistentDataPath
@@ -138,7 +128,6 @@ namespace UnityEngine
         public static Vector3 mousePosition { get { return s_Position; } }
         public static Vector2 mouseScrollDelta { get; set; }
         public static int touchCount { get { return 0; } }
-        public static bool multiTouchEnabled { get; set; }
         public static Touch GetTouch(int index) { throw new ArgumentException("Index out of bounds."); }
         public static bool GetMouseButton(int button) { return button == 0 && s_Down; }
         public static bool GetMouseButtonDown(int button) { return button == 0 && s_Pressed; }
@@ -163,19 +152,12 @@ namespace UnityEngine
     {
         public static int width { get; set; } = 1080;
         public static int height { get; set; } = 1920;
-        public static float dpi { get { return 320f; } }
-        public static int sleepTimeout { get; set; }
     }
 
-    public static class SleepTimeout { public const int NeverSleep = -1; }
 
     public static class QualitySettings
     {
         public static int vSyncCount { get; set; }
-        public static int antiAliasing { get; set; }
-        static int s_Level = 2;
-        public static int GetQualityLevel() { return s_Level; }
-        public static void SetQualityLevel(int index, bool applyExpensiveChanges = true) { s_Level = index; }
     }
 
     public static class SystemInfo
@@ -192,9 +174,6 @@ namespace UnityEngine
             }
         }
 
-        public static int systemMemorySize { get { return 4096; } }
-        public static string deviceModel { get { return "Stand-in device"; } }
-        public static string operatingSystem { get { return Environment.OSVersion.ToString(); } }
     }
 
     public static class PlayerPrefs
@@ -222,9 +201,6 @@ namespace UnityEngine
         public static int GetInt(string key, int defaultValue = 0) { return Values.TryGetValue(key, out string v) && int.TryParse(v, out int i) ? i : defaultValue; }
         public static float GetFloat(string key, float defaultValue = 0f) { return Values.TryGetValue(key, out string v) && float.TryParse(v, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float f) ? f : defaultValue; }
         public static string GetString(string key, string defaultValue = "") { return Values.TryGetValue(key, out string v) ? v : defaultValue; }
-        public static bool HasKey(string key) { return Values.ContainsKey(key); }
-        public static void DeleteKey(string key) { Values.Remove(key); Save(); }
-        public static void DeleteAll() { Values.Clear(); Save(); }
         public static void Save() { File.WriteAllText(FilePath, System.Text.Json.JsonSerializer.Serialize(Values)); }
 
         static void Set(string key, string value)

@@ -23,8 +23,6 @@ namespace UnityEngine.SceneManagement
         public string name { get { return m_Data?.name; } }
         public bool isLoaded { get { return m_Data != null && m_Data.loaded; } }
         public int handle { get { return m_Data?.handle ?? 0; } }
-        public int buildIndex { get { return -1; } }
-        public int rootCount { get { return m_Data?.roots.Count ?? 0; } }
         public bool IsValid() { return m_Data != null; }
         public GameObject[] GetRootGameObjects() { return m_Data?.roots.ToArray() ?? new GameObject[0]; }
         public static bool operator ==(Scene a, Scene b) { return a.m_Data == b.m_Data; }
@@ -104,7 +102,6 @@ namespace UnityEngine.SceneManagement
                 foreach (GameObject root in data.roots.ToArray())
                     if (root.activeInHierarchy)
                         EngineLoop.Activate(root);
-                Time.LevelLoaded();
                 op.Complete();
             }
         }
@@ -160,6 +157,10 @@ namespace UnityEngine.SceneManagement
 
         internal static void ResetAll()
         {
+            foreach (SceneData s in s_Scenes)
+                s.loaded = false;
+            if (s_DontDestroy != null)
+                s_DontDestroy.loaded = false;
             s_Scenes.Clear();
             s_Pending.Clear();
             s_Active = null;

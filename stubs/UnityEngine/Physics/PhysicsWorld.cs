@@ -9,12 +9,38 @@ namespace UnityEngine
         static readonly List<Collider> s_Colliders = new List<Collider>();
         static readonly List<Rigidbody> s_Bodies = new List<Rigidbody>();
         static Dictionary<(Collider, Collider), bool> s_Touching = new Dictionary<(Collider, Collider), bool>();
+        static readonly int[] s_IgnoredLayers = new int[32];
+        static readonly HashSet<(Collider, Collider)> s_IgnoredPairs = new HashSet<(Collider, Collider)>();
         static float s_LastFixedTime = -1f;
         static int s_LastFrame = -1;
 
         internal static void Register(Collider c) { if (!s_Colliders.Contains(c)) s_Colliders.Add(c); }
 
         internal static void Register(Rigidbody b) { if (!s_Bodies.Contains(b)) s_Bodies.Add(b); }
+
+        static (Collider, Collider) Key(Collider a, Collider b) { return a.GetInstanceID() < b.GetInstanceID() ? (a, b) : (b, a); }
+
+        internal static void IgnoreLayers(int layer1, int layer2, bool ignore)
+        {
+            if (ignore)
+            {
+                s_IgnoredLayers[layer1] |= 1 << layer2;
+                s_IgnoredLayers[layer2] |= 1 << layer1;
+            }
+            else
+            {
+                s_IgnoredLayers[layer1] &= ~(1 << layer2);
+                s_IgnoredLayers[layer2] &= ~(1 << layer1);
+            }
+        }
+
+        internal static void IgnorePair(Collider a, Collider b, bool ignore)
+        {
+            if (ignore)
+                s_IgnoredPairs.Add(Key(a, b));
+            else
+                s_IgnoredPairs.Remove(Key(a, b));
+        }
 
         static bool Live(Component c) { return c != null && c.gameObject.activeInHierarchy && c.gameObject.scene.isLoaded; }
 
@@ -55,9 +81,11 @@ namespace UnityEngine
                         continue;
                     if (!trigger && (ra == null || ra.isKinematic) && (rb == null || rb.isKinematic))
                         continue;
+                    if ((s_IgnoredLayers[a.gameObject.layer] & (1 << b.gameObject.layer)) != 0 || s_IgnoredPairs.Contains(Key(a, b)))
+                        continue;
                     if (!Touch(boxes[i], boxes[j]) || a == null || b == null || !Overlap(a, b, out Vector3 point, out Vector3 normal))
                         continue;
-                    var key = a.GetInstanceID() < b.GetInstanceID() ? (a, b) : (b, a);
+                    var key = Key(a, b);
                     now[key] = trigger;
                     Send(a, b, trigger, s_Touching.ContainsKey(key) ? "Stay" : "Enter", point, normal);
                 }
