@@ -102,8 +102,19 @@ static class Program
     static void Screen()
     {
         foreach (Text text in UnityEngine.Object.FindObjectsOfType<Text>())
-            if (!string.IsNullOrEmpty(text.text))
+            if (!string.IsNullOrEmpty(text.text) && Shown(text.transform))
                 Console.WriteLine(Path(text.transform) + ": " + text.text);
+    }
+
+    static bool Shown(Transform t)
+    {
+        for (; t != null; t = t.parent)
+        {
+            Canvas canvas = t.GetComponent<Canvas>();
+            if (canvas != null && !canvas.enabled)
+                return false;
+        }
+        return true;
     }
 
     static string Path(Transform t) { return t.parent == null ? t.name : Path(t.parent) + "/" + t.name; }

@@ -7,7 +7,6 @@ using System;
 using Telvano.Debugging;
 using Facebook.Unity;
 using System.Linq;
-using Stores;
 
 namespace RenmeNex
 {

@@ -16,5 +16,10 @@ namespace PlayFab.Json
         {
             return JsonSerializer.Deserialize<T>(json, s_Options);
         }
+
+        internal static object DeserializeObject(string json, System.Type type)
+        {
+            return JsonSerializer.Deserialize(json, type, s_Options);
+        }
     }
 }

@@ -1,10 +1,13 @@
 // Stand-in for PlayFab's client API (the PlayFab SDK and server are not here): answers each call from what the client stored in the stand-in server's file.
 // Callbacks run at the end of the frame, as the SDK's come back on a later frame; an exception thrown by a callback is logged, as the SDK does.
-// CloudScript (the title's own server logic) is not rebuilt: each function answers success with an empty result (a new TOut, or an empty JSON object).
+// CloudScript (the title's own server logic) is not rebuilt: each function answers success with an empty result (a new TOut, or an empty JSON object),
+// but for UploadDataModel/GetDataModel, which keep and give back the model the client stored under its Id.
+// While StandInServer.Unavailable is set (by a test, or GAME_PLAYFAB_UNAVAILABLE=1 for the player), every call answers ServiceUnavailable.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using PlayFab.ClientModels;
+using PlayFab.Json;
 using UnityEngine;
 
 namespace PlayFab
@@ -38,20 +41,40 @@ namespace PlayFab
 
         public static void ExecuteCloudScript(ExecuteCloudScriptRequest request, Action<ExecuteCloudScriptResult> resultCallback, Action<PlayFabError> errorCallback)
         {
-            WithAccount(errorCallback, null, (title, account) =>
-            {
-                Debug.Log("PlayFab stand-in: CloudScript " + request.FunctionName + " is not rebuilt here; it answers an empty result.");
-                Answer(resultCallback, new ExecuteCloudScriptResult { FunctionName = request.FunctionName, FunctionResult = new System.Text.Json.Nodes.JsonObject() });
-            });
+            ExecuteCloudScript(request, typeof(System.Text.Json.Nodes.JsonObject), resultCallback, errorCallback);
         }
 
         public static void ExecuteCloudScript<TOut>(ExecuteCloudScriptRequest request, Action<ExecuteCloudScriptResult> resultCallback, Action<PlayFabError> errorCallback)
         {
-            ExecuteCloudScript(request, result =>
+            ExecuteCloudScript(request, typeof(TOut), resultCallback, errorCallback);
+        }
+
+        // The title's own functions are not rebuilt; only the two that store and fetch a client's data model by its Id keep what the client sent.
+        static void ExecuteCloudScript(ExecuteCloudScriptRequest request, Type resultType, Action<ExecuteCloudScriptResult> resultCallback, Action<PlayFabError> errorCallback)
+        {
+            WithAccount(errorCallback, null, (title, account) =>
             {
-                result.FunctionResult = typeof(TOut).IsAbstract ? null : Activator.CreateInstance(typeof(TOut));
-                resultCallback?.Invoke(result);
-            }, errorCallback);
+                string json = "{}";
+                string parameter = request.FunctionParameter as string ?? (request.FunctionParameter == null ? "{}" : PlayFabSimpleJson.SerializeObject(request.FunctionParameter));
+                string key = "DataModel" + DataModelId(parameter);
+                if (request.FunctionName == "UploadDataModel")
+                {
+                    account.Data[key] = parameter;
+                    StandInServer.Save(title);
+                }
+                else if (request.FunctionName == "GetDataModel" && account.Data.ContainsKey(key))
+                    json = account.Data[key];
+                else if (request.FunctionName != "GetDataModel")
+                    Debug.Log("PlayFab stand-in: CloudScript " + request.FunctionName + " is not rebuilt here; it answers an empty result.");
+                object result = resultType.IsAbstract ? null : PlayFabSimpleJson.DeserializeObject(json, resultType);
+                Answer(resultCallback, new ExecuteCloudScriptResult { FunctionName = request.FunctionName, FunctionResult = result });
+            });
+        }
+
+        static string DataModelId(string json)
+        {
+            using var doc = System.Text.Json.JsonDocument.Parse(json);
+            return doc.RootElement.ValueKind == System.Text.Json.JsonValueKind.Object && doc.RootElement.TryGetProperty("Id", out var id) ? id.ToString() : "";
         }
 
         public static void GetUserData(GetUserDataRequest request, Action<GetUserDataResult> resultCallback, Action<PlayFabError> errorCallback)
@@ -189,6 +212,8 @@ namespace PlayFab
 
         static void Login(Predicate<StandInAccount> match, Action<StandInAccount> setKey, bool create, Action<LoginResult> resultCallback, Action<PlayFabError> errorCallback)
         {
+            if (Unreachable(errorCallback))
+                return;
             StandInTitle title = StandInServer.Load();
             StandInAccount account = title.Accounts.Find(match);
             bool created = false;
@@ -216,6 +241,8 @@ namespace PlayFab
         // Runs a call for a signed-in client, on the account named by playFabId or else the client's own.
         static void WithAccount(Action<PlayFabError> errorCallback, string playFabId, Action<StandInTitle, StandInAccount> call)
         {
+            if (Unreachable(errorCallback))
+                return;
             if (StandInServer.SessionPlayFabId == null)
             {
                 Fail(errorCallback, PlayFabErrorCode.NotAuthenticated, "Must be logged in to call this method.");
@@ -275,6 +302,13 @@ namespace PlayFab
                     Debug.LogException(e);
                 }
             });
+        }
+
+        static bool Unreachable(Action<PlayFabError> errorCallback)
+        {
+            if (StandInServer.Unavailable)
+                Fail(errorCallback, PlayFabErrorCode.ServiceUnavailable, "The service is unavailable.");
+            return StandInServer.Unavailable;
         }
 
         static void Fail(Action<PlayFabError> errorCallback, PlayFabErrorCode code, string message)

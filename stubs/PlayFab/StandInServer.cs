@@ -1,5 +1,5 @@
 // Stand-in for the game's PlayFab server (not rebuilt, never reached over the network): one JSON file beside PlayerPrefs keeps the title data,
-// catalog and stores (written by hand or by tests; the game cannot write them) and each player's account, user data, read-only data,
+// catalog and stores (written by hand or by tests; the game cannot write them; a new server starts from PlayFabTitle.json, the title's settings) and each player's account, user data, read-only data,
 // inventory, virtual currencies and statistics. Every client call reads the file, and calls that change an account write it back.
 using System;
 using System.Collections.Generic;
@@ -36,8 +36,11 @@ namespace PlayFab
         public Dictionary<string, int> Statistics = new Dictionary<string, int>();
     }
 
-    internal static class StandInServer
+    public static class StandInServer
     {
+        // While set, the server cannot be reached: every call answers ServiceUnavailable (a test sets it, the player via GAME_PLAYFAB_UNAVAILABLE=1).
+        public static bool Unavailable = Environment.GetEnvironmentVariable("GAME_PLAYFAB_UNAVAILABLE") == "1";
+
         // The player signed in on this client, if any.
         internal static string SessionPlayFabId;
 
@@ -49,6 +52,8 @@ namespace PlayFab
         internal static StandInTitle Load()
         {
             string path = FilePath;
+            if (!File.Exists(path))
+                path = System.IO.Path.Combine(AppContext.BaseDirectory, "PlayFabTitle.json");
             return File.Exists(path) ? PlayFabSimpleJson.DeserializeObject<StandInTitle>(File.ReadAllText(path)) : new StandInTitle();
         }
 

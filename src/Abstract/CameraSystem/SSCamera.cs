@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using Telvano.SoccerCORE;
 using Telvano.SS.AI;
 using Telvano.SS.Ball;
-using Telvano.MusGames;
 using Telvano.TimeManagement;
 using Telvano.RTween;
 using BezierSolution;
@@ -786,7 +785,7 @@ namespace Telvano.SS.CameraSystem
         }
         Vector3 m_goalCameraInitPos = new Vector3(0, 2.25f, 34);
         Vector3 m_goalCameraEndPos = new Vector3(0, 2.25f, 31);
-        public void FollowBallMode(bool shoot, bool specialShoot = false, bool badShoot = false)
+        public void FollowBallMode(bool shoot = false, bool specialShoot = false, bool badShoot = false)
         {
             CurrentMode = CameraMode.FOLLOW_BALL;
             TargetPos_BlendFactor = 0;
@@ -1325,7 +1324,7 @@ namespace Telvano.SS.CameraSystem
 
         #region ActionPoint CAMERA CONFIG
 
-        public void ConfigureActionPoint(ActionPoint actionPoint, Agent agent, Vector3? agentNextPoint, float timeTo, bool intercept = false, bool allowInput = true, bool first = false)
+        public void ConfigureActionPoint(ActionPoint actionPoint, Agent agent, Vector3? agentNextPoint, float timeTo = 0, bool intercept = false, bool allowInput = true, bool first = false)
         {
             m_applyingActionPoint = true;
             AllowYawInput = AllowZoomInput = RecoverDefaultZoom = false;

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System;
 using Telvano.Debugging;
 using Telvano.TelvanoCore.Quality;
+using Telvano.SoccerCORE;
 using static Telvano.SoccerCORE.SoccerCore;
 using Telvano.SS.CameraSystem;
 using UnityEngine;
@@ -890,7 +891,7 @@ public class LevelManager : MatchCore
 
         if (m_launchedLevel != 0 && !IsCurrentLevelTraining() && !SequenceMNG.Instance.Autoplay)
         {
-            MonoBehaviour.Instantiate<GameObject>(AssetReferences.Instance.HeroAgentMark, ((MonoBehaviour)SequenceMNG.Instance.PlayerAgent).transform);
+            MonoBehaviour.Instantiate<GameObject>(AssetReferences.Instance.HeroAgentMark, SequenceMNG.Instance.PlayerAgent.transform);
         }
         m_sequenceActionsCount = 0;
         m_ignoreNextActionCountIncrement = false;

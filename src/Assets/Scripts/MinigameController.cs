@@ -2,7 +2,6 @@ using UnityEngine;
 using Telvano.SS;
 using Telvano.SS.AI;
 using System.Collections;
-using Telvano.Utilities;
 
 public abstract class BaseMinigameFight : MonoBehaviour
 {

@@ -47,7 +47,7 @@ public class SeasonInfoGUI : MonoBehaviour
 
     public void Setup(int season)
     {
-        Debugger.Log("HIGHLIGHTS", "<color=yellow>SeasonInfo SETUP</color>");
+        Telvano.Debugging.Debugger.Log("HIGHLIGHTS", "<color=yellow>SeasonInfo SETUP</color>");
         this.m_season = season;
 
         Button uiButton = transform.Find("SeasonUnlock/Button").GetComponent<Button>();

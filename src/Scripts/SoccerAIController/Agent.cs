@@ -3,12 +3,8 @@ using Firebase.Crashlytics;
 using Telvano.SoccerCORE;
 using Telvano.SS.Ball;
 using Telvano.SS.CameraSystem;
-using Telvano.SS.Goalkeeper;
-using Telvano.SS.Missions;
-using Telvano.SS.RedVR;
 using Telvano.TimeManagement;
 using SimpleJSON;
-using SoccerCORE.Minigames.Fight;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -2243,7 +2239,7 @@ namespace Telvano.SS.AI
                                                               this,
                                                               SavedNextPoint.ClosestPointOnBounds,
                                                               totalTime,
-                                                              allowShootDefault: true);
+                                                              allowInput: true);
                         }
                     }
                     else if (AgentType == SCTypes.AgentType.Atacante)

@@ -68,6 +68,16 @@ namespace Telvano
             vector.z = (float)Math.Round(vector.z, decimals);
         }
 
+        public static void RoundVector3(ref Vector3? vector, int decimals)
+        {
+            if (vector.HasValue)
+            {
+                Vector3 value = vector.Value;
+                RoundVector3(ref value, decimals);
+                vector = value;
+            }
+        }
+
         public static Vector3 TransformPointUnscaled(Transform transform, Vector3 point)
         {
             return transform.position + transform.rotation * point;

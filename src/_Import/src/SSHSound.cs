@@ -6,7 +6,6 @@ using Telvano.TelvanoCore.Audio;
 using Telvano.SoccerCORE.Audio;
 using UnityEngine.Audio;
 using Telvano;
-using PlayerSSH;
 
 public class SSHSound : MonoBehaviour
 {

@@ -1,4 +1,6 @@
-// Stand-in for UnityEngine.Animator (Unity engine is not here): keeps its parameters and the name of the state last entered by Play or a trigger; no poses, IK or blending.
+// Stand-in for UnityEngine.Animator (Unity engine is not here): keeps its parameters; with a controller resource (runtimeAnimatorController) a trigger or Play
+// enters the listed state of that name and runs its StateMachineBehaviours (enter, update each frame, exit) and float curves over its length; no poses, IK or blending.
+using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -19,11 +21,15 @@ namespace UnityEngine
         int m_ParamsOwner;
         float m_RecordStart = -1f;
 
-        // The current state of layer 0: its name, when it was entered (at what normalized time) and its length in seconds.
+        // The current state of layer 0: its name, the seconds run in it (from its start offset) and its length in seconds.
         internal string m_StateName = "";
-        internal float m_StateEnterTime;
-        internal float m_StateStartNormalized;
+        internal float m_StateTime;
         internal float m_StateLength = 1f;
+        AnimatorState m_State;
+        List<StateMachineBehaviour> m_Behaviours = new List<StateMachineBehaviour>();
+        bool m_Playback;
+
+        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
 
         public bool applyRootMotion { get; set; }
         public AnimatorUpdateMode updateMode { get; set; }
@@ -55,10 +61,17 @@ namespace UnityEngine
         public void SetBool(string name, bool value) { Params[name] = value; }
         public bool GetBool(string name) { return Get<bool>(name); }
 
+        // A trigger naming a listed state enters it (and is used up); other triggers stay set.
         public void SetTrigger(string name)
         {
             Params[name] = true;
-            EnterState(name, 0f);
+            if (runtimeAnimatorController == null)
+                EnterState(name, 0f);
+            else if (runtimeAnimatorController.Find(name) != null)
+            {
+                Params.Remove(name);
+                EnterState(name, 0f);
+            }
         }
 
         public void ResetTrigger(string name) { Params.Remove(name); }
@@ -67,24 +80,116 @@ namespace UnityEngine
 
         public void Play(int stateNameHash, int layer = -1, float normalizedTime = 0f)
         {
+            if (runtimeAnimatorController != null)
+                foreach (AnimatorState s in runtimeAnimatorController.States)
+                    Register(s.Name);
             if (s_StateNames.TryGetValue(stateNameHash, out string name))
                 EnterState(name, normalizedTime);
         }
 
-        internal void EnterState(string name, float normalizedTime)
+        static void Register(string name)
         {
             s_StateNames[StateHash(name)] = name;
             s_StateNames[StateHash("Base Layer." + name)] = name;
-            m_StateName = name;
-            m_StateEnterTime = Time.time;
-            m_StateStartNormalized = normalizedTime;
         }
 
-        public void Rebind() { EnterState("", 0f); }
+        // With a controller only its listed states are entered: the current state's behaviours exit, the new state's enter.
+        internal void EnterState(string name, float normalizedTime)
+        {
+            AnimatorState state = runtimeAnimatorController?.Find(name);
+            if (runtimeAnimatorController != null && state == null && name != "")
+                return;
+            ExitState();
+            Register(name);
+            m_StateName = state?.Name ?? name;
+            m_State = state;
+            m_StateLength = state != null && state.Length > 0f ? state.Length : 1f;
+            m_StateTime = normalizedTime * m_StateLength;
+            if (state == null)
+                return;
+            m_Behaviours = new List<StateMachineBehaviour>();
+            foreach (string type in state.Behaviours)
+                m_Behaviours.Add(ScriptableObject.CreateInstance(ViewLoader.FindType(type) ?? throw new InvalidOperationException("StateMachineBehaviour type not found: " + type)) as StateMachineBehaviour);
+            ApplyCurves();
+            AnimatorStateInfo info = GetCurrentAnimatorStateInfo(0);
+            foreach (StateMachineBehaviour b in m_Behaviours.ToArray())
+            {
+                Run(() => b.OnStateMachineEnter(this, info.fullPathHash));
+                Run(() => b.OnStateEnter(this, info, 0));
+            }
+        }
+
+        void ExitState()
+        {
+            if (m_State == null)
+                return;
+            AnimatorStateInfo info = GetCurrentAnimatorStateInfo(0);
+            List<StateMachineBehaviour> behaviours = m_Behaviours;
+            m_State = null;
+            m_Behaviours = new List<StateMachineBehaviour>();
+            foreach (StateMachineBehaviour b in behaviours)
+            {
+                Run(() => b.OnStateExit(this, info, 0));
+                Run(() => b.OnStateMachineExit(this, info.fullPathHash));
+                Run(() => b.OnStateMachineExit(this, info.fullPathHash, default));
+            }
+        }
+
+        // As Unity does, an exception in a behaviour is logged and the animator goes on.
+        static void Run(Action call)
+        {
+            try
+            {
+                call();
+            }
+            catch (Exception e)
+            {
+                Debug.LogException(e);
+            }
+        }
+
+        void ApplyCurves()
+        {
+            float t = m_StateTime / m_StateLength;
+            if (m_State.Loop || m_State.Length <= 0f)
+                t -= (float)Math.Floor(t);
+            foreach (AnimatorCurve curve in m_State.Curves)
+                Params[curve.Parameter] = curve.Evaluate(t);
+        }
+
+        // Each frame (scaled time; unscaled in UnscaledTime mode) the state runs on; at the end of its length it exits to the default state.
+        internal override void EngineUpdate()
+        {
+            if (m_State == null || m_Playback)
+                return;
+            m_StateTime += updateMode == AnimatorUpdateMode.UnscaledTime ? Time.unscaledDeltaTime : Time.deltaTime;
+            if (!m_State.Loop && m_State.Length > 0f && m_StateTime >= m_State.Length)
+            {
+                AnimatorState ended = m_State;
+                ExitState();
+                if (m_State == null && ended.Name != runtimeAnimatorController.DefaultState)
+                    EnterState(runtimeAnimatorController.DefaultState, 0f);
+                return;
+            }
+            ApplyCurves();
+            AnimatorStateInfo info = GetCurrentAnimatorStateInfo(0);
+            foreach (StateMachineBehaviour b in m_Behaviours.ToArray())
+                Run(() => b.OnStateUpdate(this, info, 0));
+        }
+
+        // A new or cloned animator starts in the controller's default state with its own behaviours.
+        internal override void EngineAwake()
+        {
+            m_State = null;
+            if (runtimeAnimatorController != null)
+                EnterState(runtimeAnimatorController.DefaultState, 0f);
+        }
+
+        public void Rebind() { EnterState(runtimeAnimatorController?.DefaultState ?? "", 0f); }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
-            return new AnimatorStateInfo(m_StateName, m_StateStartNormalized, m_StateLength);
+            return new AnimatorStateInfo(m_StateName, m_StateTime / m_StateLength, m_StateLength);
         }
 
         public bool IsInTransition(int layerIndex) { return false; }
@@ -104,8 +209,9 @@ namespace UnityEngine
                 recorderStopTime = Time.time - m_RecordStart;
         }
 
-        public void StartPlayback() { }
-        public void StopPlayback() { }
+        // While a recording plays back the state machine does not run.
+        public void StartPlayback() { m_Playback = true; }
+        public void StopPlayback() { m_Playback = false; }
 
         public void SetIKPosition(AvatarIKGoal goal, Vector3 goalPosition) { }
         public void SetIKPositionWeight(AvatarIKGoal goal, float value) { }

@@ -51,8 +51,20 @@ namespace UnityEngine
     /// Unity's JsonUtility, handing on to System.Text.Json over public and [SerializeField] fields.
     public static class JsonUtility
     {
-        static readonly System.Text.Json.JsonSerializerOptions s_Options = new System.Text.Json.JsonSerializerOptions { IncludeFields = true };
-        static readonly System.Text.Json.JsonSerializerOptions s_Pretty = new System.Text.Json.JsonSerializerOptions { IncludeFields = true, WriteIndented = true };
+        static readonly System.Text.Json.JsonSerializerOptions s_Options = Options(false);
+        static readonly System.Text.Json.JsonSerializerOptions s_Pretty = Options(true);
+
+        // Like Unity's serializer, objects are made without calling a constructor.
+        static System.Text.Json.JsonSerializerOptions Options(bool pretty)
+        {
+            var resolver = new System.Text.Json.Serialization.Metadata.DefaultJsonTypeInfoResolver();
+            resolver.Modifiers.Add(info =>
+            {
+                if (info.Kind == System.Text.Json.Serialization.Metadata.JsonTypeInfoKind.Object && info.CreateObject == null && !info.Type.IsAbstract && !info.Type.IsValueType)
+                    info.CreateObject = () => System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(info.Type);
+            });
+            return new System.Text.Json.JsonSerializerOptions { IncludeFields = true, WriteIndented = pretty, TypeInfoResolver = resolver };
+        }
 
         public static string ToJson(object obj) { return ToJson(obj, false); }
 

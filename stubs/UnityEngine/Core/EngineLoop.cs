@@ -95,6 +95,12 @@ namespace UnityEngine
         /// Forgets every scene, object, coroutine and timer (a fresh start of the player).
         public static void Reset()
         {
+            foreach (GameObject go in SceneManagement.SceneManager.AllGameObjects())
+            {
+                go.m_Destroyed = true;
+                foreach (Component c in go.m_Components)
+                    c.m_Destroyed = true;
+            }
             SceneManagement.SceneManager.ResetAll();
             s_ToDestroy.Clear();
             s_Delayed.Clear();

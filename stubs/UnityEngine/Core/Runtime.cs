@@ -128,6 +128,7 @@ namespace UnityEngine
         public static Vector3 mousePosition { get { return s_Position; } }
         public static Vector2 mouseScrollDelta { get; set; }
         public static int touchCount { get { return 0; } }
+        public static bool multiTouchEnabled { get; set; }
         public static Touch GetTouch(int index) { throw new ArgumentException("Index out of bounds."); }
         public static bool GetMouseButton(int button) { return button == 0 && s_Down; }
         public static bool GetMouseButtonDown(int button) { return button == 0 && s_Pressed; }

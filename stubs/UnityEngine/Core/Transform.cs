@@ -85,6 +85,8 @@ namespace UnityEngine
         }
 
 
+        public void Rotate(float x, float y, float z, Space relativeTo = Space.Self) { Rotate(new Vector3(x, y, z), relativeTo); }
+
         public void Rotate(Vector3 axis, float angle, Space relativeTo = Space.Self)
         {
             if (relativeTo == Space.Self)
@@ -151,6 +153,8 @@ namespace UnityEngine
         }
 
         public Transform GetChild(int index) { return m_Children[index]; }
+
+        public int GetSiblingIndex() { return m_Parent == null ? 0 : m_Parent.m_Children.IndexOf(this); }
 
         void SetSiblingIndex(int index)
         {

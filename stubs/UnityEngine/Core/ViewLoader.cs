@@ -109,6 +109,7 @@ namespace UnityEngine
             if (s_Types.TryGetValue(name, out Type cached))
                 return cached;
             Type found = AppDomain.CurrentDomain.GetAssemblies()
+                .Where(a => a == typeof(Object).Assembly || a.GetName().Name == "Assembly-CSharp")
                 .SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException ex) { return ex.Types.Where(x => x != null); } })
                 .Where(t => t.FullName == name || t.Name == name)
                 .OrderBy(t => t.FullName == name ? 0 : t.Assembly == typeof(Object).Assembly ? 2 : 1)

@@ -1,7 +1,5 @@
 using Telvano.Debugging;
 using Telvano.SS.Ball;
-using Telvano.SS.Input;
-using Telvano.SS.Infinity;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

@@ -126,7 +126,7 @@ public class LaunchLevelGUI : MonoBehaviour
 			}
 			
 			int curSeason = SSHProgressData.Instance.GetSeason(m_level);
-			SSHProgressDataModels.SSHPopularityRangeBonus currentRangeBonus = Singleton<SSHPopularityMNG>.Instance.GetPopularityRangesBonus().BonusList[curSeason];
+			SSHProgressDataModels.SSHPopularityRangeBonus currentRangeBonus = Singleton<SSHPopularityMNG>.Instance.GetPopularityRangesBonus().BonusList?[curSeason];
 		}
 		else
 		{

@@ -4,7 +4,7 @@ using System.Linq;
 using Telvano.CharacterCustomization;
 using UnityEngine;
 
-// The player's progress and wallet: save data, level stars by season, currencies and stats, loaded from PlayFab and saved back to it.
+// The player's progress and wallet: save data and level stars by season (saved to PlayFab and kept on the device), currencies and stats from PlayFab.
 public class SSHProgressData : Singleton<SSHProgressData>
 {
     const string DEFAULT_PLAYER_TEAM = "PlayerTeam";
@@ -346,14 +346,13 @@ public class SSHProgressData : Singleton<SSHProgressData>
         return stars;
     }
 
-    void UploadSeason(int season)
-    {
-        PlayfabManager.Instance.UpdateSeason(new SSHProgressDataModels.SSHRawSeason(Season(season)), null, null);
-    }
-
     #endregion
 
-    #region Cloud
+    #region Save
+
+    // The last save is also kept on the device, so the progress stays when the server has no save to give.
+    const string LOCAL_SAVE_KEY = "SSHSaveData";
+    const string LOCAL_SEASONS_KEY = "SSHSeasons";
 
     static SSHProgressDataModels.SSHSaveData NewSaveData()
     {
@@ -366,27 +365,32 @@ public class SSHProgressData : Singleton<SSHProgressData>
         };
     }
 
-    // Loads the save, the seasons' stars, the wallet, the stats and the look, one after the other.
-    public void CloudLoad(Action onLoaded = null)
+    void Awake()
     {
-        Action loadSeasons = () => LoadSeasons(() => SyncCurrencies(() => LoadStatsAndLook(onLoaded)));
-        PlayfabManager.Instance.GetGameState(NewSaveData(),
-            data => { SetSaveData(data); loadSeasons(); },
-            data => { SetSaveData(data); loadSeasons(); });
+        string save = PlayerPrefs.GetString(LOCAL_SAVE_KEY, "");
+        if (save.Length > 0)
+            SetSaveData(JsonUtility.FromJson<SSHProgressDataModels.SSHSaveData>(save));
+        string seasons = PlayerPrefs.GetString(LOCAL_SEASONS_KEY, "");
+        if (seasons.Length > 0)
+            foreach (SSHProgressDataModels.SSHRawSeason raw in JsonUtility.FromJson<SSHProgressDataModels.SSHRawSeasons>(seasons).RawSeasons)
+                m_seasons[raw.Season] = new SSHProgressDataModels.SSHSeason(raw);
+        Options.SetOptions(m_saveData.Options);
     }
 
-    void LoadSeasons(Action onLoaded)
+    // Loads the server's save (when it has one), then the wallet, the stats and the look.
+    public void CloudLoad(Action onLoaded = null)
     {
-        int[] seasons = Enumerable.Range(0, AssetReferences.Instance.Seasons.Count).ToArray();
-        PlayfabManager.Instance.GetSeasons(seasons, rawSeasons =>
+        Action<SSHProgressDataModels.SSHSaveData> onSave = data =>
         {
-            m_seasons = new Dictionary<int, SSHProgressDataModels.SSHSeason>();
-            if (rawSeasons.RawSeasons != null)
-                foreach (SSHProgressDataModels.SSHRawSeason raw in rawSeasons.RawSeasons)
-                    m_seasons[raw.Season] = new SSHProgressDataModels.SSHSeason(raw);
+            if (data != null && !string.IsNullOrEmpty(data.SaveVersion))
+            {
+                SetSaveData(data);
+                Options.SetOptions(m_saveData.Options);
+            }
             SSHeroEvents.Notify(SSHeroEvents.SSHEventTypes.OnStarsUpdated);
-            onLoaded();
-        }, () => { });
+            SyncCurrencies(() => LoadStatsAndLook(onLoaded));
+        };
+        PlayfabManager.Instance.GetGameState(NewSaveData(), onSave, onSave);
     }
 
     void LoadStatsAndLook(Action onLoaded)
@@ -417,19 +421,30 @@ public class SSHProgressData : Singleton<SSHProgressData>
     void SetSaveData(SSHProgressDataModels.SSHSaveData data)
     {
         SSHProgressDataModels.SSHSaveData empty = NewSaveData();
-        m_saveData = data ?? empty;
+        m_saveData = data;
         m_saveData.Unlock = m_saveData.Unlock ?? empty.Unlock;
         m_saveData.Teams = m_saveData.Teams ?? empty.Teams;
         m_saveData.MapVideoRewardsUnlocked = m_saveData.MapVideoRewardsUnlocked ?? empty.MapVideoRewardsUnlocked;
         m_saveData.MapVideoRewardsViewed = m_saveData.MapVideoRewardsViewed ?? empty.MapVideoRewardsViewed;
-        Options.SetOptions(m_saveData.Options);
     }
 
     public void PlayfabSaveData()
     {
         m_saveData.Options = Options.GetOptions();
         m_saveData.SaveVersion = Application.version;
+        PlayerPrefs.SetString(LOCAL_SAVE_KEY, JsonUtility.ToJson(m_saveData));
+        PlayerPrefs.Save();
         PlayfabManager.Instance.SetGameState(m_saveData, GetLastUnlockedLevel(), null);
+    }
+
+    void UploadSeason(int season)
+    {
+        var seasons = new SSHProgressDataModels.SSHRawSeasons { RawSeasons = m_seasons.Values.Select(data => new SSHProgressDataModels.SSHRawSeason(data)).ToList() };
+        seasons.TotalStars = GetTotalStars();
+        seasons.LastClearedLevel = LastClearedLevel;
+        PlayerPrefs.SetString(LOCAL_SEASONS_KEY, JsonUtility.ToJson(seasons));
+        PlayerPrefs.Save();
+        PlayfabManager.Instance.UpdateSeason(new SSHProgressDataModels.SSHRawSeason(Season(season)), null, null);
     }
 
     #endregion

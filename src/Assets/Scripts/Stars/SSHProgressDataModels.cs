@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using PlayerSSH;
 public class SSHProgressDataModels : MonoBehaviour
 {
 	#region CLOUD SAVE GAME MODEL

@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.Animations;
 using Telvano;
 using Telvano.SS;
+using Ball = Telvano.SS.Ball;
 using Telvano.SS.AI;
 
 public class AgentIK : MonoBehaviour

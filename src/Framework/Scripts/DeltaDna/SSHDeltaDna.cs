@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 
 // Sends analytics events; deltaDNA is not here, so an event goes to the log with its parameters and screen.
-public class SSHDeltaDna : MonoBehaviour
+public class SSHDeltaDna : Singleton<SSHDeltaDna>
 {
     public void SendEvent(DeltaDnaTypes.Events gameEvent)
     {

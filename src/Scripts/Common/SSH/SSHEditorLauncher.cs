@@ -5,12 +5,11 @@ using UnityEngine.SceneManagement;
 using Telvano;
 using Telvano.Debugging;
 using Telvano.SS.CameraSystem;
+using Telvano.SoccerCORE;
 using static Telvano.SoccerCORE.SoccerCore;
-using Telvano.SS.General;
 using Telvano.SS.Ball;
-using Telvano.ST.Soccer_HD.CharacterManager;
 
-public class SSHEditorLauncher : MonoBehaviour
+public class SSHEditorLauncher : SCEditorLauncher
 {
 	public bool EditorLaunch;
 

@@ -2,7 +2,6 @@ using System;
 using Telvano.Debugging;
 using Telvano.SS.Ball;
 using Telvano.SS.CameraSystem;
-using Telvano.SS.General;
 
 public static class SSHFlow
 {

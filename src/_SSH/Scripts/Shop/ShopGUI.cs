@@ -60,7 +60,7 @@ public class ShopGUI : MonoBehaviour {
         GoToTab(tab);
     }
 
-    void GoToTab(ShopContent.ShopProduct.ProductType tab)
+    public void GoToTab(ShopContent.ShopProduct.ProductType tab)
     {
         switch (tab)
         {

@@ -6,9 +6,6 @@ using UnityEngine;
 using PlayFab;
 using Firebase.Crashlytics;
 using Telvano;
-using Telvano.SSHero.GameConfig;
-using Telvano.UI;
-using Telvano.SSHero;
 using Telvano.Debugging;
 using Telvano.CharacterCustomization;
 

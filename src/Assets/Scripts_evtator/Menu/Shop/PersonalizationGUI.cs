@@ -175,7 +175,7 @@ public class PersonalizationGUI : MonoBehaviour
 
  public void CheckIfSave()
  {
-  if(Singleton<MainTabsMNG>.Instance.CurrentTab != SSHeroValues.MainTab.SHOP) return;
+  if(Singleton<MainTabsMNG>.Instance.CurrentTab != SSHeroValues.MainTab.BUSINESS) return;
 
   SaveLook();
   SaveOutfit();

@@ -1,13 +1,9 @@
 using Telvano.Debugging;
 using Telvano.SoccerCORE;
-using Telvano.SoccerCORE.Goalkeeper;
 using Telvano.SS;
 using Telvano.SS.AI;
-using Telvano.SS.AI.Actions;
 using Telvano.SS.Ball;
 using Telvano.SS.CameraSystem;
-using Telvano.SS.UI;
-using Telvano.SScore;
 using System;
 using System.Collections;
 using UnityEngine;
@@ -440,7 +436,7 @@ public class MatchUI : MonoBehaviour
 		bool flag = true;
 		foreach (Level.LevelSequence sequence in m_levelData.Sequences)
 		{
-			if (sequence.sequenceType == SoccerCore.SCSequenceType.Goal)
+			if (sequence.sequenceType == SoccerCore.SCSequenceType.PlayerGamePlay)
 			{
 				num++;
 				flag = false;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Telvano.SS.UI;
 using Telvano.SS.AI;
 using Telvano.SS;
 

@@ -76,6 +76,7 @@ public class MinigameController : MonoBehaviour
                         break;
                     case MinigameFightType.TapCount:
                         instanceFight.AddComponent<MinigameFightTapCount>().Init(agent, Defender.GetComponent<Agent>(), this);
+                        instanceFight.transform.Find("FightMinigameGUI").gameObject.AddComponent<SCCoreFightMiniGameTapCountGUI>().Init();
                         break;
                 }
                 break;

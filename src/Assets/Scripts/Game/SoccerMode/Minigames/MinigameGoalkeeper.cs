@@ -1,5 +1,6 @@
 using System.Collections;
 using Telvano;
+using TimeManagement = Telvano.TimeManagement;
 using Telvano.Debugging;
 using Telvano.SS.AI;
 using UnityEngine;

@@ -15,7 +15,7 @@ namespace Telvano.SS.AI
             if(!m_agent) 
                 return TaskStatus.Failure;
 
-            if(m_agent.CurrentAgentStatus != SoccerAgent.TAgentStatus.InControl)
+            if(m_agent.CurrentAgentStatus != Agent.AgentStatus.CAN_MOVE)
                 return TaskStatus.Failure;
 
             if(Ball.BallController.Instance.IsDone || Ball.BallController.Instance.BallStoleByDefender)
@@ -28,7 +28,7 @@ namespace Telvano.SS.AI
                 Vector3 ballworldposition = Ball.BallController.Instance.CurrentBallPosition();
                 float x = RMath.Remap(ballworldposition.x, - 29F, c_FIELD_WIDTH, m_agent.MovementZone.MinX, m_agent.MovementZone.MaxX);
                 float z = RMath.Remap(ballworldposition.z, -45, c_FIELD_LENGTH, m_agent.MovementZone.MinZ, m_agent.MovementZone.MaxZ);
-                if (Ball.BallController.Instance.Ball.MovementMode == Ball.Ball.TMode.Driven)
+                if (Ball.BallController.Instance.Ball.MovementMode == Ball.BallMovementMode.Animation)
                 {
                     speed = 3;
                 }

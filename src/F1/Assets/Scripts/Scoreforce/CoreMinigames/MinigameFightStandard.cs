@@ -6,7 +6,6 @@ using UnityEngine.UI;
 using Telvano.SS.AI;
 using Telvano.SS.Ball;
 using Telvano.SS.CameraSystem;
-using Telvano.SS.HUD;
 using Telvano.Debugging;
 using Telvano.TimeManagement;
 

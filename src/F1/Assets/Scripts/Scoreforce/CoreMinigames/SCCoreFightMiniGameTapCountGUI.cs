@@ -19,6 +19,8 @@ public class SCCoreFightMiniGameTapCountGUI : MonoBehaviour
             m_minigame.OnCurrentValueChanged += OnCurrentValueUpdated;
             m_minigame.OnGameStarted += OnGameStarted;
             m_minigame.OnGameFinished += OnGameFinished;
+            m_minigame.OnAttackerTap += m_minigame.OnFirstTap;
+            m_minigame.OnDefenderTap += () => OnCurrentValueUpdated(0);
         }
         else
         {

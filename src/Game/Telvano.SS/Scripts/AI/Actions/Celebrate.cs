@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using UnityEngine.UI;
 
 using Telvano.SS.Ball;
-using Telvano.SS.Controller;
-using Telvano.SS.Core.Input;
 
 namespace Telvano.SS.AI
 {

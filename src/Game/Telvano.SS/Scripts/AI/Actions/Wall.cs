@@ -1,4 +1,3 @@
-using Telvano.SS.Core.Events;
 using Telvano.SS.Ball;
 
 namespace Telvano.SS.AI

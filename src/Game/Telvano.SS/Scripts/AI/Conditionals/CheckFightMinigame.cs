@@ -1,9 +1,6 @@
 namespace Telvano.SS.AI
 {
     using UnityEngine;
-    using Controller;
-    using Core.Events;
-    using Core.Input;
 
     [BehaviorDesigner.Runtime.Tasks.TaskCategory("Telvano")]
     [BehaviorDesigner.Runtime.Tasks.TaskDescription("Checks if there is running a fight minigame.")]

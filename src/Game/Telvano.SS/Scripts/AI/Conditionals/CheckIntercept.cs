@@ -2,8 +2,6 @@ namespace Telvano.SS.AI
 {
     using UnityEngine;
     using Ball;
-    using Core.Events;
-    using Core.Input;
 
     [BehaviorDesigner.Runtime.Tasks.TaskCategory("Telvano")]
     [BehaviorDesigner.Runtime.Tasks.TaskDescription("Checks whether an interception is done by this agent or not")]

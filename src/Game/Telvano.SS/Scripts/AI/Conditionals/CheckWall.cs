@@ -1,4 +1,3 @@
-using ScriptableObjects;
 
 namespace Telvano.SS.AI
 {

@@ -2,7 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using SSHProgressDataModels;
+using static SSHProgressDataModels;
 using System;
 using Telvano.CharacterCustomization;
 

@@ -1,0 +1,9 @@
+namespace Telvano.TelvanoCore.Audio
+{
+    public enum SoundBus
+    {
+        Music,
+        Sfx,
+        Voice
+    }
+}

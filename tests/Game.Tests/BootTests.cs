@@ -1,0 +1,117 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class BootTests : EngineTest
+    {
+        // What the server gives every player: the title data the boot checks and the starting wallet.
+        void SeedServer()
+        {
+            Directory.CreateDirectory(SaveFolder);
+            File.WriteAllText(Path.Combine(SaveFolder, "PlayFabStandIn.json"),
+                "{\"TitleData\":{\"IOS_VERSION\":\"1.0.0\",\"ANDROID_VERSION\":\"1.0.0\"},\"VirtualCurrencyDefaults\":{\"CO\":120,\"PO\":35,\"EN\":16}}");
+        }
+
+        static void Boot()
+        {
+            SceneManager.LoadScene(SSHeroValues.GLOBAL_SCENE_NAME);
+            EngineLoop.Frame();
+            Assert.True(EngineLoop.RunUntil(() => SSHMenu.Instance.MapUI != null && !SSHMenu.Instance.IsLoading(), 15f));
+            EngineLoop.Run(0.5f);
+        }
+
+        // Quit and start the player again: every object goes, the save stays on disk.
+        static void Restart()
+        {
+            EngineLoop.Quit();
+            foreach (Transform root in Object.FindObjectsOfType<Transform>().Where(t => t.parent == null).ToArray())
+                Object.DestroyImmediate(root.gameObject);
+            EngineLoop.Reset();
+        }
+
+        static Transform Navigation(string path)
+        {
+            return GameObject.Find("MainNavigationCanvas").transform.Find(path);
+        }
+
+        static string Hud(string currency)
+        {
+            return Navigation("HUD/CurrencyBar/CurrenciesLayout/" + currency + "/Base/Text").GetComponent<Text>().text;
+        }
+
+        static void Tap(Transform target)
+        {
+            ExecuteEvents.Execute(target.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+            EngineLoop.Run(0.2f);
+        }
+
+        // A level button's state as the map shows it: current, left (some stars), full or locked, then its stars.
+        static string Level(int level)
+        {
+            Transform button = Object.FindObjectsOfType<LevelButtonGUI>().First(b => b.GetComponentInChildren<Text>().text == (level + 1).ToString()).transform;
+            string state = new[] { "Current", "Left", "Full", "Locked" }.First(s => button.Find("Level/" + s).gameObject.activeSelf);
+            return state + " " + string.Concat(new[] { "StarLeft", "StarMiddle", "StarRight" }.Select(s => button.Find("Level/ContainerStars/" + s + "/StarFill").gameObject.activeSelf ? "*" : "."));
+        }
+
+        // J01/J03: login, title data, progress, then the map with its HUD and levels; a tab switches page; the progress is the same after a restart.
+        [Fact]
+        public void BootShowsTheMapAsSavedAndKeepsItAcrossARestart()
+        {
+            SeedServer();
+            Boot();
+
+            Assert.True(PlayfabManager.Instance.LoggedIn);
+            Assert.Equal("1.0.0", SSHeroValues.IOS_VERSION);
+            Assert.Equal("00", Hud("TotalStars"));
+            Assert.Equal("35", Hud("PopularityCurrency"));
+            Assert.Equal("Current ...", Level(0));
+            Assert.Equal("Locked ...", Level(1));
+            Transform privacy = Navigation("PopUpLayers/PopUp01").GetChild(0);
+            Assert.Contains(Localization.Get("K_PrivacyPolicyContent"), privacy.GetComponentsInChildren<Text>().Select(t => t.text));
+            Tap(privacy.Find("ContainerPrefabs/ButtonPrincipal(Clone)"));
+            Assert.Equal(0, Navigation("PopUpLayers/PopUp01").childCount);
+
+            // What a few played levels leave in the save.
+            SSHProgressData progress = SSHProgressData.Instance;
+            progress.SetInitialPlayfabData("Alex");
+            int[] stars = { 3, 1, 2 };
+            for (int level = 0; level < stars.Length; level++)
+            {
+                for (int challenge = 0; challenge < stars[level]; challenge++)
+                    progress.SetLevelChallengeCompleted(level, challenge);
+                progress.SetLevelCleared(level);
+            }
+            progress.MarkEnergyTutorialShown();
+
+            Restart();
+            Boot();
+
+            Assert.Equal("06", Hud("TotalStars"));
+            Assert.Equal("120", Hud("Coins"));
+            Assert.Equal("35", Hud("PopularityCurrency"));
+            Assert.True(Navigation("HUD/Floating/Energy").gameObject.activeInHierarchy);
+            Assert.Equal(16, Navigation("HUD/Floating/Energy/Container_Pieces").GetComponentsInChildren<Transform>(true).Count(t => t.name.StartsWith("Energy_P_") && t.gameObject.activeSelf));
+            Assert.Equal("Full ***", Level(0));
+            Assert.Equal("Left *..", Level(1));
+            Assert.Equal("Left **.", Level(2));
+            Assert.Equal("Current ...", Level(3));
+            Assert.Equal("Locked ...", Level(4));
+            Assert.Equal(0, Navigation("PopUpLayers/PopUp01").childCount);
+
+            Tap(Navigation("TabsNavigation/ShopTab"));
+            Assert.Equal(SSHeroValues.MainTab.SHOP, MainTabsMNG.Instance.CurrentTab);
+            Assert.False(Navigation("Pages/Tabs/Content/MapCanvas").GetComponent<Canvas>().enabled);
+            Assert.False(Navigation("HUD/Floating").gameObject.activeSelf);
+            Tap(Navigation("TabsNavigation/MapTab"));
+            Assert.Equal(SSHeroValues.MainTab.MAP, MainTabsMNG.Instance.CurrentTab);
+            Assert.True(Navigation("Pages/Tabs/Content/MapCanvas").GetComponent<Canvas>().enabled);
+            Assert.True(Navigation("HUD/Floating").gameObject.activeSelf);
+        }
+    }
+}

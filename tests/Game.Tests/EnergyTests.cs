@@ -1,0 +1,107 @@
+using System;
+using System.Linq;
+using LocalNotifications;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    // J13: EnergyRecovery's timer and the server's energy, the map's energy bar, unlimited energy, local notifications.
+    public class EnergyTests : EngineTest
+    {
+        static Transform Bar(string child)
+        {
+            return ShopTests.Find("MainNavigationCanvas/HUD/Floating/Energy" + (child == "" ? "" : "/" + child));
+        }
+
+        static int PiecesShown()
+        {
+            return Bar("Container_Pieces").GetComponentsInChildren<Transform>(true).Count(t => t.name.StartsWith("Energy_P_") && t.gameObject.activeSelf);
+        }
+
+        // A player past the energy tutorial: the map shows the energy bar.
+        static void UnlockEnergyOnTheMap()
+        {
+            for (int level = 0; level <= TutorialConfiguration.Instance.EnergyUnlockLevel + 4; level++)
+                SSHProgressData.Instance.SetLevelCleared(level);
+            SSHMenu.Instance.GoToMap(true, false, false);
+            EngineLoop.Run(1f);
+        }
+
+        [Fact]
+        public void EnergyBarCountsDownThenShowsTheEnergyTheServerAnswers()
+        {
+            // Below full energy the timer asks the server at once; its stand-in answers 0 units and no time left.
+            ShopTests.SeedServer(SaveFolder, 1000, 12);
+            ShopTests.BootToMap();
+            Assert.True(EngineLoop.RunUntil(() => EnergyRecovery.Instance.DataFetched && SSHProgressData.Instance.EnergyUnits == 0, 5f));
+            UnlockEnergyOnTheMap();
+            Assert.True(Bar("").gameObject.activeInHierarchy);
+            Assert.Equal(0, PiecesShown());
+
+            // A refill bought with coins fills the bar; a missed shot then costs a unit, with 3 s to the next one.
+            ShopTests.Tap("EnergyCategory", 1);
+            EngineLoop.Run(1f);
+            Assert.Equal(16, PiecesShown());
+            SSHProgressData.Instance.DecreaseEnergy();
+            EnergyRecovery.Instance.TimeToRecover = TimeSpan.FromSeconds(3);
+            EngineLoop.Run(1.5f);
+            Assert.Equal(15, PiecesShown());
+            Assert.True(Bar("BaseTimer").gameObject.activeSelf);
+            Assert.Matches("^00:0[12]$", ShopTests.Label("MainNavigationCanvas/HUD/Floating/Energy/BaseTimer/LabelTimer"));
+
+            // At the countdown's end the server's answer is applied and shown.
+            Assert.True(EngineLoop.RunUntil(() => SSHProgressData.Instance.EnergyUnits == 0, 5f));
+            EngineLoop.Run(1f);
+            Assert.Equal(0, PiecesShown());
+            Assert.False(Bar("BaseTimer").gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void UnlimitedEnergyFromTheInventoryShowsItsTimeLeft()
+        {
+            DateTime expiry = DateTime.UtcNow.AddHours(2);
+            ShopTests.SeedServer(SaveFolder, 1000, 16, EnergyRecovery.UNLIMITED_ENERGY_ID_GP, expiry);
+            ShopTests.BootToMap();
+            UnlockEnergyOnTheMap();
+
+            Assert.True(EnergyRecovery.Instance.IsUnlimitedEnergyActive());
+            Assert.InRange((EnergyRecovery.Instance.UnlimitedEnergyEndTime - expiry).Duration().TotalSeconds, 0, 1);
+            Assert.False(Bar("Container_Pieces").gameObject.activeSelf);
+            Assert.True(Bar("Base_Energy/LabelTimer24h").gameObject.activeSelf);
+            Assert.Matches("^01:5[89]:[0-5][0-9]$", ShopTests.Label("MainNavigationCanvas/HUD/Floating/Energy/Base_Energy/LabelTimer24h"));
+        }
+
+        [Fact]
+        public void LeavingTheGameSchedulesTheFullEnergyAndFansNotifications()
+        {
+            LocalNotificationProvider.Scheduled.Clear();
+            ShopTests.SeedServer(SaveFolder, 1000, 16);
+            ShopTests.BootToMap();
+            SSHProgressData.Instance.SetInitialPlayfabData("Ana");
+            DateTime quitTime = DateTime.Now;
+
+            EngineLoop.Quit();
+
+            Assert.Equal(2, LocalNotificationProvider.Scheduled.Count);
+            ScheduledNotification energy = LocalNotificationProvider.Scheduled[0];
+            Assert.Equal("Ana, your energy is full. Time to play!", energy.Text);
+            Assert.InRange((energy.When - quitTime.AddMinutes(EnergyRecovery.GetRemainingTimeForFullRecovery())).TotalSeconds, -5, 5);
+            ScheduledNotification fans = LocalNotificationProvider.Scheduled[1];
+            Assert.Equal("Ana, your fans are waiting for you!", fans.Text);
+            Assert.InRange((fans.When - quitTime.AddDays(1)).TotalSeconds, -5, 5);
+        }
+
+        [Fact]
+        public void APlayerWithoutANameGetsNoNotifications()
+        {
+            LocalNotificationProvider.Scheduled.Clear();
+            ShopTests.SeedServer(SaveFolder, 1000, 16);
+            ShopTests.BootToMap();
+
+            EngineLoop.Quit();
+
+            Assert.Empty(LocalNotificationProvider.Scheduled);
+        }
+    }
+}

@@ -1,0 +1,179 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Telvano.SoccerCORE;
+using Telvano.SS;
+using Telvano.SS.AI;
+using Telvano.SS.Ball;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class LaunchLevelTests : EngineTest
+    {
+        public LaunchLevelTests()
+        {
+            ClearEventListeners();
+        }
+
+        // The event bus is static: drop the listeners left by objects of an earlier run of the player.
+        static void ClearEventListeners()
+        {
+            foreach (SCEvents.SCEventTypes type in System.Enum.GetValues(typeof(SCEvents.SCEventTypes)))
+            {
+                SCEvents.Subscribe(type, () => { });
+                SCEvents.ClearEvent(type);
+            }
+        }
+
+        // What the sequence placed, read when SequenceLoaded is notified (before the agents start to move).
+        class Placed
+        {
+            public Vector3[] Attack, Defense, ActionPoints, ControlPoints, DesmarkPoints;
+            public Vector3 Ball, Goalkeeper;
+            public bool PlayerStarts;
+        }
+
+        // The title data the boot checks and the wallet every new player gets.
+        void SeedServer(int energy)
+        {
+            Directory.CreateDirectory(SaveFolder);
+            File.WriteAllText(Path.Combine(SaveFolder, "PlayFabStandIn.json"),
+                "{\"TitleData\":{\"IOS_VERSION\":\"1.0.0\",\"ANDROID_VERSION\":\"1.0.0\"},\"VirtualCurrencyDefaults\":{\"CO\":120,\"PO\":35,\"EN\":" + energy + "}}");
+        }
+
+        static void BootToMap()
+        {
+            SceneManager.LoadScene(SSHeroValues.GLOBAL_SCENE_NAME);
+            EngineLoop.Frame();
+            Assert.True(EngineLoop.RunUntil(() => SSHMenu.Instance.MapUI != null && !SSHMenu.Instance.IsLoading(), 15f));
+        }
+
+        // Quit and start the player again: every object goes, the save stays.
+        static void Restart()
+        {
+            EngineLoop.Quit();
+            foreach (Transform root in Object.FindObjectsOfType<Transform>().Where(t => t.parent == null).ToArray())
+                Object.DestroyImmediate(root.gameObject);
+            EngineLoop.Reset();
+            ClearEventListeners();
+        }
+
+        static Vector3[] Positions(IEnumerable<GameObject> objects)
+        {
+            return objects.Select(o => o.transform.position).ToArray();
+        }
+
+        static Vector3[] PositionsOf<T>() where T : Component
+        {
+            return Object.FindObjectsOfType<T>().Select(c => c.transform.position).ToArray();
+        }
+
+        // Taps the map's button of a level and, once its dialogue has run, Play.
+        static void TapLevelThenPlay(int level)
+        {
+            Button levelButton = Object.FindObjectsOfType<LevelButtonGUI>()
+                .Select(b => b.GetComponent<Button>())
+                .First(b => b.GetComponentInChildren<Text>().text == (level + 1).ToString());
+            levelButton.Press();
+
+            Transform popup = Object.FindObjectOfType<LaunchLevelGUI>().transform;
+            GameObject play = popup.Find("ContainerButtons/ButtonContainer/ButtonPrincipalStore").gameObject;
+            Assert.True(EngineLoop.RunUntil(() => play.activeInHierarchy, 10f));
+            play.GetComponent<Button>().Press();
+        }
+
+        // Plays a level from its map button; returns what its first sequence placed.
+        static Placed PlayLevel(int level)
+        {
+            Placed placed = null;
+            SCEvents.Subscribe(SCEvents.SCEventTypes.SequenceLoaded, () =>
+            {
+                SequenceMNG sequence = SequenceMNG.Instance;
+                placed = new Placed
+                {
+                    Attack = Positions(sequence.AttackAgents),
+                    Defense = Positions(sequence.DefenseAgents),
+                    ActionPoints = PositionsOf<ActionPoint>(),
+                    ControlPoints = PositionsOf<ControlPoint>(),
+                    DesmarkPoints = Positions(sequence.DesmarkPoints),
+                    Ball = Object.FindObjectOfType<BallSim>().transform.position,
+                    Goalkeeper = Object.FindObjectOfType<PorteroIA>().transform.position,
+                    PlayerStarts = sequence.PlayerAgent == sequence.AttackAgents[0] && sequence.IsPlayerStartingAgent()
+                };
+            }, true);
+
+            TapLevelThenPlay(level);
+            EngineLoop.RunUntil(() => placed != null, 20f);
+            return placed;
+        }
+
+        // J04: a level button, then Play, loads the match scenes and places the agents, points, goalkeeper and ball of the level's first sequence.
+        [Fact]
+        public void PlayLoadsMatchScenesAndPlacesTheFirstSequence()
+        {
+            SeedServer(16);
+            BootToMap();
+
+            Placed placed = PlayLevel(0);
+
+            Assert.NotNull(placed);
+            Assert.All(new[] { "MatchArt", "MatchGamePlay", "MatchUIScene" }, s => Assert.True(SceneManager.GetSceneByName(s).isLoaded));
+            Assert.Equal(new[] { new Vector3(0, 0, 18), new Vector3(-9, 0, 26) }, placed.Attack);
+            Assert.Equal(new[] { new Vector3(0, 0, 27) }, placed.Defense);
+            Assert.Equal(new[] { new Vector3(0, 0, 32) }, placed.ActionPoints);
+            Assert.Equal(new[] { new Vector3(-9, 0, 26) }, placed.ControlPoints);
+            Assert.Equal(new[] { new Vector3(-6, 0, 33) }, placed.DesmarkPoints);
+            Assert.Equal(new Vector3(0, 0, 44), placed.Goalkeeper);
+            Assert.Equal(new Vector3(0, 0, 18.6f), placed.Ball);
+            Assert.True(placed.PlayerStarts);
+            Assert.Equal(0, LevelManager.Instance.GetLaunchedLevelIndex());
+        }
+
+        // The training level loads the training scenes instead, with its drill: the agent, the action point and the target.
+        [Fact]
+        public void TrainingLevelLoadsTheTrainingScenes()
+        {
+            SeedServer(16);
+            BootToMap();
+            SSHProgressData.Instance.SetInitialPlayfabData("Alex");
+            SSHProgressData.Instance.SetLevelCleared(0);
+            Restart();
+            BootToMap();
+
+            Placed placed = PlayLevel(1);
+
+            Assert.NotNull(placed);
+            Assert.True(SceneManager.GetSceneByName("TrainingArt").isLoaded);
+            Assert.False(SceneManager.GetSceneByName("MatchArt").isLoaded);
+            Assert.True(SoccerCore.IsTraining);
+            Assert.Equal(new[] { new Vector3(0, 0, 22) }, placed.Attack);
+            Assert.Empty(placed.Defense);
+            Assert.Equal(new[] { new Vector3(0, 1.5f, 44) }, PositionsOf<DianasPrefab>());
+        }
+
+        // Energy gate: once energy counts (level EnergyUnlockLevel cleared), Play with no energy opens the energy shop and launches nothing.
+        [Fact]
+        public void PlayWithoutEnergyOpensTheEnergyShop()
+        {
+            SeedServer(0);
+            BootToMap();
+            SSHProgressData.Instance.SetInitialPlayfabData("Alex");
+            for (int level = 0; level <= TutorialConfiguration.Instance.EnergyUnlockLevel; level++)
+                SSHProgressData.Instance.SetLevelCleared(level);
+            Restart();
+            BootToMap();
+
+            TapLevelThenPlay(0);
+            EngineLoop.Run(1f);
+
+            Assert.NotNull(SSHMenu.Instance.MapUI.Bubble02.GetComponentInChildren<ShopGUI>());
+            Assert.NotNull(Object.FindObjectOfType<LaunchLevelGUI>());
+            Assert.Equal(-1, LevelManager.Instance.GetLaunchedLevelIndex());
+            Assert.False(SceneManager.GetSceneByName("MatchGamePlay").isLoaded);
+        }
+    }
+}

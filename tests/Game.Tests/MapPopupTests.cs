@@ -1,0 +1,170 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Telvano.SoccerCORE;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class MapPopupTests : EngineTest
+    {
+        readonly List<string> m_log = new List<string>();
+
+        public MapPopupTests()
+        {
+            Application.logMessageReceived += OnLog;
+        }
+
+        public new void Dispose()
+        {
+            Application.logMessageReceived -= OnLog;
+            base.Dispose();
+        }
+
+        void OnLog(string condition, string stack, LogType type)
+        {
+            m_log.Add(condition);
+        }
+
+        void SeedServer()
+        {
+            Directory.CreateDirectory(SaveFolder);
+            File.WriteAllText(Path.Combine(SaveFolder, "PlayFabStandIn.json"),
+                "{\"TitleData\":{\"IOS_VERSION\":\"1.0.0\",\"ANDROID_VERSION\":\"1.0.0\"},\"VirtualCurrencyDefaults\":{\"CO\":120,\"PO\":35,\"EN\":16}}");
+        }
+
+        static void Boot()
+        {
+            SceneManager.LoadScene(SSHeroValues.GLOBAL_SCENE_NAME);
+            EngineLoop.Frame();
+            Assert.True(EngineLoop.RunUntil(() => SSHMenu.Instance.MapUI != null && !SSHMenu.Instance.IsLoading(), 15f));
+            EngineLoop.Run(0.5f);
+        }
+
+        static void Restart()
+        {
+            EngineLoop.Quit();
+            foreach (Transform root in Object.FindObjectsOfType<Transform>().Where(t => t.parent == null).ToArray())
+                Object.DestroyImmediate(root.gameObject);
+            EngineLoop.Reset();
+        }
+
+        // A named player who cleared the levels before the given one, back on the map after a restart.
+        void BootHavingCleared(int levels)
+        {
+            SeedServer();
+            Boot();
+            SSHProgressData.Instance.SetInitialPlayfabData("Alex");
+            for (int level = 0; level < levels; level++)
+                SSHProgressData.Instance.SetLevelCleared(level);
+            Restart();
+            Boot();
+        }
+
+        // What a level end does for the map: the level is cleared (its map events queued), then the map works through them.
+        static void ClearOnTheMap(int level)
+        {
+            SSHProgressData.Instance.SetLevelCleared(level);
+            SSHMenu.Instance.MapUI.PostMatch();
+            EngineLoop.Run(1f);
+        }
+
+        static Transform Popup02
+        {
+            get { return SSHMenu.Instance.MapUI.Popup02; }
+        }
+
+        static void Tap(Component target)
+        {
+            target.GetComponent<Button>().Press();
+            EngineLoop.Run(0.2f);
+        }
+
+        static string Stars(int level)
+        {
+            Transform button = Object.FindObjectsOfType<LevelButtonGUI>().First(b => b.GetComponentInChildren<Text>().text == (level + 1).ToString()).transform;
+            return string.Concat(new[] { "StarLeft", "StarMiddle", "StarRight" }.Select(s => button.Find("Level/ContainerStars/" + s + "/StarFill").gameObject.activeSelf ? "*" : "."));
+        }
+
+        // J18: a played level ends; back on the map its events come in the code's order: the level's new stars, the mark, then the next level's popup.
+        [Fact]
+        public void AfterALevelTheMapShowsItsStarsThenTheNextLevelPopup()
+        {
+            BootHavingCleared(0);
+            bool launched = false;
+            SCEvents.Subscribe(SCEvents.SCEventTypes.SequenceLoaded, () => launched = true, true);
+            SSHMenu.Instance.GoToLaunchLevel(0, null);
+            Transform play = Object.FindObjectOfType<LaunchLevelGUI>().transform.Find("ContainerButtons/ButtonContainer/ButtonPrincipalStore");
+            Assert.True(EngineLoop.RunUntil(() => play.gameObject.activeInHierarchy, 10f));
+            Tap(play);
+            Assert.True(EngineLoop.RunUntil(() => launched, 20f));
+
+            LevelManager.Instance.DebugEndLevel(3);
+            Assert.True(EngineLoop.RunUntil(() => SSHMenu.Instance.MapUI.Bubble01.GetComponentInChildren<LaunchLevelGUI>() != null, 20f));
+
+            Assert.Equal("***", Stars(0));
+            Assert.True(SSHProgressData.Instance.IsLevelUnlocked(1));
+            Assert.False(SceneManager.GetSceneByName("MatchGamePlay").isLoaded);
+            Assert.False(Popup02.GetComponentsInChildren<Transform>().Any(t => t.name.StartsWith("LockUI") && t.gameObject.activeSelf));
+        }
+
+        // Reaching the rating level asks for a rating; one to three stars open support, whose message marks the app as rated.
+        [Fact]
+        public void LowRatingOpensSupportAndMarksTheAppRated()
+        {
+            BootHavingCleared(SSHeroValues.ShowAssesmentPopUpLevel - 1);
+            ClearOnTheMap(SSHeroValues.ShowAssesmentPopUpLevel - 1);
+
+            AssesmentGUI rating = Popup02.GetComponentInChildren<AssesmentGUI>();
+            Assert.NotNull(rating);
+            Assert.False(rating.VoteButton.interactable);
+            Tap(rating.VoteStarItems[1]);
+            Assert.Equal("StarSelected", rating.VoteStarItems[1].StarImage.sprite.name);
+            Assert.Equal("StarDisabled", rating.VoteStarItems[2].StarImage.sprite.name);
+            Tap(rating.VoteButton);
+
+            SupportGUI support = Popup02.GetComponentInChildren<SupportGUI>();
+            Assert.NotNull(support);
+            Tap(support.transform.Find("ButtonSend"));
+
+            Assert.Contains(m_log, l => l.StartsWith("OpenURL: mailto:") && l.EndsWith("2"));
+            Assert.Null(Popup02.GetComponentInChildren<SupportGUI>());
+            Assert.Null(Popup02.GetComponentInChildren<AssesmentGUI>());
+            Assert.False(SSHProgressData.Instance.CheckIfAssesmentLevel(SSHeroValues.ShowAssesmentPopUpLevel - 1 + SSHeroValues.ShowAgainIfNoVoteLevel));
+        }
+
+        // Four or five stars send the player to the store page (only logged here) and close the popup.
+        [Fact]
+        public void HighRatingOpensTheStorePage()
+        {
+            BootHavingCleared(SSHeroValues.ShowAssesmentPopUpLevel - 1);
+            ClearOnTheMap(SSHeroValues.ShowAssesmentPopUpLevel - 1);
+
+            AssesmentGUI rating = Popup02.GetComponentInChildren<AssesmentGUI>();
+            Tap(rating.VoteStarItems[4]);
+            Tap(rating.VoteButton);
+
+            Assert.Contains(m_log, l => l.StartsWith("OpenURL: https://play.google.com/store/apps/details"));
+            Assert.Null(Popup02.GetComponentInChildren<SupportGUI>());
+            Assert.Null(Popup02.GetComponentInChildren<AssesmentGUI>());
+            Assert.False(SSHProgressData.Instance.CheckIfAssesmentLevel(SSHeroValues.ShowAssesmentPopUpLevel - 1 + SSHeroValues.ShowAgainIfNoVoteLevel));
+        }
+
+        // "Later" closes the popup without a rating: it comes again a few levels on.
+        [Fact]
+        public void RatingLaterAsksAgainLater()
+        {
+            BootHavingCleared(SSHeroValues.ShowAssesmentPopUpLevel - 1);
+            ClearOnTheMap(SSHeroValues.ShowAssesmentPopUpLevel - 1);
+
+            Tap(Popup02.GetComponentInChildren<AssesmentGUI>().LaterButton);
+
+            Assert.Null(Popup02.GetComponentInChildren<AssesmentGUI>());
+            Assert.DoesNotContain(m_log, l => l.StartsWith("OpenURL"));
+            Assert.True(SSHProgressData.Instance.CheckIfAssesmentLevel(SSHeroValues.ShowAssesmentPopUpLevel - 1 + SSHeroValues.ShowAgainIfNoVoteLevel));
+        }
+    }
+}

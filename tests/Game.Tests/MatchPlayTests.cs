@@ -1,0 +1,259 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Runtime.CompilerServices;
+using Telvano.SoccerCORE;
+using Telvano.SS.AI;
+using Telvano.SS.Ball;
+using Telvano.SS.CameraSystem;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using Xunit.Abstractions;
+
+namespace Game.Tests
+{
+    // J05 (shoot with a swipe) and J06 (match AI) through the match scenes that SoccerCore.LaunchSequence loads.
+    public class MatchPlayTests : EngineTest, System.IDisposable
+    {
+        readonly ITestOutputHelper m_out;
+        readonly List<string> m_errors = new List<string>();
+        readonly List<SCEvents.SCEventTypes> m_events = new List<SCEvents.SCEventTypes>();
+
+        public MatchPlayTests(ITestOutputHelper output)
+        {
+            m_out = output;
+            Application.logMessageReceived += OnLog;
+        }
+
+        public new void Dispose()
+        {
+            Application.logMessageReceived -= OnLog;
+            base.Dispose();
+        }
+
+        void OnLog(string condition, string stack, LogType type)
+        {
+            if (type == LogType.Exception || type == LogType.Error)
+                m_errors.Add(condition + " " + stack);
+        }
+
+        static string Data(string name, [CallerFilePath] string source = "")
+        {
+            return File.ReadAllText(Path.Combine(Path.GetDirectoryName(source), "Data", name));
+        }
+
+        void Record(params SCEvents.SCEventTypes[] types)
+        {
+            foreach (SCEvents.SCEventTypes type in types)
+            {
+                SCEvents.Subscribe(type, () => { });
+                SCEvents.ClearEvent(type); // listeners left by earlier tests' objects
+                SCEvents.Subscribe(type, () => m_events.Add(type));
+            }
+        }
+
+        // The sequence config as LevelManager builds it for a match sequence (replays off).
+        static void Launch(string sequence, SoccerCore.SCSequenceType type = SoccerCore.SCSequenceType.PlayerGamePlay,
+            SoccerCore.SCSequenceDifficulty difficulty = SoccerCore.SCSequenceDifficulty.NORMAL)
+        {
+            SoccerCore.LaunchSequence(new SoccerCore.SCSequenceConfig
+            {
+                sequenceType = type,
+                sequenceJson = Data(sequence),
+                playSequenceType = SCTypes.SequenceType.Attack,
+                maxReplayTime = SCPublicParams.Instance.REPLAY_TIME,
+                useTimeStop = true,
+                drawShootZone = true,
+                skipSlowmo = true,
+                DifficultyMode = difficulty,
+                PlayerSkills = new SoccerCore.SCPlayerSkills { Shoot = 1f, Effect = 1f, Freekicks = 1f, Anticipation = 1f, Speed = 1f },
+                PlayerTeamPower = 50,
+                EnemyTeamPower = 50,
+                PlayerTeamNames = new string[0],
+                OpponentTeamNames = new string[0],
+                PlayerTeamNumbers = new int[0],
+                OpponentTeamNumbers = new int[0],
+                PlayerTeamAspectId = 1,
+                EnemyTeamAspectId = 2,
+            });
+        }
+
+        // The shooter's Shoot state reaches its ControlEvent: time stops and the ball waits for the swipe.
+        static bool WaitingForSwipe()
+        {
+            return BallController.Instance != null && Time.timeScale == 0f && SSCamera.Instance.CurrentMode == CameraMode.INTERACTION;
+        }
+
+        // As the player does: press on the ball, drag in steps, release.
+        static void Swipe(Vector3 worldFrom, Vector3 worldTo, Camera camera = null)
+        {
+            camera = camera ?? SSCamera.Instance.Camera;
+            Vector3 from = camera.WorldToScreenPoint(worldFrom);
+            Vector3 to = camera.WorldToScreenPoint(worldTo);
+            Input.SetMouse(from, true);
+            EngineLoop.Frame();
+            for (int i = 1; i <= 10; i++)
+            {
+                Input.SetMouse(Vector3.Lerp(from, to, i / 10f), true);
+                EngineLoop.Frame();
+            }
+            Input.SetMouse(to, false);
+            EngineLoop.Frame();
+        }
+
+        // J05: the player's agent runs its action point, the shot freezes time; a swipe from the ball into the goal launches the ball along its curve into the goal.
+        [Fact]
+        public void SwipeFromBallIntoGoalScores()
+        {
+            Record(SCEvents.SCEventTypes.BallLaunched, SCEvents.SCEventTypes.BallGoal, SCEvents.SCEventTypes.BallOut);
+            Launch("MatchShot.json");
+
+            Assert.True(EngineLoop.RunUntil(WaitingForSwipe, 5f), string.Join("\n", m_errors));
+            Agent shooter = SequenceMNG.Instance.PlayerAgent.GetComponent<Agent>();
+            Assert.Equal(Agent.AgentStatus.SHOOTING, shooter.CurrentAgentStatus);
+
+            Swipe(BallController.Instance.CurrentBallPosition(), new Vector3(1.5f, 1f, 45.5f));
+
+            Assert.True(EngineLoop.RunUntil(() => m_events.Contains(SCEvents.SCEventTypes.BallGoal), 6f), string.Join("\n", m_errors));
+            Assert.Equal(new[] { SCEvents.SCEventTypes.BallLaunched, SCEvents.SCEventTypes.BallGoal }, m_events);
+            Assert.True(SequenceMNG.Instance.SequenceResultData.playerGoal);
+            Assert.Equal(SwipeMode.Shoot, BallController.Instance.SwipeMode);
+        }
+    
+
+        // A swipe just wide of the post: the ball flies past the goal into the out trigger and the sequence fails.
+        [Fact]
+        public void SwipeWideOfThePostGoesOut()
+        {
+            Record(SCEvents.SCEventTypes.BallLaunched, SCEvents.SCEventTypes.BallGoal, SCEvents.SCEventTypes.BallOut, SCEvents.SCEventTypes.PlaySequenceFailed);
+            Launch("MatchShot.json");
+            Assert.True(EngineLoop.RunUntil(WaitingForSwipe, 5f), string.Join("\n", m_errors));
+
+            Swipe(BallController.Instance.CurrentBallPosition(), new Vector3(4.3f, 1f, 45.5f));
+
+            Assert.True(EngineLoop.RunUntil(() => m_events.Contains(SCEvents.SCEventTypes.PlaySequenceFailed), 6f), string.Join("\n", m_errors));
+            Assert.Equal(new[] { SCEvents.SCEventTypes.BallLaunched, SCEvents.SCEventTypes.BallOut, SCEvents.SCEventTypes.PlaySequenceFailed }, m_events);
+            Assert.False(SequenceMNG.Instance.SequenceResultData.playerGoal);
+        }
+
+        // The goalkeeper reaches every shot on IMPOSSIBLE: it catches the ball before the line and the sequence fails.
+        [Fact]
+        public void GoalkeeperCatchesAReachableShot()
+        {
+            Record(SCEvents.SCEventTypes.BallLaunched, SCEvents.SCEventTypes.GoalkeeperCatch, SCEvents.SCEventTypes.BallGoal, SCEvents.SCEventTypes.PlaySequenceFailed);
+            Launch("MatchShotKeeper.json", difficulty: SoccerCore.SCSequenceDifficulty.IMPOSSIBLE);
+            Assert.True(EngineLoop.RunUntil(WaitingForSwipe, 5f), string.Join("\n", m_errors));
+
+            Swipe(BallController.Instance.CurrentBallPosition(), new Vector3(1.5f, 1f, 45.5f));
+
+            Assert.True(EngineLoop.RunUntil(() => m_events.Contains(SCEvents.SCEventTypes.PlaySequenceFailed), 6f), string.Join("\n", m_errors));
+            Assert.Equal(new[] { SCEvents.SCEventTypes.BallLaunched, SCEvents.SCEventTypes.GoalkeeperCatch, SCEvents.SCEventTypes.PlaySequenceFailed }, m_events);
+            Assert.True(AIManager.Instance.EnemyGoalkeeper.GoalKeeperBallOwner);
+        }
+
+        // J06: in an autoplay sequence the trees play it out: the starter passes from its action point, the teammate the ball runs to
+        // is chosen as chaser, intercepts and controls it, runs its own action point and shoots into the goal.
+        [Fact]
+        public void AgentsPassInterceptControlAndShoot()
+        {
+            Record(SCEvents.SCEventTypes.BallLaunched, SCEvents.SCEventTypes.AgentControl, SCEvents.SCEventTypes.BallGoal);
+            Launch("MatchPass.json", SoccerCore.SCSequenceType.GoalCinematic);
+            Assert.True(EngineLoop.RunUntil(() => SequenceMNG.Instance != null && SequenceMNG.Instance.AttackAgents != null && SequenceMNG.Instance.AttackAgents.Count == 2, 2f));
+            Agent passer = SequenceMNG.Instance.AttackAgents[0].GetComponent<Agent>();
+            Agent receiver = SequenceMNG.Instance.AttackAgents[1].GetComponent<Agent>();
+            Vector3 receiverStart = receiver.transform.position;
+
+            Assert.True(EngineLoop.RunUntil(() => receiver.IHaveTheBall, 8f), string.Join("\n", m_errors));
+            Assert.Equal(receiver, AIManager.Instance.AgentWithBall);
+            Assert.Equal(passer, receiver.WhoPassedMe);
+            Assert.NotEqual(receiverStart, receiver.transform.position);
+
+            Assert.True(EngineLoop.RunUntil(() => m_events.Contains(SCEvents.SCEventTypes.BallGoal), 8f), string.Join("\n", m_errors));
+            Assert.Equal(new[] { SCEvents.SCEventTypes.BallLaunched, SCEvents.SCEventTypes.AgentControl, SCEvents.SCEventTypes.BallLaunched, SCEvents.SCEventTypes.BallGoal }, m_events);
+            Assert.Equal(receiver, AIManager.Instance.LastAgentWithBall);
+        }
+    
+
+        // J09: the first goalkeeper minigame is a tutorial: time stops while the penalty flies; a swipe onto the shot makes the keeper catch it.
+        [Fact]
+        public void GoalkeeperMinigameSwipeOnTheShotSaves()
+        {
+            Record(SCEvents.SCEventTypes.GoalkeeperMinigameTutorialCompleted, SCEvents.SCEventTypes.GoalkeeperCatch, SCEvents.SCEventTypes.BallGoal);
+            Launch("MatchKeeper.json", SoccerCore.SCSequenceType.GoalkeeperSequence);
+            MinigameGoalkeeper minigame = null;
+            Assert.True(EngineLoop.RunUntil(() => (minigame = Object.FindObjectOfType<MinigameGoalkeeper>()) != null, 3f), string.Join("\n", m_errors));
+            Assert.True(EngineLoop.RunUntil(() => Time.timeScale == 0f && minigame.Trail.enabled, 8f), string.Join("\n", m_errors));
+
+            Vector3 shot = SequenceMNG.Instance.StartAgent.GetComponent<Agent>().CurrentActionPoint.AutoplayShootPoint.position;
+            Swipe(shot + new Vector3(-1f, -0.8f, 0f), shot, minigame.MinigameCamera);
+
+            Assert.True(EngineLoop.RunUntil(() => m_events.Contains(SCEvents.SCEventTypes.GoalkeeperCatch), 4f), string.Join("\n", m_errors));
+            Assert.Equal(new[] { SCEvents.SCEventTypes.GoalkeeperMinigameTutorialCompleted, SCEvents.SCEventTypes.GoalkeeperCatch }, m_events);
+            Assert.True(AIManager.Instance.EnemyGoalkeeper.GoalKeeperBallOwner);
+            Assert.Equal(1, PlayerPrefs.GetInt("GOALKEEPER_MINIGAME_TUTORIAL"));
+        }
+
+        // Once the tutorial is done the penalty flies in slow motion; a swipe away from the shot lets it in.
+        [Fact]
+        public void GoalkeeperMinigameSwipeAwayConcedes()
+        {
+            PlayerPrefs.SetInt("GOALKEEPER_MINIGAME_TUTORIAL", 1);
+            Record(SCEvents.SCEventTypes.GoalkeeperMinigameCompleted, SCEvents.SCEventTypes.GoalkeeperCatch, SCEvents.SCEventTypes.BallGoal);
+            Launch("MatchKeeper.json", SoccerCore.SCSequenceType.GoalkeeperSequence);
+            MinigameGoalkeeper minigame = null;
+            Assert.True(EngineLoop.RunUntil(() => (minigame = Object.FindObjectOfType<MinigameGoalkeeper>()) != null && minigame.Trail.enabled, 6f), string.Join("\n", m_errors));
+            Assert.True(EngineLoop.RunUntil(() => BallController.Instance.Ball.MovementMode == BallMovementMode.Path, 3f), string.Join("\n", m_errors));
+
+            Vector3 shot = SequenceMNG.Instance.StartAgent.GetComponent<Agent>().CurrentActionPoint.AutoplayShootPoint.position;
+            Swipe(new Vector3(-3f, 0.2f, 45f), new Vector3(-2.5f, 1.8f, 45f), minigame.MinigameCamera);
+
+            Assert.True(EngineLoop.RunUntil(() => m_events.Contains(SCEvents.SCEventTypes.BallGoal), 6f), string.Join("\n", m_errors));
+            Assert.Equal(new[] { SCEvents.SCEventTypes.GoalkeeperMinigameCompleted, SCEvents.SCEventTypes.BallGoal }, m_events);
+            Assert.False(AIManager.Instance.EnemyGoalkeeper.GoalKeeperBallOwner);
+        }
+
+        // J09: the attacker runs into a tap-count fight at a control point; tapping faster than the defender keeps the ball.
+        [Fact]
+        public void FightMinigameWonByTapping()
+        {
+            Record(SCEvents.SCEventTypes.FightMinigameStarted, SCEvents.SCEventTypes.BallLost);
+            Launch("MatchFight.json");
+            Assert.True(EngineLoop.RunUntil(() => MinigameFightTapCount.Instance != null && MinigameFightTapCount.Instance.MinigameStarted, 6f), string.Join("\n", m_errors));
+            Agent attacker = SequenceMNG.Instance.StartAgent.GetComponent<Agent>();
+            Agent defender = SequenceMNG.Instance.DefenseAgents[0].GetComponent<Agent>();
+            Text counter = Object.FindObjectOfType<SCCoreFightMiniGameTapCountGUI>().transform.Find("TapCounter").GetComponent<Text>();
+            Assert.True(EngineLoop.RunUntil(() => counter.gameObject.activeSelf, 1f));
+
+            string shownAfterTenTaps = null;
+            for (int i = 0; i < 60 && MinigameFightTapCount.Instance != null; i++)
+            {
+                Input.SetMouse(Vector3.zero, true);
+                EngineLoop.Frame();
+                Input.SetMouse(Vector3.zero, false);
+                EngineLoop.Run(2f / 60f);
+                if (i == 9)
+                    shownAfterTenTaps = counter.text;
+            }
+            EngineLoop.RunUntil(() => MinigameFightTapCount.Instance == null, 4f);
+
+            Assert.Null(MinigameFightTapCount.Instance);
+            Assert.DoesNotContain(SCEvents.SCEventTypes.BallLost, m_events);
+            Assert.Contains(SCEvents.SCEventTypes.FightMinigameStarted, m_events);
+            Assert.True(attacker.IHaveTheBall);
+            Assert.True(defender.IsTackling);
+            Assert.StartsWith("-", shownAfterTenTaps);
+        }
+
+        // Without taps the defender's taps win: the attacker loses the ball and the sequence fails.
+        [Fact]
+        public void FightMinigameLostWithoutTaps()
+        {
+            Record(SCEvents.SCEventTypes.BallLost, SCEvents.SCEventTypes.PlaySequenceFailed);
+            Launch("MatchFight.json");
+            Assert.True(EngineLoop.RunUntil(() => MinigameFightTapCount.Instance != null, 6f), string.Join("\n", m_errors));
+
+            Assert.True(EngineLoop.RunUntil(() => m_events.Contains(SCEvents.SCEventTypes.PlaySequenceFailed), 8f), string.Join("\n", m_errors));
+            Assert.Equal(new[] { SCEvents.SCEventTypes.BallLost, SCEvents.SCEventTypes.PlaySequenceFailed }, m_events);
+        }
+    }
+}

@@ -1,0 +1,79 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class ProfileTests : EngineTest
+    {
+        // The server: title data for the boot, and three other players with their popularity statistic and country.
+        void SeedServer()
+        {
+            Directory.CreateDirectory(SaveFolder);
+            File.WriteAllText(Path.Combine(SaveFolder, "PlayFabStandIn.json"),
+                "{\"TitleData\":{\"IOS_VERSION\":\"1.0.0\",\"ANDROID_VERSION\":\"1.0.0\"},\"VirtualCurrencyDefaults\":{\"CO\":120,\"PO\":35,\"EN\":16},\"Accounts\":[" +
+                "{\"PlayFabId\":\"B0B\",\"DisplayName\":\"Bob\",\"CountryCode\":\"DE\",\"Statistics\":{\"PopularityValue\":900}}," +
+                "{\"PlayFabId\":\"CA7\",\"DisplayName\":\"Cat\",\"CountryCode\":\"BR\",\"Statistics\":{\"PopularityValue\":400}}," +
+                "{\"PlayFabId\":\"D06\",\"DisplayName\":\"Dan\",\"Statistics\":{\"PopularityValue\":50}}]}");
+        }
+
+        static void Boot()
+        {
+            SceneManager.LoadScene(SSHeroValues.GLOBAL_SCENE_NAME);
+            EngineLoop.Frame();
+            Assert.True(EngineLoop.RunUntil(() => SSHMenu.Instance.MapUI != null && !SSHMenu.Instance.IsLoading(), 15f));
+            EngineLoop.Run(0.5f);
+        }
+
+        static void Tap(Transform target)
+        {
+            target.GetComponent<Button>().Press();
+            EngineLoop.Run(0.5f);
+        }
+
+        static string Row(RankingSlotGUI slot)
+        {
+            Transform t = slot.transform;
+            string look = t.Find("Frame").gameObject.activeSelf ? "top" : t.Find("PlayerBase").gameObject.activeSelf ? "me" : "other";
+            return string.Join(" ", t.Find("LabelPosition").GetComponent<Text>().text, t.Find("LabelName").GetComponent<Text>().text, t.Find("LabelScore").GetComponent<Text>().text, look);
+        }
+
+        // J17: the avatar opens the profile, its ranking button the leaderboard: the server's players by popularity, then another player's profile.
+        [Fact]
+        public void ProfileOpensTheRankingOfTheServersPlayers()
+        {
+            SeedServer();
+            Boot();
+            SSHProgressData.Instance.SetInitialPlayfabData("Alex");
+            EngineLoop.Run(0.5f);
+
+            Tap(GameObject.Find("MainNavigationCanvas").transform.Find("HUD/Floating/Player/PlayerAvatar"));
+            PlayerStatsGUI profile = SSHMenu.Instance.MapUI.Popup01.GetComponentInChildren<PlayerStatsGUI>();
+            Assert.NotNull(profile);
+
+            Tap(profile.transform.Find("ButtonRanking"));
+            PlayerRankingGUI ranking = SSHMenu.Instance.MapUI.Popup02.GetComponentInChildren<PlayerRankingGUI>();
+            Assert.True(EngineLoop.RunUntil(() => ranking.transform.Find("PlayerSlot").gameObject.activeSelf, 5f));
+
+            Assert.Equal(new[] { "1 Bob 900 top", "2 Cat 400 top", "3 Dan 50 top" },
+                ranking.transform.Find("Ranking/Viewport/Content").GetComponentsInChildren<RankingSlotGUI>().Select(Row));
+            Assert.Equal("4 Alex 0 me", Row(ranking.transform.Find("PlayerSlot").GetComponent<RankingSlotGUI>()));
+            Assert.False(SSHMenu.Instance.MapUI.Popup01.GetComponent<Canvas>().enabled);
+
+            Tap(ranking.transform.Find("Ranking/Viewport/Content").GetComponentsInChildren<RankingSlotGUI>()[1].transform);
+            OtherPlayerStatsGUI other = SSHMenu.Instance.MapUI.Bubble03.GetComponentInChildren<OtherPlayerStatsGUI>();
+            Assert.NotNull(other);
+            Assert.Equal("Cat", other.transform.Find("LabelName").GetComponent<Text>().text);
+            Assert.Equal("2", other.transform.Find("LabelPosition").GetComponent<Text>().text);
+            Assert.Equal("400", other.transform.Find("LabelScore").GetComponent<Text>().text);
+
+            Tap(other.transform.Find("ButtonClose"));
+            Assert.Null(Object.FindObjectOfType<OtherPlayerStatsGUI>());
+            Assert.Null(Object.FindObjectOfType<PlayerRankingGUI>());
+            Assert.Null(Object.FindObjectOfType<PlayerStatsGUI>());
+        }
+    }
+}

@@ -1,0 +1,140 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class SeasonTests : EngineTest
+    {
+        // The title data the boot checks, the season rules (stars a season needs, coins a missing star costs) and the starting wallet.
+        void SeedServer(int starsPerSeason, int starCost, int coins)
+        {
+            Directory.CreateDirectory(SaveFolder);
+            File.WriteAllText(Path.Combine(SaveFolder, "PlayFabStandIn.json"),
+                "{\"TitleData\":{\"IOS_VERSION\":\"1.0.0\",\"ANDROID_VERSION\":\"1.0.0\",\"STARS_NEEDED_PER_SEASON\":\"" + starsPerSeason +
+                "\",\"UNLOCK_NEW_SEASON_STAR_COST\":\"" + starCost + "\"},\"VirtualCurrencyDefaults\":{\"CO\":" + coins + ",\"PO\":0,\"EN\":16}}");
+        }
+
+        static void Boot()
+        {
+            SceneManager.LoadScene(SSHeroValues.GLOBAL_SCENE_NAME);
+            EngineLoop.Frame();
+            Assert.True(EngineLoop.RunUntil(() => SSHMenu.Instance.MapUI != null && !SSHMenu.Instance.IsLoading(), 15f));
+            EngineLoop.Run(0.5f);
+        }
+
+        static void Restart()
+        {
+            EngineLoop.Quit();
+            foreach (Transform root in Object.FindObjectsOfType<Transform>().Where(t => t.parent == null).ToArray())
+                Object.DestroyImmediate(root.gameObject);
+            EngineLoop.Reset();
+        }
+
+        // A player who cleared the whole first season with the given stars on each level, back on the map after a restart.
+        void ClearFirstSeason(int starsPerLevel)
+        {
+            Boot();
+            SSHProgressData progress = SSHProgressData.Instance;
+            progress.SetInitialPlayfabData("Alex");
+            for (int level = 0; level < SSHeroValues.LEVELS_PER_SEASON; level++)
+            {
+                for (int challenge = 0; challenge < starsPerLevel; challenge++)
+                    progress.SetLevelChallengeCompleted(level, challenge);
+                progress.SetLevelCleared(level);
+            }
+            Restart();
+            Boot();
+        }
+
+        static Transform SeasonInfo(int season)
+        {
+            return Object.FindObjectsOfType<SeasonGUI>().First(s => s.Season == season).transform.Find("SeasonInfo");
+        }
+
+        static Transform Popup02
+        {
+            get { return SSHMenu.Instance.MapUI.Popup02; }
+        }
+
+        static void Tap(Transform target)
+        {
+            target.GetComponent<Button>().Press();
+            EngineLoop.Run(0.2f);
+        }
+
+        // J16: with enough stars the chapter button unlocks the next season; the unlocked message, the map animation, then the next level's popup; kept after a restart.
+        [Fact]
+        public void EnoughStarsUnlockTheNextSeasonAndItStaysUnlocked()
+        {
+            SeedServer(20, 10, 120);
+            ClearFirstSeason(1);
+            Assert.True(SeasonInfo(1).Find("SeasonUnlock").gameObject.activeSelf);
+
+            Tap(SeasonInfo(1).Find("SeasonUnlock/Button"));
+
+            Assert.True(SSHProgressData.Instance.IsSeasonUnlocked(1));
+            SeasonUnlockedMessage message = Popup02.GetComponentInChildren<SeasonUnlockedMessage>();
+            Assert.NotNull(message);
+            Tap(message.OkButton.transform);
+            Assert.True(EngineLoop.RunUntil(() => Object.FindObjectOfType<LaunchLevelGUI>() != null, 10f));
+            Assert.True(SeasonInfo(1).Find("SeasonNormal").gameObject.activeSelf);
+            Assert.False(SeasonInfo(1).Find("SeasonUnlock").gameObject.activeSelf);
+            Assert.Equal(120, SSHProgressData.Instance.Coins);
+
+            Restart();
+            Boot();
+
+            Assert.True(SSHProgressData.Instance.IsSeasonUnlocked(1));
+            Assert.True(SeasonInfo(1).Find("SeasonNormal").gameObject.activeSelf);
+            Assert.True(SSHProgressData.Instance.IsLevelUnlocked(SSHeroValues.LEVELS_PER_SEASON));
+        }
+
+        // Too few stars: the buy popup asks coins for the missing stars; paying unlocks the season and keeps it.
+        [Fact]
+        public void TooFewStarsOpenTheBuyPopupAndCoinsUnlockTheSeason()
+        {
+            SeedServer(30, 10, 120);
+            ClearFirstSeason(1);
+
+            Tap(SeasonInfo(1).Find("SeasonUnlock/Button"));
+
+            BuySeasonGUI buy = Popup02.GetComponentInChildren<BuySeasonGUI>();
+            Assert.NotNull(buy);
+            Assert.Equal("100", buy.ButtonPriceText.text);
+            Assert.False(SSHProgressData.Instance.IsSeasonUnlocked(1));
+            Tap(buy.OkButton.transform);
+
+            Assert.True(SSHProgressData.Instance.IsSeasonUnlocked(1));
+            Assert.Equal(20, SSHProgressData.Instance.Coins);
+            Assert.NotNull(Popup02.GetComponentInChildren<SeasonUnlockedMessage>());
+
+            Restart();
+            Boot();
+            Assert.True(SSHProgressData.Instance.IsSeasonUnlocked(1));
+        }
+
+        // Without the coins the code refuses: the coins shop opens and the season stays locked.
+        [Fact]
+        public void TooFewCoinsOpenTheCoinsShopAndTheSeasonStaysLocked()
+        {
+            SeedServer(30, 20, 120);
+            ClearFirstSeason(1);
+
+            Tap(SeasonInfo(1).Find("SeasonUnlock/Button"));
+            BuySeasonGUI buy = Popup02.GetComponentInChildren<BuySeasonGUI>();
+            Assert.Equal("200", buy.ButtonPriceText.text);
+            Tap(buy.OkButton.transform);
+
+            Assert.NotNull(Popup02.GetComponentInChildren<ShopGUI>());
+            Assert.False(SSHProgressData.Instance.IsSeasonUnlocked(1));
+            Assert.Equal(120, SSHProgressData.Instance.Coins);
+            Tap(buy.CloseButton.transform);
+            Assert.Null(Popup02.GetComponentInChildren<BuySeasonGUI>());
+            Assert.True(SeasonInfo(1).Find("SeasonUnlock").gameObject.activeSelf);
+        }
+    }
+}

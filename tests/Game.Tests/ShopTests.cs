@@ -1,0 +1,188 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.Json;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    // J12: the shop page of the map, filled from the ShopContent asset, and its buttons through Shop.Buy.
+    public class ShopTests : EngineTest
+    {
+        internal const string ShopPath = "MainNavigationCanvas/Pages/Tabs/Content/ShopCanvas/ShopScreen/ShopContainer/ShopPages/ShopTabs/ShopScrollContent/";
+        internal const string HudPath = "MainNavigationCanvas/HUD/CurrencyBar/CurrenciesLayout/";
+
+        // The server's catalog holds the shop's coin prices and bundles; the player's device account holds the wallet and inventory.
+        internal static void SeedServer(string saveFolder, int coins, int energy, string inventoryItem = null, DateTime? expiration = null)
+        {
+            var inventory = new List<object>();
+            if (inventoryItem != null)
+                inventory.Add(new { ItemId = inventoryItem, ItemInstanceId = "1", Expiration = expiration });
+            var title = new
+            {
+                TitleData = new Dictionary<string, string> { { "IOS_VERSION", "1.0.0" }, { "ANDROID_VERSION", "1.0.0" } },
+                Catalog = new object[]
+                {
+                    new { ItemId = "LikesPack2500", VirtualCurrencyPrices = new Dictionary<string, uint> { { "CO", 50 } }, Bundle = new { BundledVirtualCurrencies = new Dictionary<string, uint> { { "PO", 2500 } } } },
+                    new { ItemId = "EnergyRefill", VirtualCurrencyPrices = new Dictionary<string, uint> { { "CO", 50 } } },
+                    new { ItemId = "com.braretor.sshero.coins500", Bundle = new { BundledVirtualCurrencies = new Dictionary<string, uint> { { "CO", 500 } } } }
+                },
+                VirtualCurrencyDefaults = new Dictionary<string, int> { { "CO", coins }, { "PO", 0 }, { "EN", energy } },
+                Accounts = new object[]
+                {
+                    new
+                    {
+                        PlayFabId = "DEVICEPLAYER",
+                        AndroidDeviceId = SystemInfo.deviceUniqueIdentifier,
+                        Created = DateTime.UtcNow,
+                        Inventory = inventory,
+                        VirtualCurrency = new Dictionary<string, int> { { "CO", coins }, { "PO", 0 }, { "EN", energy } }
+                    }
+                }
+            };
+            File.WriteAllText(Path.Combine(saveFolder, "PlayFabStandIn.json"), JsonSerializer.Serialize(title));
+        }
+
+        // The game from its first scene to the map screen.
+        internal static void BootToMap()
+        {
+            SceneManager.LoadScene(SSHeroValues.GLOBAL_SCENE_NAME);
+            EngineLoop.Frame();
+            Assert.True(EngineLoop.RunUntil(() => SSHMenu.Instance.MapUI != null && !SSHMenu.Instance.IsLoading(), 15f));
+            EngineLoop.Run(1f);
+        }
+
+        // An object of a loaded scene by its path from a root, active or not.
+        internal static Transform Find(string path)
+        {
+            string[] parts = path.Split(new[] { '/' }, 2);
+            return Enumerable.Range(0, SceneManager.sceneCount)
+                .SelectMany(i => SceneManager.GetSceneAt(i).GetRootGameObjects())
+                .Where(root => root.name == parts[0])
+                .Select(root => parts.Length == 1 ? root.transform : root.transform.Find(parts[1]))
+                .First(t => t != null);
+        }
+
+        internal static string Label(string path)
+        {
+            return Find(path).GetComponent<Text>().text;
+        }
+
+        internal static void Tap(string category, int slot)
+        {
+            Find(ShopPath + category + "/CategoryContent").GetChild(slot).GetComponent<Button>().Press();
+        }
+
+        static IEnumerable<string> PopupTexts(Transform layer)
+        {
+            return layer.GetComponentsInChildren<Text>().Select(t => t.text);
+        }
+
+        [Fact]
+        public void BuyingLikesWithEnoughCoinsMovesCoinsToLikesInTheHudAndTheSave()
+        {
+            SeedServer(SaveFolder, 1000, 16);
+            BootToMap();
+            Assert.Equal("2500\n" + Localization.Get("K_Shop_Likes"), Label(ShopPath + "PopularityCurrencyCategory/CategoryContent/ShopSlot(Clone)/NameBase/LabelValue"));
+            Assert.Equal("50", Label(ShopPath + "PopularityCurrencyCategory/CategoryContent/ShopSlot(Clone)/Price/LabelPrice"));
+
+            Tap("PopularityCurrencyCategory", 0);
+            EngineLoop.Run(3f);
+
+            Assert.Equal(950, SSHProgressData.Instance.Coins);
+            Assert.Equal(2500, SSHProgressData.Instance.PopularityCurrency);
+            Assert.Equal("950", Label(HudPath + "Coins/Base/Text"));
+            Assert.Equal("2500", Label(HudPath + "PopularityCurrency/Base/Text"));
+        }
+
+        [Fact]
+        public void BuyingLikesWithTooFewCoinsShowsTheRefusalAndKeepsTheWallet()
+        {
+            SeedServer(SaveFolder, 40, 16);
+            BootToMap();
+
+            Tap("PopularityCurrencyCategory", 0);
+            EngineLoop.Run(1f);
+
+            Assert.Contains("You don't have enough Coins.", PopupTexts(SSHMenu.Instance.MapUI.Popup02));
+            Assert.Equal(40, SSHProgressData.Instance.Coins);
+            Assert.Equal(0, SSHProgressData.Instance.PopularityCurrency);
+        }
+
+        [Fact]
+        public void RefillingEnergyWithFullEnergyShowsTheRefusalAndKeepsTheCoins()
+        {
+            SeedServer(SaveFolder, 1000, 16);
+            BootToMap();
+
+            Tap("EnergyCategory", 1);
+            EngineLoop.Run(1f);
+
+            Assert.Contains("Your energy is already full.", PopupTexts(SSHMenu.Instance.MapUI.Popup02));
+            Assert.Equal(1000, SSHProgressData.Instance.Coins);
+        }
+
+        [Fact]
+        public void BuyingCoinsWithRealMoneyEndsUnpaidWithNoCoins()
+        {
+            SeedServer(SaveFolder, 1000, 16);
+            BootToMap();
+            var log = new List<string>();
+            Application.LogCallback record = (text, stack, type) => log.Add(text);
+            Application.logMessageReceived += record;
+            try
+            {
+                Tap("CoinsCategory", 1);
+                EngineLoop.Run(3f);
+            }
+            finally
+            {
+                Application.logMessageReceived -= record;
+            }
+
+            Assert.Contains(log, line => line.Contains("Error comprando producto:com.braretor.sshero.coins500") && line.Contains("PaymentDeclined"));
+            Assert.Equal(1000, SSHProgressData.Instance.Coins);
+            Assert.Equal("1000", Label(HudPath + "Coins/Base/Text"));
+        }
+
+        [Fact]
+        public void PaidUnlimitedEnergyPassesReceiptValidationAndLastsADay()
+        {
+            SeedServer(SaveFolder, 1000, 16);
+            BootToMap();
+            StandInStore.PayPurchases = true;
+            try
+            {
+                Tap("EnergyCategory", 0);
+                EngineLoop.Run(1f);
+            }
+            finally
+            {
+                StandInStore.PayPurchases = false;
+            }
+
+            Assert.True(EnergyRecovery.Instance.IsUnlimitedEnergyActive());
+            Assert.InRange(EnergyRecovery.Instance.GetRemainingUnlimitedEnergyTime().TotalHours, 23.9, 24.0);
+            Assert.True(SSHProgressData.Instance.JustPaid);
+        }
+
+        [Fact]
+        public void CoinsForAVideoEndInTheNoAdPath()
+        {
+            SeedServer(SaveFolder, 1000, 16);
+            BootToMap();
+
+            Tap("CoinsCategory", 0);
+            EngineLoop.Run(1f);
+
+            Assert.Contains("The video could not be shown. Try again later.", PopupTexts(SSHMenu.Instance.MapUI.Bubble03));
+            Assert.Equal(1000, SSHProgressData.Instance.Coins);
+            Assert.Equal(0, PlayerPrefs.GetInt("CoinVideosToday", 0));
+        }
+    }
+}
