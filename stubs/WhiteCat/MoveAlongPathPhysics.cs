@@ -6,7 +6,14 @@ namespace WhiteCat.Paths
     public class MoveAlongPathPhysics : MonoBehaviour
     {
         public Path path;
-        public float distance;
+        float m_Distance;
+
+        // On an open path the distance stays within the path's length.
+        public float distance
+        {
+            get { return m_Distance; }
+            set { m_Distance = path != null ? Mathf.Clamp(value, 0f, path.length) : value; }
+        }
 
         internal override void EngineFixedUpdate()
         {

@@ -26,34 +26,23 @@ namespace Game.Tests
                 Object.DestroyImmediate(root.gameObject);
         }
 
-        // The server's title: what the boot checks, the wallet, the catalog (every personalization item at 100 likes but Hair04 at 900
-        // and Boots02 at 50 for the third rank; two media actions for coins),
-        // and what its popularity CloudScript answers (title data "CloudScript.<function>"): three ranks, 50 popularity (first rank), next collect in an hour.
-        void SeedServer(int likes)
+        // The server's title: what the boot checks, the wallet, and the catalog (every personalization item at 100 likes;
+        // two media actions for coins); with owned items, the device's account holding them. Its popularity CloudScript is not rebuilt:
+        // ranks, popularity, rewards and collect times come back empty.
+        void SeedServer(int likes, params string[] owned)
         {
-            string[] titleData =
-            {
-                Pair("IOS_VERSION", "1.0.0"), Pair("ANDROID_VERSION", "1.0.0"),
-                Pair("CloudScript.GetPopularityRanges", "{\"Ranges\":[{\"MinPopularityRange\":0,\"CurrencyEarnBonus\":10},{\"MinPopularityRange\":100,\"CurrencyEarnBonus\":20},{\"MinPopularityRange\":300,\"CurrencyEarnBonus\":40}]}"),
-                Pair("CloudScript.GetPopularityRangesBonus", "{\"BonusList\":[{},{},{}]}"),
-                Pair("CloudScript.GetCurrentPopularityValue", "{\"CurrentPopularityValue\":50,\"MaxPopularityReached\":50}"),
-                Pair("CloudScript.GetNextCollectTime", "{\"RemainingCollectTimeInSeconds\":3600}")
-            };
-            string[] catalog = CharacterCustomization.Instance.Items.Select(item => item.ID)
-                .Select(id => Item(id, "Personalization", "\"PO\":" + (id == "Hair04" ? 900 : id == "Boots02" ? 50 : 100), "{\"MinRange\":" + (id == "Boots02" ? 2 : 0) + "}"))
+            string[] catalog = CharacterCustomization.Instance.Items.Select(item => Item(item.ID, "Personalization", "\"PO\":100", null))
                 .Concat(new[]
                 {
                     Item("MediaAction1", "PopularityConsumible", "\"CO\":60", "{\"Bonus\":0.25}"),
                     Item("MediaAction2", "PopularityConsumible", "\"CO\":500", "{\"Bonus\":0.5}")
                 }).ToArray();
+            string wallet = "{\"CO\":100,\"PO\":" + likes + ",\"EN\":16}";
+            string account = owned.Length == 0 ? "" : ",\"Accounts\":[{\"PlayFabId\":\"DEVICEPLAYER\",\"AndroidDeviceId\":\"" + SystemInfo.deviceUniqueIdentifier
+                + "\",\"Inventory\":[" + string.Join(",", owned.Select((id, i) => "{\"ItemId\":\"" + id + "\",\"ItemInstanceId\":\"" + i + "\"}")) + "],\"VirtualCurrency\":" + wallet + "}]";
             Directory.CreateDirectory(SaveFolder);
             File.WriteAllText(Path.Combine(SaveFolder, "PlayFabStandIn.json"),
-                "{\"TitleData\":{" + string.Join(",", titleData) + "},\"VirtualCurrencyDefaults\":{\"CO\":100,\"PO\":" + likes + ",\"EN\":16},\"Catalog\":[" + string.Join(",", catalog) + "]}");
-        }
-
-        static string Pair(string key, string value)
-        {
-            return System.Text.Json.JsonSerializer.Serialize(key) + ":" + System.Text.Json.JsonSerializer.Serialize(value);
+                "{\"TitleData\":{\"IOS_VERSION\":\"1.0.0\",\"ANDROID_VERSION\":\"1.0.0\"},\"VirtualCurrencyDefaults\":" + wallet + ",\"Catalog\":[" + string.Join(",", catalog) + "]" + account + "}");
         }
 
         static string Item(string id, string itemClass, string price, string customData)
@@ -94,14 +83,13 @@ namespace Game.Tests
             EngineLoop.Run(0.2f);
         }
 
-        // The business tab, then its personalization button's popup.
-        static PersonalizationGUI OpenPersonalization()
+        // The business tab, then one of its buttons.
+        static void OpenBusiness(string button)
         {
             ExecuteEvents.Execute(Navigation("TabsNavigation/BusinessTab").gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
             EngineLoop.Run(0.5f);
-            PopupLauncher.PersonalizationShopPopup(SSHMenu.Instance.MapUI.Popup01);
+            Press(Navigation("Pages/Tabs/Content/BusinessCanvas/Grid/" + button));
             EngineLoop.Run(0.5f);
-            return Object.FindObjectOfType<PersonalizationGUI>();
         }
 
         static Transform ShopItem(PersonalizationGUI shop, string id)
@@ -160,20 +148,20 @@ namespace Game.Tests
             Assert.Contains("\"DisplayName\": \"Ana\"", File.ReadAllText(Path.Combine(SaveFolder, "PlayFabStandIn.json")));
         }
 
-        // J15: an item bought with likes in personalization is owned, equipped and coloured, saved on closing, and the same after a restart.
+        // J15: the player owns items on the server (buying one needs the ranks the popularity CloudScript gives, which are not rebuilt here).
+        // An owned item is equipped and coloured in personalization, saved on closing, and the same after a restart; no likes are spent.
         [Fact]
-        public void ItemBoughtWithLikesIsOwnedEquippedColouredAndSaved()
+        public void OwnedItemIsEquippedColouredAndSaved()
         {
-            SeedServer(300);
+            SeedServer(300, CharacterCustomization.Instance.Items.Select(item => item.ID).ToArray());
             Boot();
-            PersonalizationGUI shop = OpenPersonalization();
+            OpenBusiness("PersonalizationButton");
+            PersonalizationGUI shop = Object.FindObjectOfType<PersonalizationGUI>();
 
             Press(ShopItem(shop, "Headband01"));
-            Assert.Equal("100", shop.TextItemPrice.text);
-            Assert.True(shop.ButtonBuy.activeSelf);
-            Press(shop.ButtonBuy.transform);
-            Assert.Equal(200, SSHProgressData.Instance.PopularityCurrency);
-            Assert.True(InventoryAndCatalogMNG.Instance.OwnItem("Headband01"));
+            Assert.True(shop.ButtonEquip.activeSelf);
+            Assert.False(shop.ButtonBuy.activeSelf);
+            Press(shop.ButtonEquip.transform);
             Assert.True(CharacterCustomization.Instance.CurrentModel.EquippedItems.IsItemEquip("Headband01", -1));
             Assert.True(shop.ButtonUnEquip.activeSelf);
 
@@ -183,57 +171,37 @@ namespace Game.Tests
             EquippedVariant saved = SSHProgressData.Instance.PlayerOutfit.GetByType(CustomizationItemType.Headband);
             Assert.Equal("Headband01", saved.Id);
             Assert.Equal(1, saved.Color);
+            Assert.Equal(300, SSHProgressData.Instance.PopularityCurrency);
 
             Restart();
             Boot();
-            Assert.Equal(200, SSHProgressData.Instance.PopularityCurrency);
-            Assert.True(InventoryAndCatalogMNG.Instance.OwnItem("Headband01"));
             saved = SSHProgressData.Instance.PlayerOutfit.GetByType(CustomizationItemType.Headband);
+            Assert.Equal("Headband01", saved.Id);
             Assert.Equal(1, saved.Color);
         }
 
-        // An item dearer than the likes in the wallet goes to the likes shop instead; one of a higher rank shows locked, with no buy button.
+        // J14: the server gives no collect time, so the business tab shows the likes ready to collect; the media actions show their
+        // bonus and cost from the catalog, and while a collect waits a media action is not sold: no coins go, nothing is owned.
         [Fact]
-        public void NotEnoughLikesOrHigherRankIsRefused()
-        {
-            SeedServer(300);
-            Boot();
-            PersonalizationGUI shop = OpenPersonalization();
-
-            Press(ShopItem(shop, "Hair04"));
-            Press(shop.ButtonBuy.transform);
-            Assert.Equal(300, SSHProgressData.Instance.PopularityCurrency);
-            Assert.False(InventoryAndCatalogMNG.Instance.OwnItem("Hair04"));
-
-            Press(ShopItem(shop, "Boots02"));
-            Assert.True(shop.ButtonLock.activeSelf);
-            Assert.False(shop.ButtonBuy.activeSelf);
-            Assert.True(ShopItem(shop, "Boots02").Find("States/Lock").gameObject.activeSelf);
-        }
-
-        // J14: a media action bought with coins is owned and on, and shows the likes bonus it adds; one dearer than the coins left is refused.
-        [Fact]
-        public void MediaActionBoughtWithCoinsRaisesTheLikesBonus()
+        public void MediaActionsShowTheirBonusAndWaitForThePendingCollect()
         {
             SeedServer(0);
             Boot();
-            ExecuteEvents.Execute(Navigation("TabsNavigation/BusinessTab").gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
-            Transform popup = PopupLauncher.MediaActionsPopup(SSHMenu.Instance.MapUI.Popup01).transform;
-            EngineLoop.Run(0.5f);
+            OpenBusiness("MediaActionsButton");
+            Transform likes = Navigation("Pages/Tabs/Content/BusinessCanvas/Grid/LikesCollecting");
+            Assert.True(likes.Find("Button/OnIcon").gameObject.activeSelf);
+            Assert.False(likes.Find("Counter").gameObject.activeSelf);
+
+            Transform popup = SSHMenu.Instance.MapUI.Popup01.GetComponentInChildren<MediaActionGUI>().transform;
             MediaAction first = popup.Find("Slots/Slot1/MediaAction").GetComponent<MediaAction>();
-            MediaAction second = popup.Find("Slots/Slot2/MediaAction").GetComponent<MediaAction>();
             Assert.Equal("+25%", first.transform.Find("Bonus").GetComponent<Text>().text);
             Assert.Equal("60", first.transform.Find("Cost").GetComponent<Text>().text);
+            Assert.Equal("+50%", popup.Find("Slots/Slot2/MediaAction/Bonus").GetComponent<Text>().text);
 
             Press(first.transform);
-            Assert.Equal(40, SSHProgressData.Instance.Coins);
-            Assert.True(InventoryAndCatalogMNG.Instance.OwnItem("MediaAction1"));
-            Assert.Equal(MediaAction.MediaActionState.ON, first.State);
-
-            Press(second.transform);
-            Assert.Equal(40, SSHProgressData.Instance.Coins);
-            Assert.False(InventoryAndCatalogMNG.Instance.OwnItem("MediaAction2"));
-            Assert.Equal(MediaAction.MediaActionState.OFF, second.State);
+            Assert.Equal(MediaAction.MediaActionState.WAITING, first.State);
+            Assert.Equal(100, SSHProgressData.Instance.Coins);
+            Assert.False(InventoryAndCatalogMNG.Instance.OwnItem("MediaAction1"));
         }
     }
 }

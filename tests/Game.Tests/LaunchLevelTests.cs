@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Telvano.SoccerCORE;
 using Telvano.SS;
@@ -7,7 +6,6 @@ using Telvano.SS.AI;
 using Telvano.SS.Ball;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
@@ -16,17 +14,7 @@ namespace Game.Tests
     {
         public LaunchLevelTests()
         {
-            ClearEventListeners();
-        }
-
-        // The event bus is static: drop the listeners left by objects of an earlier run of the player.
-        static void ClearEventListeners()
-        {
-            foreach (SCEvents.SCEventTypes type in System.Enum.GetValues(typeof(SCEvents.SCEventTypes)))
-            {
-                SCEvents.Subscribe(type, () => { });
-                SCEvents.ClearEvent(type);
-            }
+            LevelPlay.ClearEventListeners();
         }
 
         // What the sequence placed, read when SequenceLoaded is notified (before the agents start to move).
@@ -37,31 +25,6 @@ namespace Game.Tests
             public bool PlayerStarts;
         }
 
-        // The title data the boot checks and the wallet every new player gets.
-        void SeedServer(int energy)
-        {
-            Directory.CreateDirectory(SaveFolder);
-            File.WriteAllText(Path.Combine(SaveFolder, "PlayFabStandIn.json"),
-                "{\"TitleData\":{\"IOS_VERSION\":\"1.0.0\",\"ANDROID_VERSION\":\"1.0.0\"},\"VirtualCurrencyDefaults\":{\"CO\":120,\"PO\":35,\"EN\":" + energy + "}}");
-        }
-
-        static void BootToMap()
-        {
-            SceneManager.LoadScene(SSHeroValues.GLOBAL_SCENE_NAME);
-            EngineLoop.Frame();
-            Assert.True(EngineLoop.RunUntil(() => SSHMenu.Instance.MapUI != null && !SSHMenu.Instance.IsLoading(), 15f));
-        }
-
-        // Quit and start the player again: every object goes, the save stays.
-        static void Restart()
-        {
-            EngineLoop.Quit();
-            foreach (Transform root in Object.FindObjectsOfType<Transform>().Where(t => t.parent == null).ToArray())
-                Object.DestroyImmediate(root.gameObject);
-            EngineLoop.Reset();
-            ClearEventListeners();
-        }
-
         static Vector3[] Positions(IEnumerable<GameObject> objects)
         {
             return objects.Select(o => o.transform.position).ToArray();
@@ -70,20 +33,6 @@ namespace Game.Tests
         static Vector3[] PositionsOf<T>() where T : Component
         {
             return Object.FindObjectsOfType<T>().Select(c => c.transform.position).ToArray();
-        }
-
-        // Taps the map's button of a level and, once its dialogue has run, Play.
-        static void TapLevelThenPlay(int level)
-        {
-            Button levelButton = Object.FindObjectsOfType<LevelButtonGUI>()
-                .Select(b => b.GetComponent<Button>())
-                .First(b => b.GetComponentInChildren<Text>().text == (level + 1).ToString());
-            levelButton.Press();
-
-            Transform popup = Object.FindObjectOfType<LaunchLevelGUI>().transform;
-            GameObject play = popup.Find("ContainerButtons/ButtonContainer/ButtonPrincipalStore").gameObject;
-            Assert.True(EngineLoop.RunUntil(() => play.activeInHierarchy, 10f));
-            play.GetComponent<Button>().Press();
         }
 
         // Plays a level from its map button; returns what its first sequence placed.
@@ -106,7 +55,7 @@ namespace Game.Tests
                 };
             }, true);
 
-            TapLevelThenPlay(level);
+            LevelPlay.TapLevelThenPlay(level);
             EngineLoop.RunUntil(() => placed != null, 20f);
             return placed;
         }
@@ -115,8 +64,8 @@ namespace Game.Tests
         [Fact]
         public void PlayLoadsMatchScenesAndPlacesTheFirstSequence()
         {
-            SeedServer(16);
-            BootToMap();
+            LevelPlay.SeedServer(SaveFolder, 16);
+            LevelPlay.BootToMap();
 
             Placed placed = PlayLevel(0);
 
@@ -137,12 +86,8 @@ namespace Game.Tests
         [Fact]
         public void TrainingLevelLoadsTheTrainingScenes()
         {
-            SeedServer(16);
-            BootToMap();
-            SSHProgressData.Instance.SetInitialPlayfabData("Alex");
-            SSHProgressData.Instance.SetLevelCleared(0);
-            Restart();
-            BootToMap();
+            LevelPlay.SeedServer(SaveFolder, 16);
+            LevelPlay.BootWithLevelsCleared(0);
 
             Placed placed = PlayLevel(1);
 
@@ -159,15 +104,10 @@ namespace Game.Tests
         [Fact]
         public void PlayWithoutEnergyOpensTheEnergyShop()
         {
-            SeedServer(0);
-            BootToMap();
-            SSHProgressData.Instance.SetInitialPlayfabData("Alex");
-            for (int level = 0; level <= TutorialConfiguration.Instance.EnergyUnlockLevel; level++)
-                SSHProgressData.Instance.SetLevelCleared(level);
-            Restart();
-            BootToMap();
+            LevelPlay.SeedServer(SaveFolder, 0);
+            LevelPlay.BootWithLevelsCleared(TutorialConfiguration.Instance.EnergyUnlockLevel);
 
-            TapLevelThenPlay(0);
+            LevelPlay.TapLevelThenPlay(0);
             EngineLoop.Run(1f);
 
             Assert.NotNull(SSHMenu.Instance.MapUI.Bubble02.GetComponentInChildren<ShopGUI>());

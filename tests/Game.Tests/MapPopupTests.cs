@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    public class MapPopupTests : EngineTest
+    public class MapPopupTests : EngineTest, System.IDisposable
     {
         readonly List<string> m_log = new List<string>();
 
@@ -94,21 +94,83 @@ namespace Game.Tests
         public void AfterALevelTheMapShowsItsStarsThenTheNextLevelPopup()
         {
             BootHavingCleared(0);
-            bool launched = false;
-            SCEvents.Subscribe(SCEvents.SCEventTypes.SequenceLoaded, () => launched = true, true);
             SSHMenu.Instance.GoToLaunchLevel(0, null);
             Transform play = Object.FindObjectOfType<LaunchLevelGUI>().transform.Find("ContainerButtons/ButtonContainer/ButtonPrincipalStore");
             Assert.True(EngineLoop.RunUntil(() => play.gameObject.activeInHierarchy, 10f));
             Tap(play);
-            Assert.True(EngineLoop.RunUntil(() => launched, 20f));
+            Assert.True(EngineLoop.RunUntil(() => SequenceMNG.Instance != null, 20f));
 
             LevelManager.Instance.DebugEndLevel(3);
             Assert.True(EngineLoop.RunUntil(() => SSHMenu.Instance.MapUI.Bubble01.GetComponentInChildren<LaunchLevelGUI>() != null, 20f));
+            EngineLoop.Run(1f);
 
             Assert.Equal("***", Stars(0));
             Assert.True(SSHProgressData.Instance.IsLevelUnlocked(1));
             Assert.False(SceneManager.GetSceneByName("MatchGamePlay").isLoaded);
-            Assert.False(Popup02.GetComponentsInChildren<Transform>().Any(t => t.name.StartsWith("LockUI") && t.gameObject.activeSelf));
+            Assert.DoesNotContain(Popup02.GetComponentsInChildren<Transform>(), t => t.name.StartsWith("LockUI") && t.gameObject.activeSelf);
+        }
+
+        // A team-selection level (the title's configuration names one here) asks for a team; the choice is saved, rewarded and not asked again.
+        [Fact]
+        public void TeamSelectionLevelSavesTheChosenTeam()
+        {
+            TutorialConfiguration config = TutorialConfiguration.Instance;
+            TutorialConfiguration.TeamSelectionData[] saved = config.TeamsSelection;
+            try
+            {
+                config.TeamsSelection = new[]
+                {
+                    new TutorialConfiguration.TeamSelectionData
+                    {
+                        EventLevel = 2, TeamNames = new[] { "Northbridge", "Eastport", "Southvale" }, TeamShirts = new[] { "ShirtA", "ShirtB", "ShirtC" },
+                        NationName = "Germany", NationLocalizationKey = "K_Germany"
+                    }
+                };
+                BootHavingCleared(2);
+                ClearOnTheMap(2);
+
+                Transform popup = SSHMenu.Instance.MapUI.Popup01.Cast<Transform>().Last();
+                Button[] teams = popup.Find("ContainerPrefabs/TeamGroup").GetComponentsInChildren<Button>();
+                Assert.Equal(new[] { "Northbridge", "Eastport", "Southvale" }, teams.Select(b => b.transform.Find("LabelTeam").GetComponent<Text>().text));
+                Button accept = popup.Find("ContainerPrefabs/ButtonPrincipal").GetComponent<Button>();
+                Assert.False(accept.interactable);
+                Tap(teams[1]);
+                Assert.True(teams[1].transform.Find("StateSelected").gameObject.activeSelf);
+                Tap(accept);
+
+                Transform message = SSHMenu.Instance.MapUI.Popup01.Cast<Transform>().Last();
+                Tap(message.Find("ContainerPrefabs/ButtonPrincipal"));
+                Assert.Equal("Eastport", SSHProgressData.Instance.GetLastPlayerTeam());
+                Assert.Equal(120 + SSHeroValues.COINS_CHOOSE_TEAM_REWARD, SSHProgressData.Instance.Coins);
+
+                Restart();
+                Boot();
+                Assert.Equal(new[] { "Eastport" }, SSHProgressData.Instance.GetPlayerTeams());
+                Assert.DoesNotContain(SSHMenu.Instance.MapUI.Popup01.GetComponentsInChildren<Button>(), b => b.name.StartsWith("ButtonTeamSelection"));
+            }
+            finally
+            {
+                config.TeamsSelection = saved;
+            }
+        }
+
+        // The season's last level cleared without the stars the next season needs: the map offers to buy it; closing keeps it locked.
+        [Fact]
+        public void LastLevelOfASeasonWithTooFewStarsOffersToBuyTheNextSeason()
+        {
+            BootHavingCleared(SSHeroValues.LEVELS_PER_SEASON - 1);
+            Assert.True(SSHProgressData.Instance.GetTotalStars() < SSHeroValues.STARS_NEEDED_PER_SEASON);
+
+            ClearOnTheMap(SSHeroValues.LEVELS_PER_SEASON - 1);
+            Assert.True(EngineLoop.RunUntil(() => Popup02.GetComponentInChildren<BuySeasonGUI>() != null, 10f));
+            Transform seasonInfo = Object.FindObjectsOfType<SeasonGUI>().First(s => s.Season == 1).transform.Find("SeasonInfo");
+            Assert.True(seasonInfo.Find("SeasonUnlock").gameObject.activeSelf);
+
+            Tap(Popup02.GetComponentInChildren<BuySeasonGUI>().CloseButton);
+
+            Assert.Null(Popup02.GetComponentInChildren<BuySeasonGUI>());
+            Assert.False(SSHProgressData.Instance.IsSeasonUnlocked(1));
+            Assert.DoesNotContain(Popup02.GetComponentsInChildren<Transform>(), t => t.name.StartsWith("LockUI") && t.gameObject.activeSelf);
         }
 
         // Reaching the rating level asks for a rating; one to three stars open support, whose message marks the app as rated.

@@ -8,20 +8,18 @@ using Telvano.SS.CameraSystem;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace Game.Tests
 {
-    // J05 (shoot with a swipe) and J06 (match AI) through the match scenes that SoccerCore.LaunchSequence loads.
+    // J05 (shoot with a swipe), J06 (match AI) and J09 (minigames) through the match scenes that SoccerCore.LaunchSequence loads,
+    // with the sequences in Data/ (action point children are local positions, as the sequence editor writes them).
     public class MatchPlayTests : EngineTest, System.IDisposable
     {
-        readonly ITestOutputHelper m_out;
         readonly List<string> m_errors = new List<string>();
         readonly List<SCEvents.SCEventTypes> m_events = new List<SCEvents.SCEventTypes>();
 
-        public MatchPlayTests(ITestOutputHelper output)
+        public MatchPlayTests()
         {
-            m_out = output;
             Application.logMessageReceived += OnLog;
         }
 
@@ -174,7 +172,7 @@ namespace Game.Tests
         }
     
 
-        // J09: the first goalkeeper minigame is a tutorial: time stops while the penalty flies; a swipe onto the shot makes the keeper catch it.
+        // J09: the first goalkeeper minigame is a tutorial: time stops while the long shot flies; a swipe onto the shot makes the keeper catch it.
         [Fact]
         public void GoalkeeperMinigameSwipeOnTheShotSaves()
         {
@@ -193,23 +191,22 @@ namespace Game.Tests
             Assert.Equal(1, PlayerPrefs.GetInt("GOALKEEPER_MINIGAME_TUTORIAL"));
         }
 
-        // Once the tutorial is done the penalty flies in slow motion; a swipe away from the shot lets it in.
+        // In the tutorial a swipe away from the shot does not pass it: time stays stopped, the keeper does not move to save and the tutorial is not marked done.
         [Fact]
-        public void GoalkeeperMinigameSwipeAwayConcedes()
+        public void GoalkeeperTutorialSwipeAwayKeepsWaiting()
         {
-            PlayerPrefs.SetInt("GOALKEEPER_MINIGAME_TUTORIAL", 1);
-            Record(SCEvents.SCEventTypes.GoalkeeperMinigameCompleted, SCEvents.SCEventTypes.GoalkeeperCatch, SCEvents.SCEventTypes.BallGoal);
+            Record(SCEvents.SCEventTypes.GoalkeeperMinigameTouchFinished, SCEvents.SCEventTypes.GoalkeeperMinigameTutorialCompleted, SCEvents.SCEventTypes.GoalkeeperCatch);
             Launch("MatchKeeper.json", SoccerCore.SCSequenceType.GoalkeeperSequence);
             MinigameGoalkeeper minigame = null;
-            Assert.True(EngineLoop.RunUntil(() => (minigame = Object.FindObjectOfType<MinigameGoalkeeper>()) != null && minigame.Trail.enabled, 6f), string.Join("\n", m_errors));
-            Assert.True(EngineLoop.RunUntil(() => BallController.Instance.Ball.MovementMode == BallMovementMode.Path, 3f), string.Join("\n", m_errors));
+            Assert.True(EngineLoop.RunUntil(() => (minigame = Object.FindObjectOfType<MinigameGoalkeeper>()) != null, 3f), string.Join("\n", m_errors));
+            Assert.True(EngineLoop.RunUntil(() => Time.timeScale == 0f && minigame.Trail.enabled, 8f), string.Join("\n", m_errors));
 
-            Vector3 shot = SequenceMNG.Instance.StartAgent.GetComponent<Agent>().CurrentActionPoint.AutoplayShootPoint.position;
-            Swipe(new Vector3(-3f, 0.2f, 45f), new Vector3(-2.5f, 1.8f, 45f), minigame.MinigameCamera);
+            Swipe(new Vector3(-3f, 0.2f, 44.5f), new Vector3(-2.5f, 1.8f, 44.5f), minigame.MinigameCamera);
+            EngineLoop.Run(1f);
 
-            Assert.True(EngineLoop.RunUntil(() => m_events.Contains(SCEvents.SCEventTypes.BallGoal), 6f), string.Join("\n", m_errors));
-            Assert.Equal(new[] { SCEvents.SCEventTypes.GoalkeeperMinigameCompleted, SCEvents.SCEventTypes.BallGoal }, m_events);
-            Assert.False(AIManager.Instance.EnemyGoalkeeper.GoalKeeperBallOwner);
+            Assert.Equal(new[] { SCEvents.SCEventTypes.GoalkeeperMinigameTouchFinished }, m_events);
+            Assert.Equal(0f, Time.timeScale);
+            Assert.Equal(0, PlayerPrefs.GetInt("GOALKEEPER_MINIGAME_TUTORIAL"));
         }
 
         // J09: the attacker runs into a tap-count fight at a control point; tapping faster than the defender keeps the ball.

@@ -117,6 +117,34 @@ namespace Game.Tests
             Assert.True(SSHProgressData.Instance.IsSeasonUnlocked(1));
         }
 
+        // A video-reward level puts a video bubble on the season's map; with no ad to show, tapping it tells the player and gives nothing.
+        [Fact]
+        public void MapVideoBubbleWithoutAnAdShowsTheErrorAndGivesNoCoins()
+        {
+            SeedServer(20, 10, 120);
+            Boot();
+            SSHProgressData.Instance.SetInitialPlayfabData("Alex");
+            int videoLevel = TutorialConfiguration.Instance.VideoRewardLevels[0];
+            for (int level = 0; level < videoLevel; level++)
+                SSHProgressData.Instance.SetLevelCleared(level);
+            Restart();
+            Boot();
+
+            SSHProgressData.Instance.SetLevelCleared(videoLevel);
+            SSHMenu.Instance.MapUI.PostMatch();
+            EngineLoop.Run(1f);
+
+            Transform bubble = Object.FindObjectsOfType<SeasonGUI>().First(s => s.Season == 0).transform.Find("Map/RewardedAds").GetChild(0).GetChild(0);
+            Assert.Equal("+" + SSHeroValues.COINS_MAP_VIDEO_REWARD, bubble.Find("ContainerOffer/Base/LabelText").GetComponent<Text>().text);
+            Assert.Contains(videoLevel, SSHProgressData.Instance.MapVideoRewardsUnlocked);
+            Tap(bubble);
+
+            Assert.Contains(Localization.Get("K_RewardedVideoError"), SSHMenu.Instance.MapUI.Popup01.GetComponentsInChildren<Text>().Select(t => t.text));
+            Assert.Equal(120, SSHProgressData.Instance.Coins);
+            Assert.DoesNotContain(videoLevel, SSHProgressData.Instance.MapVideoRewardsViewed);
+            Assert.False(SSHMenu.Instance.IsLoading());
+        }
+
         // Without the coins the code refuses: the coins shop opens and the season stays locked.
         [Fact]
         public void TooFewCoinsOpenTheCoinsShopAndTheSeasonStaysLocked()

@@ -32,7 +32,6 @@ namespace Game.Tests
                     new { ItemId = "EnergyRefill", VirtualCurrencyPrices = new Dictionary<string, uint> { { "CO", 50 } } },
                     new { ItemId = "com.braretor.sshero.coins500", Bundle = new { BundledVirtualCurrencies = new Dictionary<string, uint> { { "CO", 500 } } } }
                 },
-                VirtualCurrencyDefaults = new Dictionary<string, int> { { "CO", coins }, { "PO", 0 }, { "EN", energy } },
                 Accounts = new object[]
                 {
                     new

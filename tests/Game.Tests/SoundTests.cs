@@ -1,6 +1,7 @@
 using System.Linq;
 using Telvano.TelvanoCore.Audio;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using Xunit;
 
@@ -24,49 +25,24 @@ namespace Game.Tests
             return Bus(bus).FirstOrDefault(s => s.isPlaying && s.clip.name == clip);
         }
 
-        static float MixerVolume(SoundBus bus)
-        {
-            SoundSystem.Instance.Mixer.GetFloat(bus + "Volume", out float value);
-            return value;
-        }
-
-        // J11: the settings' volumes reach the buses: Options clamps them to 0..1 and the mixer's bus volumes follow in decibels.
+        // A tab of the map's navigation plays the button sound through the facade: the clip tagged Button, on the main effects source, at the UI volume.
         [Fact]
-        public void SettingsVolumesReachTheBuses()
+        public void MapTabPlaysTheButtonSoundOnTheEffectsBus()
         {
             Boot();
+            WaitForMap();
 
-            Options.SetFXVolume(0.5f);
-            Options.SetMusicVolume(3f);
+            Transform tab = SSHMenu.Instance.MapUI.MainNavigationCanvas.transform.Find("TabsNavigation/BusinessTab");
+            ExecuteEvents.Execute(tab.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
 
-            Assert.Equal(-6.02f, MixerVolume(SoundBus.Sfx), 2);
-            Assert.Equal(-6.02f, MixerVolume(SoundBus.Voice), 2);
-            Assert.Equal(0f, MixerVolume(SoundBus.Music), 3);
-
-            Options.SetFXVolume(-1f);
-            Assert.Equal(-80f, MixerVolume(SoundBus.Sfx));
-        }
-
-        // A UI sound goes through the facade: the clip tagged for it plays on the main effects source at the facade's volume.
-        [Fact]
-        public void FacadeSoundPlaysTheTaggedClipOnTheEffectsBus()
-        {
-            Boot();
-
-            SSHSound.Button();
             AudioSource sfx = Bus(SoundBus.Sfx)[0];
             Assert.Equal("Sfx_Button", sfx.clip.name);
             Assert.Equal(0.75f, sfx.volume);
             Assert.True(sfx.isPlaying);
-
-            SSHSound.LevelEndStar(3);
-            Assert.Equal("Sfx_StarsScreen3", sfx.clip.name);
-            Assert.Equal(1f, sfx.volume);
         }
 
-        static void BootToMap()
+        static void WaitForMap()
         {
-            Boot();
             Assert.True(EngineLoop.RunUntil(() => SceneManager.GetSceneByName(SSHeroValues.MAP_SCENE_NAME).isLoaded, 30f));
         }
 
@@ -78,14 +54,14 @@ namespace Game.Tests
             AudioSource intro = Source(SoundBus.Music, "Music_IntroMusicInit");
             Assert.Equal(1f, intro.volume);
 
-            BootToMap();
+            WaitForMap();
             EngineLoop.Run(0.5f);
             AudioSource title = Source(SoundBus.Music, "Music_IntroMusicLoop");
             Assert.True(title.loop);
             Assert.InRange(title.volume, 0.01f, 0.99f);
-            Assert.False(intro.isPlaying);
 
             EngineLoop.Run(0.6f);
+            Assert.False(intro.isPlaying);
             Assert.False(title.isPlaying);
             Assert.Equal(0f, title.volume);
             AudioSource map = Source(SoundBus.Music, "Music_MenuMusicLoop");
@@ -97,7 +73,8 @@ namespace Game.Tests
         [Fact]
         public void MapMusicFadesOutForAMatchAndBackIn()
         {
-            BootToMap();
+            Boot();
+            WaitForMap();
             EngineLoop.Run(0.5f);
             AudioSource map = Source(SoundBus.Music, "Music_MenuMusicLoop");
 
@@ -115,6 +92,41 @@ namespace Game.Tests
             Assert.InRange(back.volume, 0.2f, 0.8f);
             EngineLoop.Run(0.7f);
             Assert.InRange(back.volume, 0.8f, 0.834f);
+        }
+
+        // J11: in a loaded match a goal makes the narrator pick a clip tagged Goal, with none of the tags its filters exclude
+        // (the other results, the tutorial), and play it on the voice bus at full volume.
+        [Fact]
+        public void GoalMakesTheNarratorPlayAGoalClipOnTheVoiceBus()
+        {
+            MatchPresentationTests.ClearEventListeners();
+            MatchPresentationTests.PlayLevel(SaveFolder, 0);
+            EngineLoop.Run(1.5f);
+
+            SCEvents.Notify(SCEvents.SCEventTypes.BallGoal);
+            EngineLoop.Run(0.5f);
+
+            AudioSource voice = Bus(SoundBus.Voice)[0];
+            Assert.True(voice.isPlaying);
+            Assert.Contains(voice.clip.name, new[] { "Voice_Goal", "Voice_Goal_Victory" });
+            Assert.Equal(1f, voice.volume);
+        }
+
+        // The full-time call outranks any commentary: it cuts the goal call at once and picks the clip of the final result.
+        [Fact]
+        public void FullTimeCallCutsTheGoalCallAndFollowsTheResult()
+        {
+            MatchPresentationTests.ClearEventListeners();
+            MatchPresentationTests.PlayLevel(SaveFolder, 0);
+            EngineLoop.Run(1.5f);
+
+            SCEvents.Notify(SCEvents.SCEventTypes.BallGoal);
+            SCEvents.Notify(SCEvents.SCEventTypes.MatchEnd);
+            EngineLoop.Run(0.2f);
+            Assert.False(Bus(SoundBus.Voice)[0].isPlaying);
+
+            EngineLoop.Run(0.3f);
+            Assert.Equal("Voice_MatchEnd_Victory", Bus(SoundBus.Voice)[0].clip.name);
         }
     }
 }

@@ -927,6 +927,7 @@ public class LevelManager : MatchCore
         SSHFade.FadeIn();
 
         Singleton<RetryMNG>.Instance.ResetRetries();
+        Singleton<RetryMNG>.Instance.LoadRetriesCost();
         SSHeroEvents.Notify(SSHeroEvents.SSHEventTypes.OnLevelIntro);
     }
 

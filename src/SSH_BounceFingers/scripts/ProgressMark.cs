@@ -32,6 +32,7 @@ public class ProgressMark : MonoBehaviour
         else
         {
             SetPosition(toPos - new Vector3(0, 50), toPos);
+            m_PreviousLevelReference = level;
         }
         PlayTweener(level, endAction);
     }

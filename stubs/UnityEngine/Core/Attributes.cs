@@ -33,7 +33,7 @@ namespace UnityEngine
 
         public static ScriptableObject CreateInstance(Type type)
         {
-            var so = (ScriptableObject)Activator.CreateInstance(type, true);
+            var so = (ScriptableObject)Cloner.New(type);
             EngineLoop.Call(so, "Awake", null, out _);
             EngineLoop.Call(so, "OnEnable", null, out _);
             return so;

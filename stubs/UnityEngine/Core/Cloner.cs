@@ -12,6 +12,41 @@ namespace UnityEngine
         const BindingFlags Flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
         static readonly Assembly s_Engine = typeof(Object).Assembly;
 
+        /// A new object as Unity's serializer makes it: serialized strings, lists, arrays and [Serializable] class fields are never null.
+        internal static object New(Type type)
+        {
+            object o = Activator.CreateInstance(type, true);
+            FillDefaults(o, 0);
+            return o;
+        }
+
+        static void FillDefaults(object o, int depth)
+        {
+            if (depth > 7 || o.GetType().Assembly == s_Engine)
+                return;
+            for (Type t = o.GetType(); t != null && t.Assembly != s_Engine && t != typeof(object); t = t.BaseType)
+                foreach (FieldInfo f in t.GetFields(Flags))
+                {
+                    if (!Serialized(f, false) || f.GetValue(o) != null)
+                        continue;
+                    Type ft = f.FieldType;
+                    object value = null;
+                    if (ft == typeof(string))
+                        value = "";
+                    else if (ft.IsArray && ft.GetArrayRank() == 1)
+                        value = Array.CreateInstance(ft.GetElementType(), 0);
+                    else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))
+                        value = Activator.CreateInstance(ft);
+                    else if (ft.IsClass && !ft.IsAbstract && !ft.IsGenericType && !typeof(Object).IsAssignableFrom(ft) && ft.IsDefined(typeof(SerializableAttribute), false) && ft.GetConstructor(Type.EmptyTypes) != null)
+                    {
+                        value = Activator.CreateInstance(ft);
+                        FillDefaults(value, depth + 1);
+                    }
+                    if (value != null)
+                        f.SetValue(o, value);
+                }
+        }
+
         internal static Object Instantiate(Object original, Transform parent, Vector3? position, Quaternion? rotation, bool worldSpace)
         {
             if (original == null)
@@ -62,7 +97,7 @@ namespace UnityEngine
             CopyFields(src.transform, go.transform, map, true);
             foreach (Component c in src.m_Components.Skip(1))
             {
-                var copy = (Component)Activator.CreateInstance(c.GetType(), true);
+                var copy = (Component)New(c.GetType());
                 go.AttachComponent(copy);
                 if (c is Behaviour b)
                     ((Behaviour)copy).SetEnabledSilently(b.enabled);

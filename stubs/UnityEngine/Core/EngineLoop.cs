@@ -92,7 +92,8 @@ namespace UnityEngine
             PlayerPrefs.Save();
         }
 
-        /// Forgets every scene, object, coroutine and timer (a fresh start of the player).
+        /// Forgets every scene, object, coroutine and timer, and puts every static field of the game and the stand-ins back
+        /// to its first value, as a fresh start of the player process would.
         public static void Reset()
         {
             foreach (GameObject go in SceneManagement.SceneManager.AllGameObjects())
@@ -102,6 +103,10 @@ namespace UnityEngine
                     c.m_Destroyed = true;
             }
             SceneManagement.SceneManager.ResetAll();
+            if (s_Statics == null)
+                s_Statics = SnapshotStatics();
+            else
+                RestoreStatics();
             s_ToDestroy.Clear();
             s_Delayed.Clear();
             s_Invokes.Clear();
@@ -110,6 +115,54 @@ namespace UnityEngine
             Time.ResetClock();
             Resources.ClearCache();
             PlayerPrefs.Reload();
+        }
+
+        static List<(FieldInfo field, object value, object[] items)> s_Statics;
+
+        static List<(FieldInfo, object, object[])> SnapshotStatics()
+        {
+            var list = new List<(FieldInfo, object, object[])>();
+            foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies().Where(a => a == typeof(Object).Assembly || a.GetName().Name == "Assembly-CSharp"))
+                foreach (Type t in a.GetTypes().Where(t => !t.ContainsGenericParameters))
+                    foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    {
+                        if (f.IsLiteral || f.Name == nameof(s_Statics) || f.FieldType.IsPointer || t.IsDefined(typeof(System.Runtime.CompilerServices.CompilerGeneratedAttribute)))
+                            continue;
+                        object value = f.GetValue(null);
+                        object[] items = value is IDictionary d ? Entries(d) : value is IList l ? l.Cast<object>().ToArray() : null;
+                        if (!f.IsInitOnly || items != null)
+                            list.Add((f, value, items));
+                    }
+            return list;
+        }
+
+        static object[] Entries(IDictionary d)
+        {
+            var entries = new List<object>();
+            foreach (DictionaryEntry e in d)
+                entries.Add(e);
+            return entries.ToArray();
+        }
+
+        static void RestoreStatics()
+        {
+            foreach (var (field, value, items) in s_Statics)
+            {
+                if (!field.IsInitOnly)
+                    field.SetValue(null, value);
+                if (value is IDictionary d && !d.IsReadOnly)
+                {
+                    d.Clear();
+                    foreach (DictionaryEntry e in items)
+                        d[e.Key] = e.Value;
+                }
+                else if (value is IList l && !l.IsReadOnly && !l.IsFixedSize)
+                {
+                    l.Clear();
+                    foreach (object item in items)
+                        l.Add(item);
+                }
+            }
         }
 
         internal static IEnumerable<Component> Components()

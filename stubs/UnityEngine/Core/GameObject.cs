@@ -89,7 +89,7 @@ namespace UnityEngine
 
         public Component AddComponent(Type type)
         {
-            Component c = (Component)Activator.CreateInstance(type, true);
+            Component c = (Component)Cloner.New(type);
             AttachComponent(c);
             foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
                 foreach (Type r in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })

@@ -56,7 +56,7 @@ namespace UnityEngine
             JsonElement root = doc.RootElement;
             if (root.TryGetProperty("type", out JsonElement t))
                 type = FindType(t.GetString()) ?? type;
-            var asset = (Object)Activator.CreateInstance(type, true);
+            var asset = (Object)Cloner.New(type);
             asset.name = name;
             SetFields(asset, root, null);
             if (asset is ScriptableObject)
@@ -93,7 +93,7 @@ namespace UnityEngine
                     else
                     {
                         Type type = FindType(typeName) ?? throw new InvalidOperationException("View component type not found: " + typeName);
-                        component = (Component)Activator.CreateInstance(type, true);
+                        component = (Component)Cloner.New(type);
                         go.AttachComponent(component);
                     }
                     build.pending.Add((component, c.Clone()));
@@ -176,7 +176,7 @@ namespace UnityEngine
                         return Resolve(r.GetString(), type, build);
                     if (v.TryGetProperty("asset", out JsonElement asset))
                         return Resources.Load(asset.GetString(), type);
-                    object obj = Activator.CreateInstance(type, true);
+                    object obj = Cloner.New(type);
                     SetFields(obj, v, build);
                     return obj;
             }

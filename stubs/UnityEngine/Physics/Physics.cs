@@ -54,6 +54,7 @@ namespace UnityEngine
             s_Names[11] = "LAYER_INTERACT_BALL";
             s_Names[12] = "LAYER_AGENT";
             s_Names[13] = "LAYER_GOALKEEPER_MINIGAME";
+            s_Names[14] = "LAYER_BALL";
         }
 
         public static int NameToLayer(string layerName) { return System.Array.IndexOf(s_Names, layerName); }

@@ -11,8 +11,13 @@ namespace UnityEngine
         static Dictionary<(Collider, Collider), bool> s_Touching = new Dictionary<(Collider, Collider), bool>();
         static readonly int[] s_IgnoredLayers = new int[32];
         static readonly HashSet<(Collider, Collider)> s_IgnoredPairs = new HashSet<(Collider, Collider)>();
+        // Solid shapes touch within the sum of their contact offsets (0.01 each by default), so a body resting on another stays in contact.
+        const float ContactDistance = 0.02f;
         static float s_LastFixedTime = -1f;
         static int s_LastFrame = -1;
+
+        // The project's physics settings: its layer collision matrix keeps agents and the ball apart.
+        static PhysicsWorld() { IgnoreLayers(LayerMask.NameToLayer("LAYER_AGENT"), LayerMask.NameToLayer("LAYER_BALL"), true); }
 
         internal static void Register(Collider c) { if (!s_Colliders.Contains(c)) s_Colliders.Add(c); }
 
@@ -83,7 +88,8 @@ namespace UnityEngine
                         continue;
                     if ((s_IgnoredLayers[a.gameObject.layer] & (1 << b.gameObject.layer)) != 0 || s_IgnoredPairs.Contains(Key(a, b)))
                         continue;
-                    if (!Touch(boxes[i], boxes[j]) || a == null || b == null || !Overlap(a, b, out Vector3 point, out Vector3 normal))
+                    float margin = trigger ? 0f : ContactDistance;
+                    if (!Touch(boxes[i], boxes[j], margin) || a == null || b == null || !Overlap(a, b, margin, out Vector3 point, out Vector3 normal))
                         continue;
                     var key = Key(a, b);
                     now[key] = trigger;
@@ -95,14 +101,14 @@ namespace UnityEngine
             s_Touching = now;
         }
 
-        static bool Touch(Bounds a, Bounds b)
+        static bool Touch(Bounds a, Bounds b, float margin)
         {
-            Vector3 d = a.center - b.center, e = a.extents + b.extents;
+            Vector3 d = a.center - b.center, e = a.extents + b.extents + Vector3.one * margin;
             return System.Math.Abs(d.x) <= e.x && System.Math.Abs(d.y) <= e.y && System.Math.Abs(d.z) <= e.z;
         }
 
         // Closest points of the two cores by alternating projection; the normal points from b towards a.
-        static bool Overlap(Collider a, Collider b, out Vector3 point, out Vector3 normal)
+        static bool Overlap(Collider a, Collider b, float margin, out Vector3 point, out Vector3 normal)
         {
             Vector3 q = b.CoreClosest(a.transform.position), p = a.CoreClosest(q);
             for (int k = 0; k < 16; k++)
@@ -112,7 +118,7 @@ namespace UnityEngine
             }
             float dist = (p - q).magnitude;
             point = normal = Vector3.zero;
-            if (dist > a.CoreRadius + b.CoreRadius)
+            if (dist > a.CoreRadius + b.CoreRadius + margin)
                 return false;
             if (dist > 1e-5f)
                 normal = (p - q) / dist;

@@ -56,6 +56,7 @@ public class SSHMenu : MonoBehaviour
     Vector3 m_starIconPosition;
     Text m_currentCoinLabel;
     Text m_currentPopularityCurrencyLabel;
+    SSHProgressDataModels.SSHPopularityInitialInfo m_popularityPenalty;
 
     void Awake()
     {
@@ -67,6 +68,7 @@ public class SSHMenu : MonoBehaviour
 
     void Start()
     {
+        SSHPopularityMNG.Instance.OnPopularityPenalty += OnPopularityPenalty;
         ShowLoading();
         PlayfabLogin();
         SSHSound.PlayIntroMusic();
@@ -140,6 +142,26 @@ public class SSHMenu : MonoBehaviour
         MapUI.Show(true, false, true);
         MapUI.PostMatch();
         SSHSound.PlayMapMusic(introMusic);
+        ShowPopularityPopup();
+    }
+
+    // A popularity penalty the server reports is shown on the map (at once, or when the map first shows).
+    void OnPopularityPenalty(SSHProgressDataModels.SSHPopularityInitialInfo info)
+    {
+        m_popularityPenalty = info;
+        if (MapUI != null)
+            ShowPopularityPopup();
+    }
+
+    // The penalty if there is one, else the likes that wait to be collected.
+    void ShowPopularityPopup()
+    {
+        SSHProgressDataModels.SSHCurrentPopularity reward = SSHPopularityMNG.Instance.CurrentPopularityReward;
+        if (m_popularityPenalty != null)
+            PopupLauncher.PopularityLostPopup(MapUI.Popup01).GetComponent<PopularityRangeLostGUI>().Show(m_popularityPenalty);
+        else if (reward != null && reward.TotalCurrencyEarn > 0)
+            PopupLauncher.PopularityCollectPopup(MapUI.Popup01).GetComponent<PopularityCurrencyCollectGUI>().Show(reward);
+        m_popularityPenalty = null;
     }
 
     static Canvas FindCanvas(string sceneName)

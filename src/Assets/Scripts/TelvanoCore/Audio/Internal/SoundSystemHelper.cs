@@ -4,10 +4,11 @@ using UnityEngine;
 
 namespace Telvano.TelvanoCore.Audio.Internal
 {
-    // Keeps the running sound events by id and runs the volume fades of the sound system.
+    // Keeps the running sound events by id and runs the volume fades of the sound system, one at a time per source.
     public class SoundSystemHelper : Singleton<SoundSystemHelper>
     {
         private readonly Dictionary<string, SoundEvent> m_events = new Dictionary<string, SoundEvent>();
+        private readonly Dictionary<AudioSource, Coroutine> m_fades = new Dictionary<AudioSource, Coroutine>();
 
         private void Awake()
         {
@@ -32,7 +33,9 @@ namespace Telvano.TelvanoCore.Audio.Internal
 
         public Coroutine FadeAudioSource(AudioSource source, float duration, float delay, float targetVolume, EasingType easing)
         {
-            return StartCoroutine(Fade(source, duration, delay, targetVolume, easing));
+            if (m_fades.TryGetValue(source, out Coroutine running))
+                StopCoroutine(running);
+            return m_fades[source] = StartCoroutine(Fade(source, duration, delay, targetVolume, easing));
         }
 
         private IEnumerator Fade(AudioSource source, float duration, float delay, float targetVolume, EasingType easing)
@@ -49,6 +52,7 @@ namespace Telvano.TelvanoCore.Audio.Internal
                 t = duration > 0f ? (Time.unscaledTime - start) / duration : 1f;
             }
             source.volume = targetVolume;
+            m_fades.Remove(source);
             if (targetVolume <= 0f)
                 SoundSystem.Instance.StopAudioSource(source);
         }

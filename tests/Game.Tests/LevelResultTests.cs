@@ -1,0 +1,247 @@
+using System.Linq;
+using Telvano.SS.Ball;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    // J07 (sequence and level result, miss, retry) and J08 (training level), played from the map with the player's swipes.
+    public class LevelResultTests : EngineTest
+    {
+        static readonly Vector3 IntoTheGoal = new Vector3(1.5f, 1f, 45.5f);
+        static readonly Vector3 WideOfThePost = new Vector3(4.3f, 1f, 45.5f);
+        static readonly Vector3 Target = new Vector3(0f, 1.5f, 44f);
+
+        public LevelResultTests()
+        {
+            LevelPlay.ClearEventListeners();
+        }
+
+        static void ShootAt(Vector3 target)
+        {
+            Assert.True(EngineLoop.RunUntil(LevelPlay.WaitingForSwipe, 30f));
+            LevelPlay.Swipe(BallController.Instance.CurrentBallPosition(), target);
+        }
+
+        static Transform MapLevelButton(int level)
+        {
+            return Object.FindObjectsOfType<LevelButtonGUI>().First(b => b.GetComponentInChildren<Text>().text == (level + 1).ToString()).transform;
+        }
+
+        static bool OnTheMap()
+        {
+            return SSHMenu.Instance.MapUI.MainNavigationCanvas.gameObject.activeSelf && !SSHMenu.Instance.IsLoading()
+                && !SceneManager.GetSceneByName("MatchGamePlay").isLoaded;
+        }
+
+        // J07: a goal in the level's last sequence saves the level's stars, shows the level-end popup with them; Home goes back to the map showing them.
+        [Fact]
+        public void GoalInTheLastSequenceSavesStarsAndShowsTheLevelEnd()
+        {
+            LevelPlay.SeedServer(SaveFolder, 16);
+            LevelPlay.BootWithLevelsCleared(-1);
+            LevelPlay.TapLevelThenPlay(0);
+
+            ShootAt(IntoTheGoal);
+            LevelEndGUI popup = null;
+            Assert.True(EngineLoop.RunUntil(() => (popup = Object.FindObjectOfType<LevelEndGUI>()) != null, 30f));
+            EngineLoop.Run(0.1f);
+
+            bool[] stars = Enumerable.Range(0, 3).Select(c => SSHProgressData.Instance.IsLevelChallengeCompleted(0, c)).ToArray();
+            Assert.True(SSHProgressData.Instance.IsLevelCleared(0));
+            Assert.True(stars[0]);
+            Assert.NotNull(LevelManager.Instance.LastLevelPlayfabResponse);
+            Assert.Equal(stars, new[] { "L", "M", "R" }.Select(s => popup.transform.Find("StarsContainer/ScoreStar" + (s == "L" ? "Left" : s == "M" ? "Middle" : "Right") + "/StarFull" + s).GetComponent<Image>().enabled));
+            Assert.Equal(Localization.Get("K_StandardGoals1"), popup.transform.Find("HeaderContainer/BaseMissions/MissionInfo01/Mission01").GetComponent<Text>().text);
+
+            Button[] buttons = popup.transform.Find("ContainerButtons").GetComponentsInChildren<Button>(true);
+            Button home = buttons.First(b => b.transform.Find("IconHome").gameObject.activeSelf);
+            Assert.True(EngineLoop.RunUntil(() => home.gameObject.activeInHierarchy, 20f));
+            home.Press();
+
+            Assert.True(EngineLoop.RunUntil(() => OnTheMap(), 15f));
+            EngineLoop.Run(3f);
+            Transform button = MapLevelButton(0);
+            Assert.Equal(stars, new[] { "StarLeft", "StarMiddle", "StarRight" }.Select(s => button.Find("Level/ContainerStars/" + s + "/StarFill").gameObject.activeSelf));
+            Assert.True(MapLevelButton(1).GetComponent<Button>().interactable);
+        }
+
+        // Plays the first sequence of the two-sequence level 3 into the goal, then waits for the second sequence's shot.
+        static void PlayLevelThreeToItsSecondShot(int randomSeedAtTheFail)
+        {
+            SCEvents.Subscribe(SCEvents.SCEventTypes.ReplayTimeStart, () => Random.InitState(randomSeedAtTheFail));
+            LevelPlay.TapLevelThenPlay(2);
+            ShootAt(IntoTheGoal);
+            Assert.True(EngineLoop.RunUntil(() => LevelManager.Instance.GetCurrentMinute() == 85 && LevelPlay.WaitingForSwipe(), 30f));
+        }
+
+        static Transform RetryOffer()
+        {
+            Transform offer = null;
+            Assert.True(EngineLoop.RunUntil(() => (offer = MatchUI.Popup01.Find("PopUpRewind(Clone)/ContainerPrefabs/ButtonRewind")) != null, 10f));
+            return offer;
+        }
+
+        // J07: a miss on the level's first shot has no retry offer: it costs one energy unit and the play starts again from the first gameplay sequence.
+        [Fact]
+        public void MissWithEnergyLeftCostsEnergyAndReplaysTheSequence()
+        {
+            LevelPlay.SeedServer(SaveFolder, 16);
+            LevelPlay.BootWithLevelsCleared(TutorialConfiguration.Instance.EnergyUnlockLevel);
+            int loads = 0;
+            SCEvents.Subscribe(SCEvents.SCEventTypes.SequenceLoaded, () => loads++);
+            LevelPlay.TapLevelThenPlay(0);
+
+            ShootAt(WideOfThePost);
+            Assert.True(EngineLoop.RunUntil(() => loads == 2, 20f));
+
+            Assert.Equal(15, SSHProgressData.Instance.EnergyUnits);
+            Assert.True(EngineLoop.RunUntil(LevelPlay.WaitingForSwipe, 30f));
+            Assert.Null(MatchUI.Popup01.Find("PopUpRewind(Clone)"));
+            Assert.Null(MatchUI.Popup02.GetComponentInChildren<ShopGUI>());
+        }
+
+        // Out of energy after the miss: the energy shop opens in the match; closed without buying, the level ends and the map comes back.
+        [Fact]
+        public void MissWithoutEnergyOpensTheEnergyShopThenEndsTheLevel()
+        {
+            LevelPlay.SeedServer(SaveFolder, 1);
+            LevelPlay.BootWithLevelsCleared(TutorialConfiguration.Instance.EnergyUnlockLevel);
+            int loads = 0;
+            SCEvents.Subscribe(SCEvents.SCEventTypes.SequenceLoaded, () => loads++);
+            LevelPlay.TapLevelThenPlay(0);
+
+            ShootAt(WideOfThePost);
+            ShopGUI shop = null;
+            Assert.True(EngineLoop.RunUntil(() => (shop = MatchUI.Popup02.GetComponentInChildren<ShopGUI>()) != null, 20f));
+            Assert.Equal(0, SSHProgressData.Instance.EnergyUnits);
+
+            shop.transform.parent.Find("ButtonClose").GetComponent<Button>().Press();
+
+            Assert.True(EngineLoop.RunUntil(() => OnTheMap(), 15f));
+            Assert.Equal(1, loads);
+            Assert.Equal(0, SSHProgressData.Instance.EnergyUnits);
+        }
+
+        // J07: a miss after the level's first shot offers the retry at its price; paid with coins, the play rewinds to the shot, and no energy is spent.
+        [Fact]
+        public void PaidRetryRewindsThePlayForCoins()
+        {
+            LevelPlay.SeedServer(SaveFolder, 16, 120);
+            LevelPlay.BootWithLevelsCleared(TutorialConfiguration.Instance.EnergyUnlockLevel);
+            bool rewound = false;
+            SCEvents.Subscribe(SCEvents.SCEventTypes.RetryRewindFinished, () => rewound = true);
+            PlayLevelThreeToItsSecondShot(1);
+
+            ShootAt(WideOfThePost);
+            Transform offer = RetryOffer();
+            Assert.True(offer.Find("PriceRewind").gameObject.activeSelf);
+            Assert.False(offer.Find("FreeSticker").gameObject.activeSelf);
+            Assert.Equal("10", offer.Find("PriceRewind/LabelValue").GetComponent<Text>().text);
+            offer.Find("CircleContainer").GetComponent<Button>().Press();
+
+            Assert.True(EngineLoop.RunUntil(() => rewound, 15f));
+            Assert.Equal(110, SSHProgressData.Instance.Coins);
+            Assert.Equal(16, SSHProgressData.Instance.EnergyUnits);
+            Assert.Null(MatchUI.Popup01.Find("PopUpRewind(Clone)"));
+            Assert.True(EngineLoop.RunUntil(LevelPlay.WaitingForSwipe, 15f));
+        }
+
+        // The free retry roll won: the offer shows Free! and the rewind costs no coins.
+        [Fact]
+        public void FreeRetryRewindsThePlayWithoutPaying()
+        {
+            LevelPlay.SeedServer(SaveFolder, 16, 120);
+            LevelPlay.BootWithLevelsCleared(TutorialConfiguration.Instance.EnergyUnlockLevel);
+            bool rewound = false;
+            SCEvents.Subscribe(SCEvents.SCEventTypes.RetryRewindFinished, () => rewound = true);
+            PlayLevelThreeToItsSecondShot(6);
+
+            ShootAt(WideOfThePost);
+            Transform offer = RetryOffer();
+            Assert.True(LevelManager.Instance.IsFreeRetry());
+            Assert.False(offer.Find("PriceRewind").gameObject.activeSelf);
+            Assert.Equal("Free!", offer.Find("FreeSticker/Text").GetComponent<Text>().text);
+            offer.Find("CircleContainer").GetComponent<Button>().Press();
+
+            Assert.True(EngineLoop.RunUntil(() => rewound, 15f));
+            Assert.Equal(120, SSHProgressData.Instance.Coins);
+            Assert.True(EngineLoop.RunUntil(LevelPlay.WaitingForSwipe, 15f));
+        }
+
+        // Without the coins for the retry, the coin shop opens over the offer and its countdown waits.
+        [Fact]
+        public void RetryWithoutCoinsOpensTheCoinShop()
+        {
+            LevelPlay.SeedServer(SaveFolder, 16, 5);
+            LevelPlay.BootWithLevelsCleared(TutorialConfiguration.Instance.EnergyUnlockLevel);
+            PlayLevelThreeToItsSecondShot(1);
+
+            ShootAt(WideOfThePost);
+            RetryOffer().Find("CircleContainer").GetComponent<Button>().Press();
+            float left = ReplayMNG.Instance.GetNormalizedRemainingTimeout();
+            EngineLoop.Run(6f);
+
+            Assert.NotNull(MatchUI.Popup02.GetComponentInChildren<ShopGUI>());
+            Assert.Equal(5, SSHProgressData.Instance.Coins);
+            Assert.Equal(left, ReplayMNG.Instance.GetNormalizedRemainingTimeout());
+            Assert.NotNull(MatchUI.Popup01.Find("PopUpRewind(Clone)"));
+        }
+
+        // J08: the training level gives a point per shot through the target: two of three shots make two stars and clear the level.
+        [Fact]
+        public void TrainingGivesAStarPerTargetHit()
+        {
+            LevelPlay.SeedServer(SaveFolder, 16);
+            LevelPlay.BootWithLevelsCleared(0);
+            int ready = 0;
+            SCEvents.Subscribe(SCEvents.SCEventTypes.BallReadyToLaunch, () => ready++);
+            LevelPlay.TapLevelThenPlay(1);
+
+            foreach (Vector3 target in new[] { Target, WideOfThePost, Target })
+            {
+                int shot = ready;
+                Assert.True(EngineLoop.RunUntil(() => ready > shot, 20f));
+                LevelPlay.Swipe(BallController.Instance.CurrentBallPosition(), target);
+            }
+            LevelEndGUI popup = null;
+            Assert.True(EngineLoop.RunUntil(() => (popup = Object.FindObjectOfType<LevelEndGUI>()) != null, 20f));
+            EngineLoop.Run(0.1f);
+
+            Assert.Equal(2, TrainingPlay.Instance.Score);
+            Assert.Equal(new[] { true, true, false }, Enumerable.Range(0, 3).Select(c => SSHProgressData.Instance.IsLevelChallengeCompleted(1, c)));
+            Assert.True(SSHProgressData.Instance.IsLevelCleared(1));
+            Assert.Equal(Localization.Get("K_Training"), popup.transform.Find("HeaderContainer/LeagueBase/LabelTextLeague").GetComponent<Text>().text);
+            Assert.True(popup.transform.Find("StarsContainer/ScoreStarMiddle/StarFullM").GetComponent<Image>().enabled);
+            Assert.False(popup.transform.Find("StarsContainer/ScoreStarRight/StarFullR").GetComponent<Image>().enabled);
+        }
+
+        // No target hit in the three shots: the training fails, with no star and the level not cleared.
+        [Fact]
+        public void TrainingWithoutHitsFails()
+        {
+            LevelPlay.SeedServer(SaveFolder, 16);
+            LevelPlay.BootWithLevelsCleared(0);
+            int ready = 0;
+            bool failed = false;
+            SCEvents.Subscribe(SCEvents.SCEventTypes.BallReadyToLaunch, () => ready++);
+            SCEvents.Subscribe(SCEvents.SCEventTypes.TrainingFail, () => failed = true);
+            LevelPlay.TapLevelThenPlay(1);
+
+            for (int i = 0; i < 3; i++)
+            {
+                int shot = ready;
+                Assert.True(EngineLoop.RunUntil(() => ready > shot, 20f));
+                LevelPlay.Swipe(BallController.Instance.CurrentBallPosition(), WideOfThePost);
+            }
+            Assert.True(EngineLoop.RunUntil(() => Object.FindObjectOfType<LevelEndGUI>() != null, 20f));
+
+            Assert.True(failed);
+            Assert.Equal(0, TrainingPlay.Instance.Score);
+            Assert.False(SSHProgressData.Instance.IsLevelChallengeCompleted(1, 0));
+            Assert.False(SSHProgressData.Instance.IsLevelCleared(1));
+        }
+    }
+}
