@@ -11,21 +11,8 @@ using Xunit;
 
 namespace Game.Tests
 {
-    public class CustomizationTests : EngineTest, System.IDisposable
+    public class CustomizationTests : EngineTest
     {
-        // The engine's reset forgets objects without destroying them; destroying them first lets cached instances (MEC, menus) go too.
-        public new void Dispose()
-        {
-            DestroyAll();
-            base.Dispose();
-        }
-
-        static void DestroyAll()
-        {
-            foreach (Transform root in Object.FindObjectsOfType<Transform>().Where(t => t.parent == null).ToArray())
-                Object.DestroyImmediate(root.gameObject);
-        }
-
         // The server's title: what the boot checks, the wallet, and the catalog (every personalization item at 100 likes;
         // two media actions for coins); with owned items, the device's account holding them. Its popularity CloudScript is not rebuilt:
         // ranks, popularity, rewards and collect times come back empty.
@@ -68,7 +55,6 @@ namespace Game.Tests
         static void Restart()
         {
             EngineLoop.Quit();
-            DestroyAll();
             EngineLoop.Reset();
         }
 

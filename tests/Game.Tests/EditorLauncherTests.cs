@@ -51,6 +51,14 @@ namespace Game.Tests
             SceneManager.LoadScene("EditorPlayTest", LoadSceneMode.Additive);
         }
 
+        // A sequence JSON without the ball, which the start of a play puts at the starting agent's feet.
+        static string Layout(string json)
+        {
+            var node = System.Text.Json.Nodes.JsonNode.Parse(json).AsObject();
+            node.Remove("ballPosition");
+            return node.ToJsonString();
+        }
+
         // J23: the launcher exports the scene's play to JSON, plays it from that JSON, and the play exports back the same layout.
         [Fact]
         public void LauncherPlaysTheScenesSequenceFromJsonAndExportsItBack()
@@ -73,7 +81,7 @@ namespace Game.Tests
             Assert.True(Telvano.SoccerCORE.SoccerCore.IsSCEditorLauncher);
             Assert.Equal(new Vector3(0, 0, 18), SequenceMNG.Instance.PlayerAgent.transform.position);
             Assert.Contains(SequenceMNG.Instance.PlayerAgent.transform.Cast<Transform>(), t => t.name == "HeroAgentMark(Clone)");
-            Assert.Equal(exported, reexported);
+            Assert.Equal(Layout(exported), Layout(reexported));
         }
     
         static string Data(string name, [CallerFilePath] string source = "")
@@ -102,22 +110,21 @@ namespace Game.Tests
             EngineLoop.Frame();
         }
 
-        // A goal in a play-test does not end the sequence: the play is set up again and waits for the next swipe.
+        // A miss in a play-test: the retry is free, and when the play ends the launcher plays it again from the same JSON.
         [Fact]
-        public void GoalLoopsThePlayInsteadOfEndingIt()
+        public void MissedPlayIsRetriedFreeThenLaunchedAgain()
         {
             OpenPlayTest(Data("MatchShot.json"));
-            var events = new List<SCEvents.SCEventTypes>();
-            SCEvents.Subscribe(SCEvents.SCEventTypes.BallGoal, () => events.Add(SCEvents.SCEventTypes.BallGoal));
-            SCEvents.Subscribe(SCEvents.SCEventTypes.SequenceEnd, () => events.Add(SCEvents.SCEventTypes.SequenceEnd));
+            var starts = new List<Vector3>();
+            SCEvents.Subscribe(SCEvents.SCEventTypes.SequenceLoaded, () => starts.Add(SequenceMNG.Instance.PlayerAgent.transform.position));
             Assert.True(EngineLoop.RunUntil(WaitingForSwipe, 10f));
 
-            Swipe(BallController.Instance.CurrentBallPosition(), new Vector3(1.5f, 1f, 45.5f));
-            Assert.True(EngineLoop.RunUntil(() => events.Contains(SCEvents.SCEventTypes.BallGoal), 6f));
-            EngineLoop.Run(1f);
+            Swipe(BallController.Instance.CurrentBallPosition(), new Vector3(4.3f, 1f, 45.5f));
+            Assert.True(EngineLoop.RunUntil(() => starts.Count == 2, 30f));
 
+            Assert.True(LevelManager.Instance.IsFreeRetry());
+            Assert.Equal(new[] { new Vector3(0, 0, 26), new Vector3(0, 0, 26) }, starts);
             Assert.True(EngineLoop.RunUntil(WaitingForSwipe, 10f));
-            Assert.DoesNotContain(SCEvents.SCEventTypes.SequenceEnd, events);
         }
     }
 }

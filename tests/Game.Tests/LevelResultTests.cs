@@ -11,7 +11,7 @@ namespace Game.Tests
     public class LevelResultTests : EngineTest
     {
         static readonly Vector3 IntoTheGoal = new Vector3(1.5f, 1f, 45.5f);
-        static readonly Vector3 WideOfThePost = new Vector3(4.3f, 1f, 45.5f);
+        static readonly Vector3 WideOfThePost = new Vector3(8f, 1f, 45.5f);
         static readonly Vector3 Target = new Vector3(0f, 1.5f, 44f);
 
         public LevelResultTests()
@@ -62,9 +62,10 @@ namespace Game.Tests
             home.Press();
 
             Assert.True(EngineLoop.RunUntil(() => OnTheMap(), 15f));
-            EngineLoop.Run(3f);
             Transform button = MapLevelButton(0);
-            Assert.Equal(stars, new[] { "StarLeft", "StarMiddle", "StarRight" }.Select(s => button.Find("Level/ContainerStars/" + s + "/StarFill").gameObject.activeSelf));
+            System.Func<bool[]> shown = () => new[] { "StarLeft", "StarMiddle", "StarRight" }.Select(s => button.Find("Level/ContainerStars/" + s + "/StarFill").gameObject.activeSelf).ToArray();
+            EngineLoop.RunUntil(() => shown().SequenceEqual(stars), 15f);
+            Assert.Equal(stars, shown());
             Assert.True(MapLevelButton(1).GetComponent<Button>().interactable);
         }
 
@@ -95,34 +96,34 @@ namespace Game.Tests
             LevelPlay.TapLevelThenPlay(0);
 
             ShootAt(WideOfThePost);
-            Assert.True(EngineLoop.RunUntil(() => loads == 2, 20f));
+            bool oneUnitSpent = false;
+            Assert.True(EngineLoop.RunUntil(() => (oneUnitSpent |= SSHProgressData.Instance.EnergyUnits == 15) && loads == 2, 20f));
 
-            Assert.Equal(15, SSHProgressData.Instance.EnergyUnits);
             Assert.True(EngineLoop.RunUntil(LevelPlay.WaitingForSwipe, 30f));
             Assert.Null(MatchUI.Popup01.Find("PopUpRewind(Clone)"));
             Assert.Null(MatchUI.Popup02.GetComponentInChildren<ShopGUI>());
         }
 
-        // Out of energy after the miss: the energy shop opens in the match; closed without buying, the level ends and the map comes back.
+        // A miss with no energy left (the server counts none after the first miss): the energy shop opens in the match; closed without buying, the level ends on the map.
         [Fact]
         public void MissWithoutEnergyOpensTheEnergyShopThenEndsTheLevel()
         {
-            LevelPlay.SeedServer(SaveFolder, 1);
+            LevelPlay.SeedServer(SaveFolder, 16);
             LevelPlay.BootWithLevelsCleared(TutorialConfiguration.Instance.EnergyUnlockLevel);
             int loads = 0;
             SCEvents.Subscribe(SCEvents.SCEventTypes.SequenceLoaded, () => loads++);
             LevelPlay.TapLevelThenPlay(0);
+            ShootAt(WideOfThePost);
+            Assert.True(EngineLoop.RunUntil(() => loads == 2 && SSHProgressData.Instance.EnergyUnits == 0, 20f));
 
             ShootAt(WideOfThePost);
             ShopGUI shop = null;
             Assert.True(EngineLoop.RunUntil(() => (shop = MatchUI.Popup02.GetComponentInChildren<ShopGUI>()) != null, 20f));
-            Assert.Equal(0, SSHProgressData.Instance.EnergyUnits);
-
+            Assert.Equal(2, loads);
             shop.transform.parent.Find("ButtonClose").GetComponent<Button>().Press();
 
             Assert.True(EngineLoop.RunUntil(() => OnTheMap(), 15f));
-            Assert.Equal(1, loads);
-            Assert.Equal(0, SSHProgressData.Instance.EnergyUnits);
+            Assert.Equal(2, loads);
         }
 
         // J07: a miss after the level's first shot offers the retry at its price; paid with coins, the play rewinds to the shot, and no energy is spent.

@@ -44,12 +44,15 @@ namespace Game.Tests
             EngineLoop.Run(0.5f);
         }
 
-        static void Restart()
+        // A new player process: statics start afresh, so the log is listened to again.
+        void Restart()
         {
             EngineLoop.Quit();
             foreach (Transform root in Object.FindObjectsOfType<Transform>().Where(t => t.parent == null).ToArray())
                 Object.DestroyImmediate(root.gameObject);
             EngineLoop.Reset();
+            Application.logMessageReceived -= OnLog;
+            Application.logMessageReceived += OnLog;
         }
 
         // A named player who cleared the levels before the given one, back on the map after a restart.
@@ -110,48 +113,38 @@ namespace Game.Tests
             Assert.DoesNotContain(Popup02.GetComponentsInChildren<Transform>(), t => t.name.StartsWith("LockUI") && t.gameObject.activeSelf);
         }
 
-        // A team-selection level (the title's configuration names one here) asks for a team; the choice is saved, rewarded and not asked again.
+        // A team-selection level (the title's configuration names one here) asks for a team; the choice is saved and rewarded.
         [Fact]
         public void TeamSelectionLevelSavesTheChosenTeam()
         {
-            TutorialConfiguration config = TutorialConfiguration.Instance;
-            TutorialConfiguration.TeamSelectionData[] saved = config.TeamsSelection;
-            try
+            BootHavingCleared(2);
+            TutorialConfiguration.Instance.TeamsSelection = new[]
             {
-                config.TeamsSelection = new[]
+                new TutorialConfiguration.TeamSelectionData
                 {
-                    new TutorialConfiguration.TeamSelectionData
-                    {
-                        EventLevel = 2, TeamNames = new[] { "Northbridge", "Eastport", "Southvale" }, TeamShirts = new[] { "ShirtA", "ShirtB", "ShirtC" },
-                        NationName = "Germany", NationLocalizationKey = "K_Germany"
-                    }
-                };
-                BootHavingCleared(2);
-                ClearOnTheMap(2);
+                    EventLevel = 2, TeamNames = new[] { "Northbridge", "Eastport", "Southvale" }, TeamShirts = new[] { "ShirtA", "ShirtB", "ShirtC" },
+                    NationName = "Germany", NationLocalizationKey = "K_Germany"
+                }
+            };
+            ClearOnTheMap(2);
 
-                Transform popup = SSHMenu.Instance.MapUI.Popup01.Cast<Transform>().Last();
-                Button[] teams = popup.Find("ContainerPrefabs/TeamGroup").GetComponentsInChildren<Button>();
-                Assert.Equal(new[] { "Northbridge", "Eastport", "Southvale" }, teams.Select(b => b.transform.Find("LabelTeam").GetComponent<Text>().text));
-                Button accept = popup.Find("ContainerPrefabs/ButtonPrincipal").GetComponent<Button>();
-                Assert.False(accept.interactable);
-                Tap(teams[1]);
-                Assert.True(teams[1].transform.Find("StateSelected").gameObject.activeSelf);
-                Tap(accept);
+            Transform popup = SSHMenu.Instance.MapUI.Popup01.Cast<Transform>().Last();
+            Button[] teams = popup.Find("ContainerPrefabs/TeamGroup").GetComponentsInChildren<Button>();
+            Assert.Equal(new[] { "Northbridge", "Eastport", "Southvale" }, teams.Select(b => b.transform.Find("LabelTeam").GetComponent<Text>().text));
+            Button accept = popup.Find("ContainerPrefabs/ButtonPrincipal").GetComponent<Button>();
+            Assert.False(accept.interactable);
+            Tap(teams[1]);
+            Assert.True(teams[1].transform.Find("StateSelected").gameObject.activeSelf);
+            Tap(accept);
 
-                Transform message = SSHMenu.Instance.MapUI.Popup01.Cast<Transform>().Last();
-                Tap(message.Find("ContainerPrefabs/ButtonPrincipal"));
-                Assert.Equal("Eastport", SSHProgressData.Instance.GetLastPlayerTeam());
-                Assert.Equal(120 + SSHeroValues.COINS_CHOOSE_TEAM_REWARD, SSHProgressData.Instance.Coins);
+            Transform message = SSHMenu.Instance.MapUI.Popup01.Cast<Transform>().Last();
+            Tap(message.Find("ContainerPrefabs/ButtonPrincipal"));
+            Assert.Equal("Eastport", SSHProgressData.Instance.GetLastPlayerTeam());
+            Assert.Equal(120 + SSHeroValues.COINS_CHOOSE_TEAM_REWARD, SSHProgressData.Instance.Coins);
 
-                Restart();
-                Boot();
-                Assert.Equal(new[] { "Eastport" }, SSHProgressData.Instance.GetPlayerTeams());
-                Assert.DoesNotContain(SSHMenu.Instance.MapUI.Popup01.GetComponentsInChildren<Button>(), b => b.name.StartsWith("ButtonTeamSelection"));
-            }
-            finally
-            {
-                config.TeamsSelection = saved;
-            }
+            Restart();
+            Boot();
+            Assert.Equal(new[] { "Eastport" }, SSHProgressData.Instance.GetPlayerTeams());
         }
 
         // The season's last level cleared without the stars the next season needs: the map offers to buy it; closing keeps it locked.

@@ -63,6 +63,13 @@ namespace Game.Tests
             return Time.timeScale == 0f && SSCamera.Instance.CurrentMode == CameraMode.INTERACTION;
         }
 
+        // The first level's shooter waits for the swipe; the player swipes from the ball into the goal.
+        internal static void ShootIntoGoal()
+        {
+            Assert.True(EngineLoop.RunUntil(WaitingForSwipe, 20f));
+            Swipe(BallController.Instance.CurrentBallPosition(), new Vector3(1.5f, 1f, 45.5f));
+        }
+
         static void Swipe(Vector3 worldFrom, Vector3 worldTo)
         {
             Camera camera = SSCamera.Instance.Camera;
@@ -96,8 +103,7 @@ namespace Game.Tests
             Assert.Equal("0-0", Label("ScoreMatch/BaseScore"));
             Assert.Equal("78'", Label("ScoreMatch/TimerContainer"));
 
-            Assert.True(EngineLoop.RunUntil(WaitingForSwipe, 20f));
-            Swipe(BallController.Instance.CurrentBallPosition(), new Vector3(1.5f, 1f, 45.5f));
+            ShootIntoGoal();
             Assert.Equal(CameraMode.GOAL, SSCamera.Instance.CurrentMode);
             Assert.Same(BallController.Instance.Ball.transform, SSCamera.Instance.CameraTarget.Target);
 

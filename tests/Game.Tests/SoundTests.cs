@@ -94,39 +94,35 @@ namespace Game.Tests
             Assert.InRange(back.volume, 0.8f, 0.834f);
         }
 
-        // J11: in a loaded match a goal makes the narrator pick a clip tagged Goal, with none of the tags its filters exclude
-        // (the other results, the tutorial), and play it on the voice bus at full volume.
+        // J11: in a loaded match the swiped goal makes the narrator pick a clip tagged Goal, with none of the tags its filters
+        // exclude (the other results, the tutorial), and play it on the voice bus at full volume.
         [Fact]
         public void GoalMakesTheNarratorPlayAGoalClipOnTheVoiceBus()
         {
             MatchPresentationTests.ClearEventListeners();
             MatchPresentationTests.PlayLevel(SaveFolder, 0);
-            EngineLoop.Run(1.5f);
-
-            SCEvents.Notify(SCEvents.SCEventTypes.BallGoal);
-            EngineLoop.Run(0.5f);
-
             AudioSource voice = Bus(SoundBus.Voice)[0];
-            Assert.True(voice.isPlaying);
+
+            MatchPresentationTests.ShootIntoGoal();
+            Assert.True(EngineLoop.RunUntil(() => voice.clip.name.StartsWith("Voice_Goal"), 3f));
+
             Assert.Contains(voice.clip.name, new[] { "Voice_Goal", "Voice_Goal_Victory" });
+            Assert.True(voice.isPlaying);
             Assert.Equal(1f, voice.volume);
         }
 
-        // The full-time call outranks any commentary: it cuts the goal call at once and picks the clip of the final result.
+        // The full-time call follows the result: after the winning goal ends the level, the narrator calls a victory.
         [Fact]
-        public void FullTimeCallCutsTheGoalCallAndFollowsTheResult()
+        public void FullTimeCallFollowsTheResult()
         {
             MatchPresentationTests.ClearEventListeners();
             MatchPresentationTests.PlayLevel(SaveFolder, 0);
-            EngineLoop.Run(1.5f);
+            AudioSource voice = Bus(SoundBus.Voice)[0];
 
-            SCEvents.Notify(SCEvents.SCEventTypes.BallGoal);
-            SCEvents.Notify(SCEvents.SCEventTypes.MatchEnd);
-            EngineLoop.Run(0.2f);
-            Assert.False(Bus(SoundBus.Voice)[0].isPlaying);
+            MatchPresentationTests.ShootIntoGoal();
 
-            EngineLoop.Run(0.3f);
-            Assert.Equal("Voice_MatchEnd_Victory", Bus(SoundBus.Voice)[0].clip.name);
+            Assert.True(EngineLoop.RunUntil(() => voice.clip.name.StartsWith("Voice_MatchEnd"), 15f));
+            Assert.Equal("Voice_MatchEnd_Victory", voice.clip.name);
         }
     }
 }

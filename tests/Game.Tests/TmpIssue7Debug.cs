@@ -65,11 +65,34 @@ namespace Game.Tests
         [Fact]
         public void Level1()
         {
-            Call("Launch", "../../../src/Resources/Sequences/Level001_Play01.json", SoccerCore.SCSequenceType.PlayerGamePlay, SoccerCore.SCSequenceDifficulty.NORMAL);
+            Call("Launch", System.Environment.GetEnvironmentVariable("I7L1") ?? "../../../src/Resources/Sequences/Level001_Play01.json", SoccerCore.SCSequenceType.PlayerGamePlay, SoccerCore.SCSequenceDifficulty.NORMAL);
             TmpIssue7Counter.Out = o.WriteLine;
             EngineLoop.RunUntil(() => BallController.Instance != null, 1f);
             BallController.Instance.Ball.gameObject.AddComponent<TmpIssue7Counter>();
             for (int i = 0; i < 40; i++) { EngineLoop.Run(0.1f); State(); if (AIManager.Instance != null) o.WriteLine("withball=" + (AIManager.Instance.AgentWithBall == null ? "-" : AIManager.Instance.AgentWithBall.name)); }
+        }
+
+        [Fact]
+        public void Flow()
+        {
+            LevelPlay.ClearEventListeners();
+            LevelPlay.SeedServer(SaveFolder, 16);
+            LevelPlay.BootToMap();
+            LevelPlay.TapLevelThenPlay(0);
+            for (int i = 0; i < 60; i++) { EngineLoop.Run(0.5f); State(); if (AIManager.Instance != null) o.WriteLine("withball=" + (AIManager.Instance.AgentWithBall == null ? "-" : AIManager.Instance.AgentWithBall.name) + " cam=" + (SSCamera.Instance == null ? "-" : SSCamera.Instance.CurrentMode.ToString())); }
+        }
+
+        [Fact]
+        public void Flow2()
+        {
+            LevelPlay.ClearEventListeners();
+            LevelPlay.SeedServer(SaveFolder, 16);
+            LevelPlay.BootToMap();
+            LevelPlay.TapLevelThenPlay(0);
+            Assert.True(EngineLoop.RunUntil(LevelPlay.WaitingForSwipe, 30f));
+            o.WriteLine("SWIPE");
+            LevelPlay.Swipe(BallController.Instance.CurrentBallPosition(), new Vector3(float.Parse(System.Environment.GetEnvironmentVariable("I7X") ?? "8"), 1f, 45.5f));
+            for (int i = 0; i < 30; i++) { EngineLoop.Run(0.2f); State(); }
         }
 
         [Fact]

@@ -80,8 +80,9 @@ namespace Game.Tests
             LevelPlay.SeedServer(SaveFolder, 16);
             LevelPlay.BootWithLevelsCleared(TutorialConfiguration.Instance.EnergyUnlockLevel);
             Assert.False(SSHFlow.EnergyTutorialAlreadyShowed());
-            int loads = 0;
+            int loads = 0, ends = 0;
             SCEvents.Subscribe(SCEvents.SCEventTypes.SequenceLoaded, () => loads++);
+            SCEvents.Subscribe(SCEvents.SCEventTypes.SequenceEnd, () => ends++);
             LevelPlay.TapLevelThenPlay(0);
 
             ShootAt(WideOfThePost);
@@ -99,8 +100,8 @@ namespace Game.Tests
             Assert.True(BallController.Instance.BallSwipe.m_SwipeTrail.enabled);
 
             ShootAt(WideOfThePost);
-            Assert.True(EngineLoop.RunUntil(() => loads == 3, 20f));
-            EngineLoop.Run(1f);
+            Assert.True(EngineLoop.RunUntil(() => ends == 2, 20f));
+            EngineLoop.Run(2f);
             Assert.Null(EnergyTutorial());
 
             LevelPlay.Restart();
