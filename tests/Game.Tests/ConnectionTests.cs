@@ -7,19 +7,8 @@ using Xunit;
 
 namespace Game.Tests
 {
-    public class ConnectionTests : EngineTest, System.IDisposable
+    public class ConnectionTests : EngineTest
     {
-        public ConnectionTests()
-        {
-            StandInServer.Unavailable = false;
-        }
-
-        public new void Dispose()
-        {
-            StandInServer.Unavailable = false;
-            base.Dispose();
-        }
-
         static Transform PopupLayer()
         {
             return GameObject.Find("GlobalCanvas").transform.Find("PopUpLayers/PopUp02");

@@ -10,31 +10,8 @@ using Xunit;
 
 namespace Game.Tests
 {
-    public class EditorLauncherTests : EngineTest, System.IDisposable
+    public class EditorLauncherTests : EngineTest
     {
-        public EditorLauncherTests()
-        {
-            ClearEventListeners();
-        }
-
-        // The launcher registers itself and its event listeners statically: they go with the play-test, as when the editor stops playing.
-        public new void Dispose()
-        {
-            foreach (Transform root in Object.FindObjectsOfType<Transform>().Where(t => t.parent == null).ToArray())
-                Object.DestroyImmediate(root.gameObject);
-            ClearEventListeners();
-            base.Dispose();
-        }
-
-        static void ClearEventListeners()
-        {
-            foreach (SCEvents.SCEventTypes type in System.Enum.GetValues(typeof(SCEvents.SCEventTypes)))
-            {
-                SCEvents.Subscribe(type, () => { });
-                SCEvents.ClearEvent(type);
-            }
-        }
-
         // The scenes a designer has open for a play-test: the global scene, the gameplay scene with a play laid out in it, and the launcher's.
         void OpenPlayTest(string sequence)
         {

@@ -85,7 +85,7 @@ namespace Game.Tests
             return offer;
         }
 
-        // J07: a miss on the level's first shot has no retry offer: it costs one energy unit and the play starts again from the first gameplay sequence.
+        // J07: a miss on the level's first shot has no retry offer: it costs one energy unit (the first time with the energy tutorial) and the play starts again.
         [Fact]
         public void MissWithEnergyLeftCostsEnergyAndReplaysTheSequence()
         {
@@ -102,6 +102,7 @@ namespace Game.Tests
             Assert.True(EngineLoop.RunUntil(LevelPlay.WaitingForSwipe, 30f));
             Assert.Null(MatchUI.Popup01.Find("PopUpRewind(Clone)"));
             Assert.Null(MatchUI.Popup02.GetComponentInChildren<ShopGUI>());
+            Assert.Equal(Localization.Get("K_EnergyTutorial"), MatchUI.Popup01.Find("PopUpMessage(Clone)/ContainerPrefabs/LabelInfo").GetComponent<Text>().text);
         }
 
         // A miss with no energy left (the server counts none after the first miss): the energy shop opens in the match; closed without buying, the level ends on the map.
@@ -115,12 +116,13 @@ namespace Game.Tests
             LevelPlay.TapLevelThenPlay(0);
             ShootAt(WideOfThePost);
             Assert.True(EngineLoop.RunUntil(() => loads == 2 && SSHProgressData.Instance.EnergyUnits == 0, 20f));
+            MatchUI.Popup01.Find("PopUpMessage(Clone)/ContainerPrefabs/ButtonPrincipal").GetComponent<Button>().Press();
 
             ShootAt(WideOfThePost);
             ShopGUI shop = null;
             Assert.True(EngineLoop.RunUntil(() => (shop = MatchUI.Popup02.GetComponentInChildren<ShopGUI>()) != null, 20f));
             Assert.Equal(2, loads);
-            shop.transform.parent.Find("ButtonClose").GetComponent<Button>().Press();
+            shop.transform.Find("ButtonClose").GetComponent<Button>().Press();
 
             Assert.True(EngineLoop.RunUntil(() => OnTheMap(), 15f));
             Assert.Equal(2, loads);

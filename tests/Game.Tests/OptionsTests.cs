@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using Telvano.TelvanoCore.Audio;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -11,28 +10,8 @@ using Xunit;
 
 namespace Game.Tests
 {
-    public class OptionsTests : EngineTest, System.IDisposable
+    public class OptionsTests : EngineTest
     {
-        public OptionsTests()
-        {
-            FreshProcess();
-        }
-
-        public new void Dispose()
-        {
-            FreshProcess();
-            base.Dispose();
-        }
-
-        // The options live in statics, which a new run of the player starts without.
-        static void FreshProcess()
-        {
-            Localization.language = "English";
-            typeof(Options).GetField("m_languageIndex", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, 0);
-            typeof(Options).GetField("m_FXVolume", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, 1f);
-            typeof(Options).GetField("m_musicVolume", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, 1f);
-        }
-
         void SeedServer()
         {
             Directory.CreateDirectory(SaveFolder);
@@ -107,7 +86,6 @@ namespace Game.Tests
             Assert.True(popup == null);
 
             Restart();
-            FreshProcess();
             Boot();
 
             Assert.Equal(-12.04f, Mixer(SoundBus.Sfx), 2);
@@ -138,7 +116,6 @@ namespace Game.Tests
             Assert.True(EngineLoop.RunUntil(() => SSHMenu.Instance != null && SSHMenu.Instance.MapUI != null && !SSHMenu.Instance.IsLoading(), 15f));
 
             Restart();
-            FreshProcess();
             Boot();
             Assert.Equal("Spanish", Localization.language);
             Assert.Equal(Localization.Get("K_Settings"), OpenSettings().Find("ContainerPrefabs/HeaderBase/Base/LabelHeader").GetComponent<Text>().text);

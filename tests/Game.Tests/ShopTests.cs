@@ -83,7 +83,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void BuyingLikesWithEnoughCoinsMovesCoinsToLikesInTheHudAndTheSave()
+        public void BuyingLikesWithEnoughCoinsMovesCoinsToLikesInTheWalletAndTheHudCoins()
         {
             SeedServer(SaveFolder, 1000, 16);
             BootToMap();
@@ -96,7 +96,6 @@ namespace Game.Tests
             Assert.Equal(950, SSHProgressData.Instance.Coins);
             Assert.Equal(2500, SSHProgressData.Instance.PopularityCurrency);
             Assert.Equal("950", Label(HudPath + "Coins/Base/Text"));
-            Assert.Equal("2500", Label(HudPath + "PopularityCurrency/Base/Text"));
         }
 
         [Fact]

@@ -26,8 +26,15 @@ namespace Game.Tests
             LevelPlay.TapLevelThenPlay(0);
             o.WriteLine("energy after " + SSHProgressData.Instance.EnergyUnits + " shop=" + (SSHMenu.Instance.MapUI.Bubble02.GetComponentInChildren<ShopGUI>() != null) + " launched=" + LevelManager.Instance.GetLaunchedLevelIndex());
             o.WriteLine("swipe1 " + EngineLoop.RunUntil(LevelPlay.WaitingForSwipe, 30f) + " t=" + Time.unscaledTime);
-            LevelPlay.Swipe(BallController.Instance.CurrentBallPosition(), new Vector3(7f, 1f, 45.5f));
-            for (int i = 0; i < 12; i++)
+            { var b1 = BallController.Instance.BallSwipe; o.WriteLine("state1 init=" + SSCamera.Instance.Initialized + " mode=" + SSCamera.Instance.CurrentMode + " shootEn=" + b1.ShootEnabled + " valid=" + b1.ValidSwipInit + " trail=" + b1.m_SwipeTrail.enabled + " ball=" + BallController.Instance.CurrentBallPosition() + " cam=" + SSCamera.Instance.Camera.transform.position); }
+            LevelPlay.Swipe(BallController.Instance.CurrentBallPosition(), new Vector3(8f, 1f, 45.5f));
+            bool last = true;
+            o.WriteLine("swipe2 " + EngineLoop.RunUntil(() => { bool en = BallController.Instance != null && BallController.Instance.BallSwipe.m_SwipeTrail.enabled; if (en != last) { o.WriteLine("TRAIL " + en + " t=" + Time.unscaledTime); last = en; } return SSHProgressData.Instance.EnergyUnits == 0 && LevelPlay.WaitingForSwipe(); }, 30f) + " t=" + Time.unscaledTime);
+            var bs = BallController.Instance.BallSwipe;
+            o.WriteLine("state init=" + SSCamera.Instance.Initialized + " mode=" + SSCamera.Instance.CurrentMode + " shootEn=" + bs.ShootEnabled + " valid=" + bs.ValidSwipInit + " trail=" + bs.m_SwipeTrail.enabled + " trailActive=" + bs.m_SwipeTrail.gameObject.activeInHierarchy + " playing=" + ReplayMNG.Instance.Playing + " ball=" + BallController.Instance.CurrentBallPosition() + " cam=" + SSCamera.Instance.Camera.transform.position);
+            LevelPlay.Swipe(BallController.Instance.CurrentBallPosition(), new Vector3(8f, 1f, 45.5f));
+            o.WriteLine("state init=" + SSCamera.Instance.Initialized + " mode=" + SSCamera.Instance.CurrentMode + " shootEn=" + bs.ShootEnabled + " valid=" + bs.ValidSwipInit + " trail=" + bs.m_SwipeTrail.enabled);
+            for (int i = 0; i < 4; i++)
             {
                 EngineLoop.Run(0.5f);
                 if (SequenceMNG.Instance != null && SequenceMNG.Instance.PlayerAgent != null) { var a = SequenceMNG.Instance.PlayerAgent.GetComponent<Telvano.SS.AI.Agent>(); var awb = Telvano.SS.AI.AIManager.Instance.AgentWithBall; o.WriteLine(" player=" + a.CurrentAgentStatus + " pos=" + a.transform.position + " withBall=" + (awb == null ? "-" : awb.name) + " ball=" + BallController.Instance.Ball.MovementMode + " " + BallController.Instance.Ball.transform.position + " cam=" + SSCamera.Instance.CurrentMode); }

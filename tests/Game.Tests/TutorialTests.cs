@@ -17,7 +17,6 @@ namespace Game.Tests
 
         public TutorialTests()
         {
-            LevelPlay.ClearEventListeners();
             Application.logMessageReceived += OnLog;
         }
 

@@ -6,26 +6,8 @@ using Xunit;
 
 namespace Game.Tests
 {
-    public class TweenTests : EngineTest, System.IDisposable
+    public class TweenTests : EngineTest
     {
-        public TweenTests()
-        {
-            ClearSequenceLoaded();
-        }
-
-        public new void Dispose()
-        {
-            ClearSequenceLoaded();
-            base.Dispose();
-        }
-
-        // Tweens listen to SequenceLoaded on a static bus: drop the listeners of other runs' objects.
-        static void ClearSequenceLoaded()
-        {
-            SCEvents.Subscribe(SCEvents.SCEventTypes.SequenceLoaded, () => { });
-            SCEvents.ClearEvent(SCEvents.SCEventTypes.SequenceLoaded);
-        }
-
         // J24: a tween added as the sequence loader adds it starts on SequenceLoaded, moves From -> To over Duration and fires its end.
         [Fact]
         public void PositionTweenStartsOnSequenceLoadedAndReachesTo()
