@@ -78,11 +78,7 @@ static class Program
 
     static void Tap(string path)
     {
-        GameObject target = Find(path);
-        var data = new PointerEventData(EventSystem.current) { position = Vector2.zero };
-        ExecuteEvents.Execute<IPointerDownHandler>(target, data, (h, d) => h.OnPointerDown((PointerEventData)d));
-        ExecuteEvents.Execute<IPointerUpHandler>(target, data, (h, d) => h.OnPointerUp((PointerEventData)d));
-        ExecuteEvents.Execute<IPointerClickHandler>(target, data, (h, d) => h.OnPointerClick((PointerEventData)d));
+        ExecuteEvents.Tap(Find(path), Vector2.zero);
     }
 
     static void Swipe(Vector3 from, Vector3 to)
