@@ -36,7 +36,7 @@ namespace Game.Tests
                 && !SceneManager.GetSceneByName("MatchGamePlay").isLoaded;
         }
 
-        // J07: a goal in the level's last sequence saves the level's stars, shows the level-end popup with them; Home goes back to the map showing them.
+        // J07: a goal in the level's last sequence saves the level's stars (kept across a restart) and shows the level-end popup with them; Home goes back to the map showing them.
         [Fact]
         public void GoalInTheLastSequenceSavesStarsAndShowsTheLevelEnd()
         {
@@ -53,7 +53,7 @@ namespace Game.Tests
             Assert.True(SSHProgressData.Instance.IsLevelCleared(0));
             Assert.True(stars[0]);
             Assert.NotNull(LevelManager.Instance.LastLevelPlayfabResponse);
-            Assert.Equal(stars, new[] { "L", "M", "R" }.Select(s => popup.transform.Find("StarsContainer/ScoreStar" + (s == "L" ? "Left" : s == "M" ? "Middle" : "Right") + "/StarFull" + s).GetComponent<Image>().enabled));
+            Assert.Equal(stars, new[] { "Left/StarFullL", "Middle/StarFullM", "Right/StarFullR" }.Select(s => popup.transform.Find("StarsContainer/ScoreStar" + s).GetComponent<Image>().enabled));
             Assert.Equal(Localization.Get("K_StandardGoals1"), popup.transform.Find("HeaderContainer/BaseMissions/MissionInfo01/Mission01").GetComponent<Text>().text);
 
             Button[] buttons = popup.transform.Find("ContainerButtons").GetComponentsInChildren<Button>(true);
@@ -67,9 +67,14 @@ namespace Game.Tests
             EngineLoop.RunUntil(() => shown().SequenceEqual(stars), 15f);
             Assert.Equal(stars, shown());
             Assert.True(MapLevelButton(1).GetComponent<Button>().interactable);
+
+            LevelPlay.Restart();
+            LevelPlay.BootToMap();
+            Assert.Equal(stars, Enumerable.Range(0, 3).Select(c => SSHProgressData.Instance.IsLevelChallengeCompleted(0, c)));
         }
 
         // Plays the first sequence of the two-sequence level 3 into the goal, then waits for the second sequence's shot.
+        // The engine's random generator is seeded when the retry window opens, just before the free retry roll.
         static void PlayLevelThreeToItsSecondShot(int randomSeedAtTheFail)
         {
             SCEvents.Subscribe(SCEvents.SCEventTypes.ReplayTimeStart, () => Random.InitState(randomSeedAtTheFail));
@@ -221,7 +226,7 @@ namespace Game.Tests
             Assert.False(popup.transform.Find("StarsContainer/ScoreStarRight/StarFullR").GetComponent<Image>().enabled);
         }
 
-        // No target hit in the three shots: the training fails, with no star and the level not cleared.
+        // No target hit in the three shots: the training fails, with no star and the level not cleared; Retry on the level end plays it again.
         [Fact]
         public void TrainingWithoutHitsFails()
         {
@@ -239,12 +244,25 @@ namespace Game.Tests
                 Assert.True(EngineLoop.RunUntil(() => ready > shot, 20f));
                 LevelPlay.Swipe(BallController.Instance.CurrentBallPosition(), WideOfThePost);
             }
-            Assert.True(EngineLoop.RunUntil(() => Object.FindObjectOfType<LevelEndGUI>() != null, 20f));
+            LevelEndGUI popup = null;
+            Assert.True(EngineLoop.RunUntil(() => (popup = Object.FindObjectOfType<LevelEndGUI>()) != null, 20f));
+            EngineLoop.Run(0.1f);
 
             Assert.True(failed);
             Assert.Equal(0, TrainingPlay.Instance.Score);
             Assert.False(SSHProgressData.Instance.IsLevelChallengeCompleted(1, 0));
             Assert.False(SSHProgressData.Instance.IsLevelCleared(1));
+
+            Button retry = popup.transform.Find("ContainerButtons").GetComponentsInChildren<Button>(true).First(b => b.transform.Find("IconReplay").gameObject.activeSelf);
+            Assert.True(EngineLoop.RunUntil(() => retry.gameObject.activeInHierarchy, 20f));
+            TrainingPlay before = TrainingPlay.Instance;
+            retry.Press();
+            Assert.True(EngineLoop.RunUntil(() => TrainingPlay.Instance != null && TrainingPlay.Instance != before, 20f));
+            bool readyAgain = false;
+            SCEvents.Subscribe(SCEvents.SCEventTypes.BallReadyToLaunch, () => readyAgain = true);
+            Assert.True(EngineLoop.RunUntil(() => readyAgain, 20f));
+            Assert.Null(Object.FindObjectOfType<LevelEndGUI>());
+            Assert.Equal(1, LevelManager.Instance.GetLaunchedLevelIndex());
         }
     }
 }
