@@ -1,8 +1,5 @@
-using System.IO;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.EventSystems;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -10,31 +7,6 @@ namespace Game.Tests
 {
     public class BootTests : EngineTest
     {
-        // What the server gives every player: the title data the boot checks and the starting wallet.
-        void SeedServer()
-        {
-            Directory.CreateDirectory(SaveFolder);
-            File.WriteAllText(Path.Combine(SaveFolder, "PlayFabStandIn.json"),
-                "{\"TitleData\":{\"IOS_VERSION\":\"1.0.0\",\"ANDROID_VERSION\":\"1.0.0\"},\"VirtualCurrencyDefaults\":{\"CO\":120,\"PO\":35,\"EN\":16}}");
-        }
-
-        static void Boot()
-        {
-            SceneManager.LoadScene(SSHeroValues.GLOBAL_SCENE_NAME);
-            EngineLoop.Frame();
-            Assert.True(EngineLoop.RunUntil(() => SSHMenu.Instance.MapUI != null && !SSHMenu.Instance.IsLoading(), 15f));
-            EngineLoop.Run(0.5f);
-        }
-
-        // Quit and start the player again: every object goes, the save stays on disk.
-        static void Restart()
-        {
-            EngineLoop.Quit();
-            foreach (Transform root in Object.FindObjectsOfType<Transform>().Where(t => t.parent == null).ToArray())
-                Object.DestroyImmediate(root.gameObject);
-            EngineLoop.Reset();
-        }
-
         static Transform Navigation(string path)
         {
             return GameObject.Find("MainNavigationCanvas").transform.Find(path);
@@ -43,12 +15,6 @@ namespace Game.Tests
         static string Hud(string currency)
         {
             return Navigation("HUD/CurrencyBar/CurrenciesLayout/" + currency + "/Base/Text").GetComponent<Text>().text;
-        }
-
-        static void Tap(Transform target)
-        {
-            ExecuteEvents.Execute(target.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
-            EngineLoop.Run(0.2f);
         }
 
         // A level button's state as the map shows it: current, left (some stars), full or locked, then its stars.
@@ -64,7 +30,7 @@ namespace Game.Tests
         public void BootShowsTheMapAsSavedAndKeepsItAcrossARestart()
         {
             SeedServer();
-            Boot();
+            BootToMap();
 
             Assert.True(PlayfabManager.Instance.LoggedIn);
             Assert.Equal("1.0.0", SSHeroValues.IOS_VERSION);
@@ -90,7 +56,7 @@ namespace Game.Tests
             progress.MarkEnergyTutorialShown();
 
             Restart();
-            Boot();
+            BootToMap();
 
             Assert.Equal("06", Hud("TotalStars"));
             Assert.Equal("120", Hud("Coins"));

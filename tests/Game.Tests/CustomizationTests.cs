@@ -4,7 +4,6 @@ using Telvano;
 using Telvano.SoccerCORE;
 using Telvano.CharacterCustomization;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
@@ -16,7 +15,7 @@ namespace Game.Tests
         // The server's title: what the boot checks, the wallet, and the catalog (every personalization item at 100 likes;
         // two media actions for coins); with owned items, the device's account holding them. Its popularity CloudScript is not rebuilt:
         // ranks, popularity, rewards and collect times come back empty.
-        void SeedServer(int likes, params string[] owned)
+        void SeedServerWithCatalog(int likes, params string[] owned)
         {
             string[] catalog = CharacterCustomization.Instance.Items.Select(item => Item(item.ID, "Personalization", "\"PO\":100", null))
                 .Concat(new[]
@@ -24,25 +23,14 @@ namespace Game.Tests
                     Item("MediaAction1", "PopularityConsumible", "\"CO\":60", "{\"Bonus\":0.25}"),
                     Item("MediaAction2", "PopularityConsumible", "\"CO\":500", "{\"Bonus\":0.5}")
                 }).ToArray();
-            string wallet = "{\"CO\":100,\"PO\":" + likes + ",\"EN\":16}";
             string account = owned.Length == 0 ? "" : ",\"Accounts\":[{\"PlayFabId\":\"DEVICEPLAYER\",\"AndroidDeviceId\":\"" + SystemInfo.deviceUniqueIdentifier
-                + "\",\"Inventory\":[" + string.Join(",", owned.Select((id, i) => "{\"ItemId\":\"" + id + "\",\"ItemInstanceId\":\"" + i + "\"}")) + "],\"VirtualCurrency\":" + wallet + "}]";
-            Directory.CreateDirectory(SaveFolder);
-            File.WriteAllText(Path.Combine(SaveFolder, "PlayFabStandIn.json"),
-                "{\"TitleData\":{\"IOS_VERSION\":\"1.0.0\",\"ANDROID_VERSION\":\"1.0.0\"},\"VirtualCurrencyDefaults\":" + wallet + ",\"Catalog\":[" + string.Join(",", catalog) + "]" + account + "}");
+                + "\",\"Inventory\":[" + string.Join(",", owned.Select((id, i) => "{\"ItemId\":\"" + id + "\",\"ItemInstanceId\":\"" + i + "\"}")) + "],\"VirtualCurrency\":" + Wallet(100, likes, 16) + "}]";
+            SeedServer(100, likes, 16, catalogAndAccounts: "\"Catalog\":[" + string.Join(",", catalog) + "]" + account);
         }
 
         static string Item(string id, string itemClass, string price, string customData)
         {
             return "{\"ItemId\":\"" + id + "\",\"ItemClass\":\"" + itemClass + "\",\"VirtualCurrencyPrices\":{" + price + "},\"CustomData\":" + System.Text.Json.JsonSerializer.Serialize(customData) + "}";
-        }
-
-        static void Boot()
-        {
-            SceneManager.LoadScene(SSHeroValues.GLOBAL_SCENE_NAME);
-            EngineLoop.Frame();
-            Assert.True(EngineLoop.RunUntil(() => SSHMenu.Instance.MapUI != null && !SSHMenu.Instance.IsLoading(), 15f));
-            EngineLoop.Run(0.5f);
         }
 
         static Transform Selection(string path)
@@ -51,30 +39,17 @@ namespace Game.Tests
                 .First(root => root.name == "CharacterSelectionCanvas").transform.Find("SelectNationalityScreen/SelectNationalityScreen/" + path);
         }
 
-        // Quit and start the player again: every object goes, the save stays on disk.
-        static void Restart()
-        {
-            EngineLoop.Quit();
-            EngineLoop.Reset();
-        }
-
         static Transform Navigation(string path)
         {
             return GameObject.Find("MainNavigationCanvas").transform.Find(path);
         }
 
-        static void Press(Transform button)
-        {
-            button.GetComponent<Button>().Press();
-            EngineLoop.Run(0.2f);
-        }
-
         // The business tab, then one of its buttons.
         static void OpenBusiness(string button)
         {
-            ExecuteEvents.Execute(Navigation("TabsNavigation/BusinessTab").gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
-            EngineLoop.Run(0.5f);
-            Press(Navigation("Pages/Tabs/Content/BusinessCanvas/Grid/" + button));
+            Tap(Navigation("TabsNavigation/BusinessTab"));
+            EngineLoop.Run(0.3f);
+            Tap(Navigation("Pages/Tabs/Content/BusinessCanvas/Grid/" + button));
             EngineLoop.Run(0.5f);
         }
 
@@ -99,8 +74,8 @@ namespace Game.Tests
         [Fact]
         public void NewPlayerPicksCharacterNationAndNameThenReachesTheMap()
         {
-            SeedServer(0);
-            Boot();
+            SeedServerWithCatalog(0);
+            BootToMap();
             SSHProgressData.Instance.SetLevelCleared(0);
             SSHMenu.Instance.LoadMenu(false, false);
             Assert.True(EngineLoop.RunUntil(() => SceneManager.GetSceneByName(SoccerCore.CharacterSelectionScene).isLoaded && !SSHMenu.Instance.IsLoading(), 5f));
@@ -139,28 +114,28 @@ namespace Game.Tests
         [Fact]
         public void OwnedItemIsEquippedColouredAndSaved()
         {
-            SeedServer(300, CharacterCustomization.Instance.Items.Select(item => item.ID).ToArray());
-            Boot();
+            SeedServerWithCatalog(300, CharacterCustomization.Instance.Items.Select(item => item.ID).ToArray());
+            BootToMap();
             OpenBusiness("PersonalizationButton");
             PersonalizationGUI shop = Object.FindObjectOfType<PersonalizationGUI>();
 
-            Press(ShopItem(shop, "Headband01"));
+            Tap(ShopItem(shop, "Headband01"));
             Assert.True(shop.ButtonEquip.activeSelf);
             Assert.False(shop.ButtonBuy.activeSelf);
-            Press(shop.ButtonEquip.transform);
+            Tap(shop.ButtonEquip.transform);
             Assert.True(CharacterCustomization.Instance.CurrentModel.EquippedItems.IsItemEquip("Headband01", -1));
             Assert.True(shop.ButtonUnEquip.activeSelf);
 
-            Press(shop.ColorGrid.GetComponentsInChildren<ButtonColor>().First(color => color.ColorID == 1).transform);
+            Tap(shop.ColorGrid.GetComponentsInChildren<ButtonColor>().First(color => color.ColorID == 1).transform);
             Assert.Equal(1, CharacterCustomization.Instance.CurrentModel.EquippedItems.GetEquippedVariant(CustomizationItemType.Headband).Color);
-            Press(shop.transform.Find("ButtonClose"));
+            Tap(shop.transform.Find("ButtonClose"));
             EquippedVariant saved = SSHProgressData.Instance.PlayerOutfit.GetByType(CustomizationItemType.Headband);
             Assert.Equal("Headband01", saved.Id);
             Assert.Equal(1, saved.Color);
             Assert.Equal(300, SSHProgressData.Instance.PopularityCurrency);
 
             Restart();
-            Boot();
+            BootToMap();
             saved = SSHProgressData.Instance.PlayerOutfit.GetByType(CustomizationItemType.Headband);
             Assert.Equal("Headband01", saved.Id);
             Assert.Equal(1, saved.Color);
@@ -171,8 +146,8 @@ namespace Game.Tests
         [Fact]
         public void MediaActionsShowTheirBonusAndWaitForThePendingCollect()
         {
-            SeedServer(0);
-            Boot();
+            SeedServerWithCatalog(0);
+            BootToMap();
             OpenBusiness("MediaActionsButton");
             Transform likes = Navigation("Pages/Tabs/Content/BusinessCanvas/Grid/LikesCollecting");
             Assert.True(likes.Find("Button/OnIcon").gameObject.activeSelf);
@@ -184,7 +159,7 @@ namespace Game.Tests
             Assert.Equal("60", first.transform.Find("Cost").GetComponent<Text>().text);
             Assert.Equal("+50%", popup.Find("Slots/Slot2/MediaAction/Bonus").GetComponent<Text>().text);
 
-            Press(first.transform);
+            Tap(first.transform);
             Assert.Equal(MediaAction.MediaActionState.WAITING, first.State);
             Assert.Equal(100, SSHProgressData.Instance.Coins);
             Assert.False(InventoryAndCatalogMNG.Instance.OwnItem("MediaAction1"));

@@ -1,9 +1,6 @@
-using System.IO;
 using System.Collections.Generic;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using Telvano.SS.Ball;
-using Telvano.SS.CameraSystem;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -15,12 +12,8 @@ namespace Game.Tests
         // The scenes a designer has open for a play-test: the global scene, the gameplay scene with a play laid out in it, and the launcher's.
         void OpenPlayTest(string sequence)
         {
-            Directory.CreateDirectory(SaveFolder);
-            File.WriteAllText(Path.Combine(SaveFolder, "PlayFabStandIn.json"),
-                "{\"TitleData\":{\"IOS_VERSION\":\"1.0.0\",\"ANDROID_VERSION\":\"1.0.0\"},\"VirtualCurrencyDefaults\":{\"CO\":120,\"PO\":35,\"EN\":16}}");
-            SceneManager.LoadScene(SSHeroValues.GLOBAL_SCENE_NAME);
-            EngineLoop.Frame();
-            Assert.True(EngineLoop.RunUntil(() => SSHMenu.Instance.MapUI != null && !SSHMenu.Instance.IsLoading(), 15f));
+            SeedServer();
+            BootToMap();
             SceneManager.LoadScene("MatchGamePlay", LoadSceneMode.Additive);
             EngineLoop.Frame();
             SequenceMNG.Instance.New();
@@ -59,32 +52,6 @@ namespace Game.Tests
             Assert.Equal(new Vector3(0, 0, 18), SequenceMNG.Instance.PlayerAgent.transform.position);
             Assert.Contains(SequenceMNG.Instance.PlayerAgent.transform.Cast<Transform>(), t => t.name == "HeroAgentMark(Clone)");
             Assert.Equal(Layout(exported), Layout(reexported));
-        }
-    
-        static string Data(string name, [CallerFilePath] string source = "")
-        {
-            return File.ReadAllText(Path.Combine(Path.GetDirectoryName(source), "Data", name));
-        }
-
-        static bool WaitingForSwipe()
-        {
-            return BallController.Instance != null && Time.timeScale == 0f && SSCamera.Instance.CurrentMode == CameraMode.INTERACTION;
-        }
-
-        static void Swipe(Vector3 worldFrom, Vector3 worldTo)
-        {
-            Camera camera = SSCamera.Instance.Camera;
-            Vector3 from = camera.WorldToScreenPoint(worldFrom);
-            Vector3 to = camera.WorldToScreenPoint(worldTo);
-            Input.SetMouse(from, true);
-            EngineLoop.Frame();
-            for (int i = 1; i <= 10; i++)
-            {
-                Input.SetMouse(Vector3.Lerp(from, to, i / 10f), true);
-                EngineLoop.Frame();
-            }
-            Input.SetMouse(to, false);
-            EngineLoop.Frame();
         }
 
         // A miss in a play-test: the retry is free, and when the play ends the launcher plays it again from the same JSON.

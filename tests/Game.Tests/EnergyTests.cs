@@ -32,8 +32,8 @@ namespace Game.Tests
         public void EnergyBarCountsDownThenShowsTheEnergyTheServerAnswers()
         {
             // Below full energy the timer asks the server at once; its stand-in answers 0 units and no time left.
-            ShopTests.SeedServer(SaveFolder, 1000, 12);
-            ShopTests.BootToMap();
+            SeedServer(catalogAndAccounts: ShopTests.CatalogAndDeviceAccount(1000, 12));
+            BootToMap();
             Assert.True(EngineLoop.RunUntil(() => EnergyRecovery.Instance.DataFetched && SSHProgressData.Instance.EnergyUnits == 0, 5f));
             UnlockEnergyOnTheMap();
             Assert.True(Bar("").gameObject.activeInHierarchy);
@@ -61,8 +61,8 @@ namespace Game.Tests
         public void UnlimitedEnergyFromTheInventoryShowsItsTimeLeft()
         {
             DateTime expiry = DateTime.UtcNow.AddHours(2);
-            ShopTests.SeedServer(SaveFolder, 1000, 16, EnergyRecovery.UNLIMITED_ENERGY_ID_GP, expiry);
-            ShopTests.BootToMap();
+            SeedServer(catalogAndAccounts: ShopTests.CatalogAndDeviceAccount(1000, 16, EnergyRecovery.UNLIMITED_ENERGY_ID_GP, expiry));
+            BootToMap();
             UnlockEnergyOnTheMap();
 
             Assert.True(EnergyRecovery.Instance.IsUnlimitedEnergyActive());
@@ -76,8 +76,8 @@ namespace Game.Tests
         public void LeavingTheGameSchedulesTheFullEnergyAndFansNotifications()
         {
             LocalNotificationProvider.Scheduled.Clear();
-            ShopTests.SeedServer(SaveFolder, 1000, 16);
-            ShopTests.BootToMap();
+            SeedServer(catalogAndAccounts: ShopTests.CatalogAndDeviceAccount(1000, 16));
+            BootToMap();
             SSHProgressData.Instance.SetInitialPlayfabData("Ana");
             DateTime quitTime = DateTime.Now;
 
@@ -96,8 +96,8 @@ namespace Game.Tests
         public void APlayerWithoutANameGetsNoNotifications()
         {
             LocalNotificationProvider.Scheduled.Clear();
-            ShopTests.SeedServer(SaveFolder, 1000, 16);
-            ShopTests.BootToMap();
+            SeedServer(catalogAndAccounts: ShopTests.CatalogAndDeviceAccount(1000, 16));
+            BootToMap();
 
             EngineLoop.Quit();
 

@@ -14,7 +14,7 @@ namespace Game.Tests
     {
         public LaunchLevelTests()
         {
-            LevelPlay.ClearEventListeners();
+            ClearEventListeners();
         }
 
         // What the sequence placed, read when SequenceLoaded is notified (before the agents start to move).
@@ -64,8 +64,8 @@ namespace Game.Tests
         [Fact]
         public void PlayLoadsMatchScenesAndPlacesTheFirstSequence()
         {
-            LevelPlay.SeedServer(SaveFolder, 16);
-            LevelPlay.BootToMap();
+            SeedServer();
+            BootToMap();
 
             Placed placed = PlayLevel(0);
 
@@ -86,7 +86,7 @@ namespace Game.Tests
         [Fact]
         public void TrainingLevelLoadsTheTrainingScenes()
         {
-            LevelPlay.SeedServer(SaveFolder, 16);
+            SeedServer();
             LevelPlay.BootWithLevelsCleared(0);
 
             Placed placed = PlayLevel(1);
@@ -104,7 +104,7 @@ namespace Game.Tests
         [Fact]
         public void PlayWithoutEnergyOpensTheEnergyShop()
         {
-            LevelPlay.SeedServer(SaveFolder, 0);
+            SeedServer(energy: 0);
             LevelPlay.BootWithLevelsCleared(TutorialConfiguration.Instance.EnergyUnlockLevel);
 
             LevelPlay.TapLevelThenPlay(0);

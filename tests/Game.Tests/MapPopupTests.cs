@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Telvano.SoccerCORE;
 using UnityEngine;
@@ -29,28 +28,10 @@ namespace Game.Tests
             m_log.Add(condition);
         }
 
-        void SeedServer()
-        {
-            Directory.CreateDirectory(SaveFolder);
-            File.WriteAllText(Path.Combine(SaveFolder, "PlayFabStandIn.json"),
-                "{\"TitleData\":{\"IOS_VERSION\":\"1.0.0\",\"ANDROID_VERSION\":\"1.0.0\"},\"VirtualCurrencyDefaults\":{\"CO\":120,\"PO\":35,\"EN\":16}}");
-        }
-
-        static void Boot()
-        {
-            SceneManager.LoadScene(SSHeroValues.GLOBAL_SCENE_NAME);
-            EngineLoop.Frame();
-            Assert.True(EngineLoop.RunUntil(() => SSHMenu.Instance.MapUI != null && !SSHMenu.Instance.IsLoading(), 15f));
-            EngineLoop.Run(0.5f);
-        }
-
         // A new player process: statics start afresh, so the log is listened to again.
-        void Restart()
+        protected override void Restart()
         {
-            EngineLoop.Quit();
-            foreach (Transform root in Object.FindObjectsOfType<Transform>().Where(t => t.parent == null).ToArray())
-                Object.DestroyImmediate(root.gameObject);
-            EngineLoop.Reset();
+            base.Restart();
             Application.logMessageReceived -= OnLog;
             Application.logMessageReceived += OnLog;
         }
@@ -59,12 +40,12 @@ namespace Game.Tests
         void BootHavingCleared(int levels)
         {
             SeedServer();
-            Boot();
+            BootToMap();
             SSHProgressData.Instance.SetInitialPlayfabData("Alex");
             for (int level = 0; level < levels; level++)
                 SSHProgressData.Instance.SetLevelCleared(level);
             Restart();
-            Boot();
+            BootToMap();
         }
 
         // What a level end does for the map: the level is cleared (its map events queued), then the map works through them.
@@ -78,12 +59,6 @@ namespace Game.Tests
         static Transform Popup02
         {
             get { return SSHMenu.Instance.MapUI.Popup02; }
-        }
-
-        static void Tap(Component target)
-        {
-            target.GetComponent<Button>().Press();
-            EngineLoop.Run(0.2f);
         }
 
         static string Stars(int level)
@@ -143,7 +118,7 @@ namespace Game.Tests
             Assert.Equal(120 + SSHeroValues.COINS_CHOOSE_TEAM_REWARD, SSHProgressData.Instance.Coins);
 
             Restart();
-            Boot();
+            BootToMap();
             Assert.Equal(new[] { "Eastport" }, SSHProgressData.Instance.GetPlayerTeams());
         }
 

@@ -1,10 +1,7 @@
 using System.Collections.Generic;
-using System.IO;
-using System.Runtime.CompilerServices;
 using Telvano.SoccerCORE;
 using Telvano.SS.AI;
 using Telvano.SS.Ball;
-using Telvano.SS.CameraSystem;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -33,11 +30,6 @@ namespace Game.Tests
         {
             if (type == LogType.Exception || type == LogType.Error)
                 m_errors.Add(condition + " " + stack);
-        }
-
-        static string Data(string name, [CallerFilePath] string source = "")
-        {
-            return File.ReadAllText(Path.Combine(Path.GetDirectoryName(source), "Data", name));
         }
 
         void Record(params SCEvents.SCEventTypes[] types)
@@ -74,29 +66,6 @@ namespace Game.Tests
                 PlayerTeamAspectId = 1,
                 EnemyTeamAspectId = 2,
             });
-        }
-
-        // The shooter's Shoot state reaches its ControlEvent: time stops and the ball waits for the swipe.
-        static bool WaitingForSwipe()
-        {
-            return BallController.Instance != null && Time.timeScale == 0f && SSCamera.Instance.CurrentMode == CameraMode.INTERACTION;
-        }
-
-        // As the player does: press on the ball, drag in steps, release.
-        static void Swipe(Vector3 worldFrom, Vector3 worldTo, Camera camera = null)
-        {
-            camera = camera ?? SSCamera.Instance.Camera;
-            Vector3 from = camera.WorldToScreenPoint(worldFrom);
-            Vector3 to = camera.WorldToScreenPoint(worldTo);
-            Input.SetMouse(from, true);
-            EngineLoop.Frame();
-            for (int i = 1; i <= 10; i++)
-            {
-                Input.SetMouse(Vector3.Lerp(from, to, i / 10f), true);
-                EngineLoop.Frame();
-            }
-            Input.SetMouse(to, false);
-            EngineLoop.Frame();
         }
 
         // J05: the player's agent runs its action point, the shot freezes time; a swipe from the ball into the goal launches the ball along its curve into the goal.

@@ -1,9 +1,7 @@
-using System.IO;
 using System.Linq;
 using Telvano.SS.Ball;
 using Telvano.SS.CameraSystem;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -17,31 +15,10 @@ namespace Game.Tests
             ClearEventListeners();
         }
 
-        // The event bus is static: drop the listeners left by objects of an earlier run of the player.
-        internal static void ClearEventListeners()
+        // Play of a level from the map (the server seeded), until its first sequence is loaded.
+        internal static void PlayLevel(int level)
         {
-            foreach (SCEvents.SCEventTypes type in System.Enum.GetValues(typeof(SCEvents.SCEventTypes)))
-            {
-                SCEvents.Subscribe(type, () => { });
-                SCEvents.ClearEvent(type);
-            }
-        }
-
-        // Boots to the map with the title data the boot checks and a new player's wallet.
-        internal static void BootToMap(string saveFolder)
-        {
-            Directory.CreateDirectory(saveFolder);
-            File.WriteAllText(Path.Combine(saveFolder, "PlayFabStandIn.json"),
-                "{\"TitleData\":{\"IOS_VERSION\":\"1.0.0\",\"ANDROID_VERSION\":\"1.0.0\"},\"VirtualCurrencyDefaults\":{\"CO\":120,\"PO\":35,\"EN\":16}}");
-            SceneManager.LoadScene(SSHeroValues.GLOBAL_SCENE_NAME);
-            EngineLoop.Frame();
-            Assert.True(EngineLoop.RunUntil(() => SSHMenu.Instance.MapUI != null && !SSHMenu.Instance.IsLoading(), 15f));
-        }
-
-        // Play of a level from the map, until its first sequence is loaded.
-        internal static void PlayLevel(string saveFolder, int level)
-        {
-            BootToMap(saveFolder);
+            BootToMap();
             bool loaded = false;
             SCEvents.Subscribe(SCEvents.SCEventTypes.SequenceLoaded, () => loaded = true, true);
             SSHMenu.Instance.LaunchLevel(level);
@@ -58,11 +35,6 @@ namespace Game.Tests
             return Hud(path + "/LabelText").GetComponent<Text>().text;
         }
 
-        static bool WaitingForSwipe()
-        {
-            return Time.timeScale == 0f && SSCamera.Instance.CurrentMode == CameraMode.INTERACTION;
-        }
-
         // The first level's shooter waits for the swipe; the player swipes from the ball into the goal.
         internal static void ShootIntoGoal()
         {
@@ -70,23 +42,8 @@ namespace Game.Tests
             Swipe(BallController.Instance.CurrentBallPosition(), new Vector3(1.5f, 1f, 45.5f));
         }
 
-        static void Swipe(Vector3 worldFrom, Vector3 worldTo)
-        {
-            Camera camera = SSCamera.Instance.Camera;
-            Vector3 from = camera.WorldToScreenPoint(worldFrom);
-            Vector3 to = camera.WorldToScreenPoint(worldTo);
-            Input.SetMouse(from, true);
-            EngineLoop.Frame();
-            for (int i = 1; i <= 10; i++)
-            {
-                Input.SetMouse(Vector3.Lerp(from, to, i / 10f), true);
-                EngineLoop.Frame();
-            }
-            Input.SetMouse(to, false);
-            EngineLoop.Frame();
-        }
-
-        static void Tap()
+        // A finger down and up in the middle of the screen.
+        static void TapTheScreen()
         {
             Input.SetMouse(new Vector3(540, 960), true);
             EngineLoop.Frame();
@@ -99,7 +56,8 @@ namespace Game.Tests
         [Fact]
         public void GoalShowsOnTheHudAndTheCameraFollowsAndCelebratesIt()
         {
-            PlayLevel(SaveFolder, 0);
+            SeedServer();
+            PlayLevel(0);
             Assert.Equal("0-0", Label("ScoreMatch/BaseScore"));
             Assert.Equal("78'", Label("ScoreMatch/TimerContainer"));
 
@@ -117,7 +75,8 @@ namespace Game.Tests
         [Fact]
         public void IntroCutScenesPlayInTurnAndATapSkipsEach()
         {
-            BootToMap(SaveFolder);
+            SeedServer();
+            BootToMap();
             bool started = false, loaded = false;
             SCEvents.Subscribe(SCEvents.SCEventTypes.MatchStart, () => started = true, true);
             SCEvents.Subscribe(SCEvents.SCEventTypes.SequenceLoaded, () => loaded = true, true);
@@ -132,12 +91,12 @@ namespace Game.Tests
             Assert.False(handshake.gameObject.activeSelf);
             Assert.Single(new[] { walk.Find("Camera01"), walk.Find("Camera02") }, c => c.gameObject.activeSelf);
 
-            Tap();
+            TapTheScreen();
             EngineLoop.Frame();
             Assert.False(walk.gameObject.activeSelf);
             Assert.True(handshake.gameObject.activeSelf);
 
-            Tap();
+            TapTheScreen();
             Assert.False(loaded);
             Assert.True(EngineLoop.RunUntil(() => loaded, 1f));
             Assert.Null(cutScenes.Find("MatchIntro_Handshake(Clone)"));
@@ -147,7 +106,8 @@ namespace Game.Tests
         [Fact]
         public void PauseStopsTimeAndResumeRestartsIt()
         {
-            PlayLevel(SaveFolder, 1);
+            SeedServer();
+            PlayLevel(1);
             GameObject pause = Hud("ButtonPauseContainer").gameObject;
             Assert.True(EngineLoop.RunUntil(() => pause.activeInHierarchy && Time.timeScale == 1f, 20f));
 

@@ -1,9 +1,7 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Telvano.TelvanoCore.Audio;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
@@ -12,36 +10,13 @@ namespace Game.Tests
 {
     public class OptionsTests : EngineTest
     {
-        void SeedServer()
+        // The map, with the first-run privacy notice taken away.
+        static void BootToMapWithoutThePrivacyNotice()
         {
-            Directory.CreateDirectory(SaveFolder);
-            File.WriteAllText(Path.Combine(SaveFolder, "PlayFabStandIn.json"),
-                "{\"TitleData\":{\"IOS_VERSION\":\"1.0.0\",\"ANDROID_VERSION\":\"1.0.0\"},\"VirtualCurrencyDefaults\":{\"CO\":120,\"PO\":35,\"EN\":16}}");
-        }
-
-        static void Boot()
-        {
-            SceneManager.LoadScene(SSHeroValues.GLOBAL_SCENE_NAME);
-            EngineLoop.Frame();
-            Assert.True(EngineLoop.RunUntil(() => SSHMenu.Instance != null && SSHMenu.Instance.MapUI != null && !SSHMenu.Instance.IsLoading(), 15f));
-            EngineLoop.Run(0.5f);
+            BootToMap();
             foreach (Transform popup in SSHMenu.Instance.MapUI.Popup01.Cast<Transform>().ToArray())
-                Object.Destroy(popup.gameObject); // the first-run privacy notice
+                Object.Destroy(popup.gameObject);
             EngineLoop.Frame();
-        }
-
-        static void Restart()
-        {
-            EngineLoop.Quit();
-            foreach (Transform root in Object.FindObjectsOfType<Transform>().Where(t => t.parent == null).ToArray())
-                Object.DestroyImmediate(root.gameObject);
-            EngineLoop.Reset();
-        }
-
-        static void Tap(Transform target)
-        {
-            ExecuteEvents.Execute(target.gameObject, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
-            EngineLoop.Run(0.2f);
         }
 
         // The map's settings button, then its options button: the settings popup on the map's first popup layer.
@@ -69,7 +44,7 @@ namespace Game.Tests
         public void VolumesChangedInSettingsAreAppliedAndKeptAcrossARestart()
         {
             SeedServer();
-            Boot();
+            BootToMapWithoutThePrivacyNotice();
             Transform popup = OpenSettings();
 
             Assert.Equal(Localization.Get("K_Settings"), popup.Find("ContainerPrefabs/HeaderBase/Base/LabelHeader").GetComponent<Text>().text);
@@ -86,7 +61,7 @@ namespace Game.Tests
             Assert.True(popup == null);
 
             Restart();
-            Boot();
+            BootToMapWithoutThePrivacyNotice();
 
             Assert.Equal(-12.04f, Mixer(SoundBus.Sfx), 2);
             Assert.Equal(-6.02f, Mixer(SoundBus.Music), 2);
@@ -98,7 +73,7 @@ namespace Game.Tests
         public void LanguageChangeConfirmedRelocalizesAndRestartsAtTitle()
         {
             SeedServer();
-            Boot();
+            BootToMapWithoutThePrivacyNotice();
             Transform popup = OpenSettings();
             Transform navigation = Rows(popup, "ContainerOptionNavigation").Single();
 
@@ -116,7 +91,7 @@ namespace Game.Tests
             Assert.True(EngineLoop.RunUntil(() => SSHMenu.Instance != null && SSHMenu.Instance.MapUI != null && !SSHMenu.Instance.IsLoading(), 15f));
 
             Restart();
-            Boot();
+            BootToMapWithoutThePrivacyNotice();
             Assert.Equal("Spanish", Localization.language);
             Assert.Equal(Localization.Get("K_Settings"), OpenSettings().Find("ContainerPrefabs/HeaderBase/Base/LabelHeader").GetComponent<Text>().text);
         }
@@ -126,7 +101,7 @@ namespace Game.Tests
         public void LanguageChangeRefusedKeepsLanguageAndSupportOnlyLogsTheLink()
         {
             SeedServer();
-            Boot();
+            BootToMapWithoutThePrivacyNotice();
             Transform popup = OpenSettings();
             Transform navigation = Rows(popup, "ContainerOptionNavigation").Single();
             var logs = new List<string>();

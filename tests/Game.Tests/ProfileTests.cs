@@ -1,7 +1,5 @@
-using System.IO;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -9,30 +7,11 @@ namespace Game.Tests
 {
     public class ProfileTests : EngineTest
     {
-        // The server: title data for the boot, and three other players with their popularity statistic and country.
-        void SeedServer()
-        {
-            Directory.CreateDirectory(SaveFolder);
-            File.WriteAllText(Path.Combine(SaveFolder, "PlayFabStandIn.json"),
-                "{\"TitleData\":{\"IOS_VERSION\":\"1.0.0\",\"ANDROID_VERSION\":\"1.0.0\"},\"VirtualCurrencyDefaults\":{\"CO\":120,\"PO\":35,\"EN\":16},\"Accounts\":[" +
-                "{\"PlayFabId\":\"B0B\",\"DisplayName\":\"Bob\",\"CountryCode\":\"DE\",\"Statistics\":{\"PopularityValue\":900}}," +
-                "{\"PlayFabId\":\"CA7\",\"DisplayName\":\"Cat\",\"CountryCode\":\"BR\",\"Statistics\":{\"PopularityValue\":400}}," +
-                "{\"PlayFabId\":\"D06\",\"DisplayName\":\"Dan\",\"Statistics\":{\"PopularityValue\":50}}]}");
-        }
-
-        static void Boot()
-        {
-            SceneManager.LoadScene(SSHeroValues.GLOBAL_SCENE_NAME);
-            EngineLoop.Frame();
-            Assert.True(EngineLoop.RunUntil(() => SSHMenu.Instance.MapUI != null && !SSHMenu.Instance.IsLoading(), 15f));
-            EngineLoop.Run(0.5f);
-        }
-
-        static void Tap(Transform target)
-        {
-            target.GetComponent<Button>().Press();
-            EngineLoop.Run(0.5f);
-        }
+        // Three other players on the server, with their popularity statistic and country.
+        const string OtherPlayers = "\"Accounts\":[" +
+            "{\"PlayFabId\":\"B0B\",\"DisplayName\":\"Bob\",\"CountryCode\":\"DE\",\"Statistics\":{\"PopularityValue\":900}}," +
+            "{\"PlayFabId\":\"CA7\",\"DisplayName\":\"Cat\",\"CountryCode\":\"BR\",\"Statistics\":{\"PopularityValue\":400}}," +
+            "{\"PlayFabId\":\"D06\",\"DisplayName\":\"Dan\",\"Statistics\":{\"PopularityValue\":50}}]";
 
         static string Row(RankingSlotGUI slot)
         {
@@ -45,8 +24,8 @@ namespace Game.Tests
         [Fact]
         public void ProfileOpensTheRankingOfTheServersPlayers()
         {
-            SeedServer();
-            Boot();
+            SeedServer(catalogAndAccounts: OtherPlayers);
+            BootToMap();
             SSHProgressData.Instance.SetInitialPlayfabData("Alex");
             EngineLoop.Run(0.5f);
 

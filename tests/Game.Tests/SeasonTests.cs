@@ -1,7 +1,5 @@
-using System.IO;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -9,35 +7,16 @@ namespace Game.Tests
 {
     public class SeasonTests : EngineTest
     {
-        // The title data the boot checks, the season rules (stars a season needs, coins a missing star costs) and the starting wallet.
-        void SeedServer(int starsPerSeason, int starCost, int coins)
+        // The season rules in the title data: the stars a season needs and the coins a missing star costs.
+        static string SeasonRules(int starsPerSeason, int starCost)
         {
-            Directory.CreateDirectory(SaveFolder);
-            File.WriteAllText(Path.Combine(SaveFolder, "PlayFabStandIn.json"),
-                "{\"TitleData\":{\"IOS_VERSION\":\"1.0.0\",\"ANDROID_VERSION\":\"1.0.0\",\"STARS_NEEDED_PER_SEASON\":\"" + starsPerSeason +
-                "\",\"UNLOCK_NEW_SEASON_STAR_COST\":\"" + starCost + "\"},\"VirtualCurrencyDefaults\":{\"CO\":" + coins + ",\"PO\":0,\"EN\":16}}");
-        }
-
-        static void Boot()
-        {
-            SceneManager.LoadScene(SSHeroValues.GLOBAL_SCENE_NAME);
-            EngineLoop.Frame();
-            Assert.True(EngineLoop.RunUntil(() => SSHMenu.Instance.MapUI != null && !SSHMenu.Instance.IsLoading(), 15f));
-            EngineLoop.Run(0.5f);
-        }
-
-        static void Restart()
-        {
-            EngineLoop.Quit();
-            foreach (Transform root in Object.FindObjectsOfType<Transform>().Where(t => t.parent == null).ToArray())
-                Object.DestroyImmediate(root.gameObject);
-            EngineLoop.Reset();
+            return "\"STARS_NEEDED_PER_SEASON\":\"" + starsPerSeason + "\",\"UNLOCK_NEW_SEASON_STAR_COST\":\"" + starCost + "\"";
         }
 
         // A player who cleared the whole first season with the given stars on each level, back on the map after a restart.
         void ClearFirstSeason(int starsPerLevel)
         {
-            Boot();
+            BootToMap();
             SSHProgressData progress = SSHProgressData.Instance;
             progress.SetInitialPlayfabData("Alex");
             for (int level = 0; level < SSHeroValues.LEVELS_PER_SEASON; level++)
@@ -47,7 +26,7 @@ namespace Game.Tests
                 progress.SetLevelCleared(level);
             }
             Restart();
-            Boot();
+            BootToMap();
         }
 
         static Transform SeasonInfo(int season)
@@ -60,17 +39,11 @@ namespace Game.Tests
             get { return SSHMenu.Instance.MapUI.Popup02; }
         }
 
-        static void Tap(Transform target)
-        {
-            target.GetComponent<Button>().Press();
-            EngineLoop.Run(0.2f);
-        }
-
         // J16: with enough stars the chapter button unlocks the next season; the unlocked message, the map animation, then the next level's popup; kept after a restart.
         [Fact]
         public void EnoughStarsUnlockTheNextSeasonAndItStaysUnlocked()
         {
-            SeedServer(20, 10, 120);
+            SeedServer(likes: 0, moreTitleData: SeasonRules(20, 10));
             ClearFirstSeason(1);
             Assert.True(SeasonInfo(1).Find("SeasonUnlock").gameObject.activeSelf);
 
@@ -86,7 +59,7 @@ namespace Game.Tests
             Assert.Equal(120, SSHProgressData.Instance.Coins);
 
             Restart();
-            Boot();
+            BootToMap();
 
             Assert.True(SSHProgressData.Instance.IsSeasonUnlocked(1));
             Assert.True(SeasonInfo(1).Find("SeasonNormal").gameObject.activeSelf);
@@ -97,7 +70,7 @@ namespace Game.Tests
         [Fact]
         public void TooFewStarsOpenTheBuyPopupAndCoinsUnlockTheSeason()
         {
-            SeedServer(30, 10, 120);
+            SeedServer(likes: 0, moreTitleData: SeasonRules(30, 10));
             ClearFirstSeason(1);
 
             Tap(SeasonInfo(1).Find("SeasonUnlock/Button"));
@@ -113,7 +86,7 @@ namespace Game.Tests
             Assert.NotNull(Popup02.GetComponentInChildren<SeasonUnlockedMessage>());
 
             Restart();
-            Boot();
+            BootToMap();
             Assert.True(SSHProgressData.Instance.IsSeasonUnlocked(1));
         }
 
@@ -121,14 +94,14 @@ namespace Game.Tests
         [Fact]
         public void MapVideoBubbleWithoutAnAdShowsTheErrorAndGivesNoCoins()
         {
-            SeedServer(20, 10, 120);
-            Boot();
+            SeedServer(likes: 0, moreTitleData: SeasonRules(20, 10));
+            BootToMap();
             SSHProgressData.Instance.SetInitialPlayfabData("Alex");
             int videoLevel = TutorialConfiguration.Instance.VideoRewardLevels[0];
             for (int level = 0; level < videoLevel; level++)
                 SSHProgressData.Instance.SetLevelCleared(level);
             Restart();
-            Boot();
+            BootToMap();
 
             SSHProgressData.Instance.SetLevelCleared(videoLevel);
             SSHMenu.Instance.MapUI.PostMatch();
@@ -149,7 +122,7 @@ namespace Game.Tests
         [Fact]
         public void TooFewCoinsOpenTheCoinsShopAndTheSeasonStaysLocked()
         {
-            SeedServer(30, 20, 120);
+            SeedServer(likes: 0, moreTitleData: SeasonRules(30, 20));
             ClearFirstSeason(1);
 
             Tap(SeasonInfo(1).Find("SeasonUnlock/Button"));

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Text.Json;
 using UnityEngine;
@@ -18,42 +17,29 @@ namespace Game.Tests
         internal const string HudPath = "MainNavigationCanvas/HUD/CurrencyBar/CurrenciesLayout/";
 
         // The server's catalog holds the shop's coin prices and bundles; the player's device account holds the wallet and inventory.
-        internal static void SeedServer(string saveFolder, int coins, int energy, string inventoryItem = null, DateTime? expiration = null)
+        internal static string CatalogAndDeviceAccount(int coins, int energy, string inventoryItem = null, DateTime? expiration = null)
         {
             var inventory = new List<object>();
             if (inventoryItem != null)
                 inventory.Add(new { ItemId = inventoryItem, ItemInstanceId = "1", Expiration = expiration });
-            var title = new
+            var catalog = new object[]
             {
-                TitleData = new Dictionary<string, string> { { "IOS_VERSION", "1.0.0" }, { "ANDROID_VERSION", "1.0.0" } },
-                Catalog = new object[]
+                new { ItemId = "LikesPack2500", VirtualCurrencyPrices = new Dictionary<string, uint> { { "CO", 50 } }, Bundle = new { BundledVirtualCurrencies = new Dictionary<string, uint> { { "PO", 2500 } } } },
+                new { ItemId = "EnergyRefill", VirtualCurrencyPrices = new Dictionary<string, uint> { { "CO", 50 } } },
+                new { ItemId = "com.braretor.sshero.coins500", Bundle = new { BundledVirtualCurrencies = new Dictionary<string, uint> { { "CO", 500 } } } }
+            };
+            var accounts = new object[]
+            {
+                new
                 {
-                    new { ItemId = "LikesPack2500", VirtualCurrencyPrices = new Dictionary<string, uint> { { "CO", 50 } }, Bundle = new { BundledVirtualCurrencies = new Dictionary<string, uint> { { "PO", 2500 } } } },
-                    new { ItemId = "EnergyRefill", VirtualCurrencyPrices = new Dictionary<string, uint> { { "CO", 50 } } },
-                    new { ItemId = "com.braretor.sshero.coins500", Bundle = new { BundledVirtualCurrencies = new Dictionary<string, uint> { { "CO", 500 } } } }
-                },
-                Accounts = new object[]
-                {
-                    new
-                    {
-                        PlayFabId = "DEVICEPLAYER",
-                        AndroidDeviceId = SystemInfo.deviceUniqueIdentifier,
-                        Created = DateTime.UtcNow,
-                        Inventory = inventory,
-                        VirtualCurrency = new Dictionary<string, int> { { "CO", coins }, { "PO", 0 }, { "EN", energy } }
-                    }
+                    PlayFabId = "DEVICEPLAYER",
+                    AndroidDeviceId = SystemInfo.deviceUniqueIdentifier,
+                    Created = DateTime.UtcNow,
+                    Inventory = inventory,
+                    VirtualCurrency = new Dictionary<string, int> { { "CO", coins }, { "PO", 0 }, { "EN", energy } }
                 }
             };
-            File.WriteAllText(Path.Combine(saveFolder, "PlayFabStandIn.json"), JsonSerializer.Serialize(title));
-        }
-
-        // The game from its first scene to the map screen.
-        internal static void BootToMap()
-        {
-            SceneManager.LoadScene(SSHeroValues.GLOBAL_SCENE_NAME);
-            EngineLoop.Frame();
-            Assert.True(EngineLoop.RunUntil(() => SSHMenu.Instance.MapUI != null && !SSHMenu.Instance.IsLoading(), 15f));
-            EngineLoop.Run(1f);
+            return "\"Catalog\":" + JsonSerializer.Serialize(catalog) + ",\"Accounts\":" + JsonSerializer.Serialize(accounts);
         }
 
         // An object of a loaded scene by its path from a root, active or not.
@@ -85,7 +71,7 @@ namespace Game.Tests
         [Fact]
         public void BuyingLikesWithEnoughCoinsMovesCoinsToLikesInTheWalletAndTheHudCoins()
         {
-            SeedServer(SaveFolder, 1000, 16);
+            SeedServer(catalogAndAccounts: CatalogAndDeviceAccount(1000, 16));
             BootToMap();
             Assert.Equal("2500\n" + Localization.Get("K_Shop_Likes"), Label(ShopPath + "PopularityCurrencyCategory/CategoryContent/ShopSlot(Clone)/NameBase/LabelValue"));
             Assert.Equal("50", Label(ShopPath + "PopularityCurrencyCategory/CategoryContent/ShopSlot(Clone)/Price/LabelPrice"));
@@ -101,7 +87,7 @@ namespace Game.Tests
         [Fact]
         public void BuyingLikesWithTooFewCoinsShowsTheRefusalAndKeepsTheWallet()
         {
-            SeedServer(SaveFolder, 40, 16);
+            SeedServer(catalogAndAccounts: CatalogAndDeviceAccount(40, 16));
             BootToMap();
 
             Tap("PopularityCurrencyCategory", 0);
@@ -115,7 +101,7 @@ namespace Game.Tests
         [Fact]
         public void RefillingEnergyWithFullEnergyShowsTheRefusalAndKeepsTheCoins()
         {
-            SeedServer(SaveFolder, 1000, 16);
+            SeedServer(catalogAndAccounts: CatalogAndDeviceAccount(1000, 16));
             BootToMap();
 
             Tap("EnergyCategory", 1);
@@ -128,7 +114,7 @@ namespace Game.Tests
         [Fact]
         public void BuyingCoinsWithRealMoneyEndsUnpaidWithNoCoins()
         {
-            SeedServer(SaveFolder, 1000, 16);
+            SeedServer(catalogAndAccounts: CatalogAndDeviceAccount(1000, 16));
             BootToMap();
             var log = new List<string>();
             Application.LogCallback record = (text, stack, type) => log.Add(text);
@@ -151,7 +137,7 @@ namespace Game.Tests
         [Fact]
         public void PaidUnlimitedEnergyPassesReceiptValidationAndLastsADay()
         {
-            SeedServer(SaveFolder, 1000, 16);
+            SeedServer(catalogAndAccounts: CatalogAndDeviceAccount(1000, 16));
             BootToMap();
             StandInStore.PayPurchases = true;
             try
@@ -172,7 +158,7 @@ namespace Game.Tests
         [Fact]
         public void CoinsForAVideoEndInTheNoAdPath()
         {
-            SeedServer(SaveFolder, 1000, 16);
+            SeedServer(catalogAndAccounts: CatalogAndDeviceAccount(1000, 16));
             BootToMap();
 
             Tap("CoinsCategory", 0);

@@ -99,8 +99,9 @@ namespace Game.Tests
         [Fact]
         public void GoalMakesTheNarratorPlayAGoalClipOnTheVoiceBus()
         {
-            MatchPresentationTests.ClearEventListeners();
-            MatchPresentationTests.PlayLevel(SaveFolder, 0);
+            ClearEventListeners();
+            SeedServer();
+            MatchPresentationTests.PlayLevel(0);
             AudioSource voice = Bus(SoundBus.Voice)[0];
 
             MatchPresentationTests.ShootIntoGoal();
@@ -115,8 +116,9 @@ namespace Game.Tests
         [Fact]
         public void FullTimeCallFollowsTheResult()
         {
-            MatchPresentationTests.ClearEventListeners();
-            MatchPresentationTests.PlayLevel(SaveFolder, 0);
+            ClearEventListeners();
+            SeedServer();
+            MatchPresentationTests.PlayLevel(0);
             AudioSource voice = Bus(SoundBus.Voice)[0];
 
             MatchPresentationTests.ShootIntoGoal();

@@ -43,16 +43,16 @@ namespace Game.Tests
 
         static void ShootAt(Vector3 target)
         {
-            Assert.True(EngineLoop.RunUntil(LevelPlay.WaitingForSwipe, 30f));
-            LevelPlay.Swipe(BallController.Instance.CurrentBallPosition(), target);
+            Assert.True(EngineLoop.RunUntil(WaitingForSwipe, 30f));
+            Swipe(BallController.Instance.CurrentBallPosition(), target);
         }
 
         // The first level's play shows the swipe tutorial TutorialConfiguration names for it (text, guide line, landmark); the shot removes it.
         [Fact]
         public void FirstLevelShowsItsSwipeTutorialUntilTheBallIsLaunched()
         {
-            LevelPlay.SeedServer(SaveFolder, 16);
-            LevelPlay.BootToMap();
+            SeedServer();
+            BootToMap();
             Assert.Equal(0, TutorialConfiguration.Instance.TS1Level);
 
             LevelPlay.TapLevelThenPlay(0);
@@ -76,7 +76,7 @@ namespace Game.Tests
         [Fact]
         public void EnergyTutorialShowsOnTheFirstMissOnly()
         {
-            LevelPlay.SeedServer(SaveFolder, 16);
+            SeedServer();
             LevelPlay.BootWithLevelsCleared(TutorialConfiguration.Instance.EnergyUnlockLevel);
             Assert.False(SSHFlow.EnergyTutorialAlreadyShowed());
             int loads = 0, ends = 0;
@@ -103,8 +103,8 @@ namespace Game.Tests
             EngineLoop.Run(2f);
             Assert.Null(EnergyTutorial());
 
-            LevelPlay.Restart();
-            LevelPlay.BootToMap();
+            Restart();
+            BootToMap();
             Assert.Equal(1, SSHProgressData.Instance.EnergyTutorialShown);
             Assert.True(SSHFlow.EnergyTutorialAlreadyShowed());
         }
