@@ -1,5 +1,6 @@
 // The Unity player's part: loads the game's first scene, runs the frame loop and reads each input line as a person's action.
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using UnityEngine;
@@ -60,20 +61,26 @@ static class Program
         }
     }
 
+    // The object at that path that a person could tap: of the objects named so, the first active one whose control takes taps.
     static GameObject Find(string path)
     {
-        string[] parts = path.Split(new[] { '/' }, 2);
-        foreach (GameObject root in Enumerable.Range(0, SceneManager.sceneCount).SelectMany(i => SceneManager.GetSceneAt(i).GetRootGameObjects()))
-            if (root.name == parts[0])
-            {
-                Transform t = parts.Length == 1 ? root.transform : root.transform.Find(parts[1]);
-                if (t != null && t.gameObject.activeInHierarchy)
-                    return t.gameObject;
-            }
-        GameObject found = GameObject.Find(path);
+        string[] parts = path.Split('/');
+        GameObject found = Enumerable.Range(0, SceneManager.sceneCount)
+            .SelectMany(i => SceneManager.GetSceneAt(i).GetRootGameObjects())
+            .Where(root => root.name == parts[0])
+            .SelectMany(root => Matches(root.transform, parts, 1))
+            .Select(t => t.gameObject)
+            .FirstOrDefault(g => g.activeInHierarchy && (g.GetComponent<Selectable>() == null || g.GetComponent<Selectable>().IsInteractable()));
         if (found == null)
-            throw new ArgumentException("nothing active at " + path);
+            throw new ArgumentException("nothing to tap at " + path);
         return found;
+    }
+
+    static IEnumerable<Transform> Matches(Transform t, string[] parts, int index)
+    {
+        if (index == parts.Length)
+            return new[] { t };
+        return t.Cast<Transform>().Where(c => c.name == parts[index]).SelectMany(c => Matches(c, parts, index + 1));
     }
 
     static void Tap(string path)
