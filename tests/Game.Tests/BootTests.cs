@@ -20,9 +20,9 @@ namespace Game.Tests
         // A level button's state as the map shows it: current, left (some stars), full or locked, then its stars.
         static string Level(int level)
         {
-            Transform button = Object.FindObjectsOfType<LevelButtonGUI>().First(b => b.GetComponentInChildren<Text>().text == (level + 1).ToString()).transform;
+            Transform button = MapLevelButton(level);
             string state = new[] { "Current", "Left", "Full", "Locked" }.First(s => button.Find("Level/" + s).gameObject.activeSelf);
-            return state + " " + string.Concat(new[] { "StarLeft", "StarMiddle", "StarRight" }.Select(s => button.Find("Level/ContainerStars/" + s + "/StarFill").gameObject.activeSelf ? "*" : "."));
+            return state + " " + MapLevelStars(level);
         }
 
         // J01/J03: login, title data, progress, then the map with its HUD and levels; a tab switches page; the progress is the same after a restart.

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
@@ -19,14 +20,19 @@ namespace Game.Tests
     {
         protected readonly string SaveFolder = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
 
+        // What the player logged, from the test's start and across restarts.
+        protected readonly List<string> LogMessages = new List<string>();
+
         protected EngineTest()
         {
             Environment.SetEnvironmentVariable("GAME_PERSISTENT_DATA_PATH", SaveFolder);
             EngineLoop.Reset();
+            Application.logMessageReceived += OnLog;
         }
 
         public void Dispose()
         {
+            Application.logMessageReceived -= OnLog;
             EngineLoop.Reset();
             if (Directory.Exists(SaveFolder))
                 Directory.Delete(SaveFolder, true);
@@ -64,6 +70,57 @@ namespace Game.Tests
                 UnityEngine.Object.DestroyImmediate(root.gameObject);
             EngineLoop.Reset();
             ClearEventListeners();
+            // A new player process: statics start afresh, so the log is listened to again.
+            Application.logMessageReceived -= OnLog;
+            Application.logMessageReceived += OnLog;
+        }
+
+        void OnLog(string condition, string stack, LogType type)
+        {
+            LogMessages.Add(condition);
+        }
+
+        // A player with a name and the levels up to lastCleared cleared (none for -1), back on the map after a restart.
+        protected void BootWithLevelsCleared(int lastCleared)
+        {
+            BootToMap();
+            SSHProgressData.Instance.SetInitialPlayfabData("Alex");
+            for (int level = 0; level <= lastCleared; level++)
+                SSHProgressData.Instance.SetLevelCleared(level);
+            Restart();
+            BootToMap();
+        }
+
+        // What a level end does for the map: the level is cleared (its map events queued), then the map works through them.
+        protected static void ClearOnTheMap(int level)
+        {
+            SSHProgressData.Instance.SetLevelCleared(level);
+            SSHMenu.Instance.MapUI.PostMatch();
+            EngineLoop.Run(1f);
+        }
+
+        // The map's button of a level.
+        protected static Transform MapLevelButton(int level)
+        {
+            return UnityEngine.Object.FindObjectsOfType<LevelButtonGUI>().First(b => b.GetComponentInChildren<Text>().text == (level + 1).ToString()).transform;
+        }
+
+        // The stars the map shows on a level's button: * filled, . empty.
+        protected static string MapLevelStars(int level)
+        {
+            Transform button = MapLevelButton(level);
+            return string.Concat(new[] { "StarLeft", "StarMiddle", "StarRight" }.Select(s => button.Find("Level/ContainerStars/" + s + "/StarFill").gameObject.activeSelf ? "*" : "."));
+        }
+
+        // Taps the map's button of a level and, once its dialogue has run, Play.
+        protected static void TapLevelThenPlay(int level)
+        {
+            MapLevelButton(level).GetComponent<Button>().Press();
+
+            Transform popup = UnityEngine.Object.FindObjectOfType<LaunchLevelGUI>().transform;
+            GameObject play = popup.Find("ContainerButtons/ButtonContainer/ButtonPrincipalStore").gameObject;
+            Assert.True(EngineLoop.RunUntil(() => play.activeInHierarchy, 10f));
+            play.GetComponent<Button>().Press();
         }
 
         // The event bus is static: drop the listeners left by objects of an earlier run of the player.
@@ -108,6 +165,13 @@ namespace Game.Tests
             }
             Input.SetMouse(to, false);
             EngineLoop.Frame();
+        }
+
+        // Waits for the shot's swipe, then swipes the ball towards the target.
+        protected static void ShootAt(Vector3 target)
+        {
+            Assert.True(EngineLoop.RunUntil(WaitingForSwipe, 30f));
+            Swipe(BallController.Instance.CurrentBallPosition(), target);
         }
 
         // A file of the tests' Data folder.

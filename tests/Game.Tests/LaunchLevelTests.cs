@@ -55,7 +55,7 @@ namespace Game.Tests
                 };
             }, true);
 
-            LevelPlay.TapLevelThenPlay(level);
+            TapLevelThenPlay(level);
             EngineLoop.RunUntil(() => placed != null, 20f);
             return placed;
         }
@@ -87,7 +87,7 @@ namespace Game.Tests
         public void TrainingLevelLoadsTheTrainingScenes()
         {
             SeedServer();
-            LevelPlay.BootWithLevelsCleared(0);
+            BootWithLevelsCleared(0);
 
             Placed placed = PlayLevel(1);
 
@@ -105,9 +105,9 @@ namespace Game.Tests
         public void PlayWithoutEnergyOpensTheEnergyShop()
         {
             SeedServer(energy: 0);
-            LevelPlay.BootWithLevelsCleared(TutorialConfiguration.Instance.EnergyUnlockLevel);
+            BootWithLevelsCleared(TutorialConfiguration.Instance.EnergyUnlockLevel);
 
-            LevelPlay.TapLevelThenPlay(0);
+            TapLevelThenPlay(0);
             EngineLoop.Run(1f);
 
             Assert.NotNull(SSHMenu.Instance.MapUI.Bubble02.GetComponentInChildren<ShopGUI>());

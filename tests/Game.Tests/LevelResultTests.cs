@@ -16,18 +16,7 @@ namespace Game.Tests
 
         public LevelResultTests()
         {
-            LevelPlay.ClearEventListeners();
-        }
-
-        static void ShootAt(Vector3 target)
-        {
-            Assert.True(EngineLoop.RunUntil(LevelPlay.WaitingForSwipe, 30f));
-            LevelPlay.Swipe(BallController.Instance.CurrentBallPosition(), target);
-        }
-
-        static Transform MapLevelButton(int level)
-        {
-            return Object.FindObjectsOfType<LevelButtonGUI>().First(b => b.GetComponentInChildren<Text>().text == (level + 1).ToString()).transform;
+            ClearEventListeners();
         }
 
         static bool OnTheMap()
@@ -40,9 +29,9 @@ namespace Game.Tests
         [Fact]
         public void GoalInTheLastSequenceSavesStarsAndShowsTheLevelEnd()
         {
-            LevelPlay.SeedServer(SaveFolder, 16);
-            LevelPlay.BootWithLevelsCleared(-1);
-            LevelPlay.TapLevelThenPlay(0);
+            SeedServer(energy: 16);
+            BootWithLevelsCleared(-1);
+            TapLevelThenPlay(0);
 
             ShootAt(IntoTheGoal);
             LevelEndGUI popup = null;
@@ -62,14 +51,13 @@ namespace Game.Tests
             home.Press();
 
             Assert.True(EngineLoop.RunUntil(() => OnTheMap(), 15f));
-            Transform button = MapLevelButton(0);
-            System.Func<bool[]> shown = () => new[] { "StarLeft", "StarMiddle", "StarRight" }.Select(s => button.Find("Level/ContainerStars/" + s + "/StarFill").gameObject.activeSelf).ToArray();
-            EngineLoop.RunUntil(() => shown().SequenceEqual(stars), 15f);
-            Assert.Equal(stars, shown());
+            string starsShown = string.Concat(stars.Select(s => s ? "*" : "."));
+            EngineLoop.RunUntil(() => MapLevelStars(0) == starsShown, 15f);
+            Assert.Equal(starsShown, MapLevelStars(0));
             Assert.True(MapLevelButton(1).GetComponent<Button>().interactable);
 
-            LevelPlay.Restart();
-            LevelPlay.BootToMap();
+            Restart();
+            BootToMap();
             Assert.Equal(stars, Enumerable.Range(0, 3).Select(c => SSHProgressData.Instance.IsLevelChallengeCompleted(0, c)));
         }
 
@@ -78,9 +66,9 @@ namespace Game.Tests
         static void PlayLevelThreeToItsSecondShot(int randomSeedAtTheFail)
         {
             SCEvents.Subscribe(SCEvents.SCEventTypes.ReplayTimeStart, () => Random.InitState(randomSeedAtTheFail));
-            LevelPlay.TapLevelThenPlay(2);
+            TapLevelThenPlay(2);
             ShootAt(IntoTheGoal);
-            Assert.True(EngineLoop.RunUntil(() => LevelManager.Instance.GetCurrentMinute() == 85 && LevelPlay.WaitingForSwipe(), 30f));
+            Assert.True(EngineLoop.RunUntil(() => LevelManager.Instance.GetCurrentMinute() == 85 && WaitingForSwipe(), 30f));
         }
 
         static Transform RetryOffer()
@@ -94,17 +82,17 @@ namespace Game.Tests
         [Fact]
         public void MissWithEnergyLeftCostsEnergyAndReplaysTheSequence()
         {
-            LevelPlay.SeedServer(SaveFolder, 16);
-            LevelPlay.BootWithLevelsCleared(TutorialConfiguration.Instance.EnergyUnlockLevel);
+            SeedServer(energy: 16);
+            BootWithLevelsCleared(TutorialConfiguration.Instance.EnergyUnlockLevel);
             int loads = 0;
             SCEvents.Subscribe(SCEvents.SCEventTypes.SequenceLoaded, () => loads++);
-            LevelPlay.TapLevelThenPlay(0);
+            TapLevelThenPlay(0);
 
             ShootAt(WideOfThePost);
             bool oneUnitSpent = false;
             Assert.True(EngineLoop.RunUntil(() => (oneUnitSpent |= SSHProgressData.Instance.EnergyUnits == 15) && loads == 2, 20f));
 
-            Assert.True(EngineLoop.RunUntil(LevelPlay.WaitingForSwipe, 30f));
+            Assert.True(EngineLoop.RunUntil(WaitingForSwipe, 30f));
             Assert.Null(MatchUI.Popup01.Find("PopUpRewind(Clone)"));
             Assert.Null(MatchUI.Popup02.GetComponentInChildren<ShopGUI>());
             Assert.Equal(Localization.Get("K_EnergyTutorial"), MatchUI.Popup01.Find("PopUpMessage(Clone)/ContainerPrefabs/LabelInfo").GetComponent<Text>().text);
@@ -114,11 +102,11 @@ namespace Game.Tests
         [Fact]
         public void MissWithoutEnergyOpensTheEnergyShopThenEndsTheLevel()
         {
-            LevelPlay.SeedServer(SaveFolder, 16);
-            LevelPlay.BootWithLevelsCleared(TutorialConfiguration.Instance.EnergyUnlockLevel);
+            SeedServer(energy: 16);
+            BootWithLevelsCleared(TutorialConfiguration.Instance.EnergyUnlockLevel);
             int loads = 0;
             SCEvents.Subscribe(SCEvents.SCEventTypes.SequenceLoaded, () => loads++);
-            LevelPlay.TapLevelThenPlay(0);
+            TapLevelThenPlay(0);
             ShootAt(WideOfThePost);
             Assert.True(EngineLoop.RunUntil(() => loads == 2 && SSHProgressData.Instance.EnergyUnits == 0, 20f));
             MatchUI.Popup01.Find("PopUpMessage(Clone)/ContainerPrefabs/ButtonPrincipal").GetComponent<Button>().Press();
@@ -137,8 +125,8 @@ namespace Game.Tests
         [Fact]
         public void PaidRetryRewindsThePlayForCoins()
         {
-            LevelPlay.SeedServer(SaveFolder, 16, 120);
-            LevelPlay.BootWithLevelsCleared(TutorialConfiguration.Instance.EnergyUnlockLevel);
+            SeedServer(coins: 120, energy: 16);
+            BootWithLevelsCleared(TutorialConfiguration.Instance.EnergyUnlockLevel);
             bool rewound = false;
             SCEvents.Subscribe(SCEvents.SCEventTypes.RetryRewindFinished, () => rewound = true);
             PlayLevelThreeToItsSecondShot(1);
@@ -154,15 +142,15 @@ namespace Game.Tests
             Assert.Equal(110, SSHProgressData.Instance.Coins);
             Assert.Equal(16, SSHProgressData.Instance.EnergyUnits);
             Assert.Null(MatchUI.Popup01.Find("PopUpRewind(Clone)"));
-            Assert.True(EngineLoop.RunUntil(LevelPlay.WaitingForSwipe, 15f));
+            Assert.True(EngineLoop.RunUntil(WaitingForSwipe, 15f));
         }
 
         // The free retry roll won: the offer shows Free! and the rewind costs no coins.
         [Fact]
         public void FreeRetryRewindsThePlayWithoutPaying()
         {
-            LevelPlay.SeedServer(SaveFolder, 16, 120);
-            LevelPlay.BootWithLevelsCleared(TutorialConfiguration.Instance.EnergyUnlockLevel);
+            SeedServer(coins: 120, energy: 16);
+            BootWithLevelsCleared(TutorialConfiguration.Instance.EnergyUnlockLevel);
             bool rewound = false;
             SCEvents.Subscribe(SCEvents.SCEventTypes.RetryRewindFinished, () => rewound = true);
             PlayLevelThreeToItsSecondShot(6);
@@ -176,15 +164,15 @@ namespace Game.Tests
 
             Assert.True(EngineLoop.RunUntil(() => rewound, 15f));
             Assert.Equal(120, SSHProgressData.Instance.Coins);
-            Assert.True(EngineLoop.RunUntil(LevelPlay.WaitingForSwipe, 15f));
+            Assert.True(EngineLoop.RunUntil(WaitingForSwipe, 15f));
         }
 
         // Without the coins for the retry, the coin shop opens over the offer and its countdown waits.
         [Fact]
         public void RetryWithoutCoinsOpensTheCoinShop()
         {
-            LevelPlay.SeedServer(SaveFolder, 16, 5);
-            LevelPlay.BootWithLevelsCleared(TutorialConfiguration.Instance.EnergyUnlockLevel);
+            SeedServer(coins: 5, energy: 16);
+            BootWithLevelsCleared(TutorialConfiguration.Instance.EnergyUnlockLevel);
             PlayLevelThreeToItsSecondShot(1);
 
             ShootAt(WideOfThePost);
@@ -202,17 +190,17 @@ namespace Game.Tests
         [Fact]
         public void TrainingGivesAStarPerTargetHit()
         {
-            LevelPlay.SeedServer(SaveFolder, 16);
-            LevelPlay.BootWithLevelsCleared(0);
+            SeedServer(energy: 16);
+            BootWithLevelsCleared(0);
             int ready = 0;
             SCEvents.Subscribe(SCEvents.SCEventTypes.BallReadyToLaunch, () => ready++);
-            LevelPlay.TapLevelThenPlay(1);
+            TapLevelThenPlay(1);
 
             foreach (Vector3 target in new[] { Target, WideOfThePost, Target })
             {
                 int shot = ready;
                 Assert.True(EngineLoop.RunUntil(() => ready > shot, 20f));
-                LevelPlay.Swipe(BallController.Instance.CurrentBallPosition(), target);
+                Swipe(BallController.Instance.CurrentBallPosition(), target);
             }
             LevelEndGUI popup = null;
             Assert.True(EngineLoop.RunUntil(() => (popup = Object.FindObjectOfType<LevelEndGUI>()) != null, 20f));
@@ -230,19 +218,19 @@ namespace Game.Tests
         [Fact]
         public void TrainingWithoutHitsFails()
         {
-            LevelPlay.SeedServer(SaveFolder, 16);
-            LevelPlay.BootWithLevelsCleared(0);
+            SeedServer(energy: 16);
+            BootWithLevelsCleared(0);
             int ready = 0;
             bool failed = false;
             SCEvents.Subscribe(SCEvents.SCEventTypes.BallReadyToLaunch, () => ready++);
             SCEvents.Subscribe(SCEvents.SCEventTypes.TrainingFail, () => failed = true);
-            LevelPlay.TapLevelThenPlay(1);
+            TapLevelThenPlay(1);
 
             for (int i = 0; i < 3; i++)
             {
                 int shot = ready;
                 Assert.True(EngineLoop.RunUntil(() => ready > shot, 20f));
-                LevelPlay.Swipe(BallController.Instance.CurrentBallPosition(), WideOfThePost);
+                Swipe(BallController.Instance.CurrentBallPosition(), WideOfThePost);
             }
             LevelEndGUI popup = null;
             Assert.True(EngineLoop.RunUntil(() => (popup = Object.FindObjectOfType<LevelEndGUI>()) != null, 20f));

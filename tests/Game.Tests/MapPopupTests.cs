@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Linq;
 using Telvano.SoccerCORE;
 using UnityEngine;
@@ -8,63 +7,18 @@ using Xunit;
 
 namespace Game.Tests
 {
-    public class MapPopupTests : EngineTest, System.IDisposable
+    public class MapPopupTests : EngineTest
     {
-        readonly List<string> m_log = new List<string>();
-
-        public MapPopupTests()
-        {
-            Application.logMessageReceived += OnLog;
-        }
-
-        public new void Dispose()
-        {
-            Application.logMessageReceived -= OnLog;
-            base.Dispose();
-        }
-
-        void OnLog(string condition, string stack, LogType type)
-        {
-            m_log.Add(condition);
-        }
-
-        // A new player process: statics start afresh, so the log is listened to again.
-        protected override void Restart()
-        {
-            base.Restart();
-            Application.logMessageReceived -= OnLog;
-            Application.logMessageReceived += OnLog;
-        }
-
         // A named player who cleared the levels before the given one, back on the map after a restart.
         void BootHavingCleared(int levels)
         {
             SeedServer();
-            BootToMap();
-            SSHProgressData.Instance.SetInitialPlayfabData("Alex");
-            for (int level = 0; level < levels; level++)
-                SSHProgressData.Instance.SetLevelCleared(level);
-            Restart();
-            BootToMap();
-        }
-
-        // What a level end does for the map: the level is cleared (its map events queued), then the map works through them.
-        static void ClearOnTheMap(int level)
-        {
-            SSHProgressData.Instance.SetLevelCleared(level);
-            SSHMenu.Instance.MapUI.PostMatch();
-            EngineLoop.Run(1f);
+            BootWithLevelsCleared(levels - 1);
         }
 
         static Transform Popup02
         {
             get { return SSHMenu.Instance.MapUI.Popup02; }
-        }
-
-        static string Stars(int level)
-        {
-            Transform button = Object.FindObjectsOfType<LevelButtonGUI>().First(b => b.GetComponentInChildren<Text>().text == (level + 1).ToString()).transform;
-            return string.Concat(new[] { "StarLeft", "StarMiddle", "StarRight" }.Select(s => button.Find("Level/ContainerStars/" + s + "/StarFill").gameObject.activeSelf ? "*" : "."));
         }
 
         // J18: a played level ends; back on the map its events come in the code's order: the level's new stars, the mark, then the next level's popup.
@@ -82,7 +36,7 @@ namespace Game.Tests
             Assert.True(EngineLoop.RunUntil(() => SSHMenu.Instance.MapUI.Bubble01.GetComponentInChildren<LaunchLevelGUI>() != null, 20f));
             EngineLoop.Run(1f);
 
-            Assert.Equal("***", Stars(0));
+            Assert.Equal("***", MapLevelStars(0));
             Assert.True(SSHProgressData.Instance.IsLevelUnlocked(1));
             Assert.False(SceneManager.GetSceneByName("MatchGamePlay").isLoaded);
             Assert.DoesNotContain(Popup02.GetComponentsInChildren<Transform>(), t => t.name.StartsWith("LockUI") && t.gameObject.activeSelf);
@@ -160,7 +114,7 @@ namespace Game.Tests
             Assert.NotNull(support);
             Tap(support.transform.Find("ButtonSend"));
 
-            Assert.Contains(m_log, l => l.StartsWith("OpenURL: mailto:") && l.EndsWith("2"));
+            Assert.Contains(LogMessages, l => l.StartsWith("OpenURL: mailto:") && l.EndsWith("2"));
             Assert.Null(Popup02.GetComponentInChildren<SupportGUI>());
             Assert.Null(Popup02.GetComponentInChildren<AssesmentGUI>());
             Assert.False(SSHProgressData.Instance.CheckIfAssesmentLevel(SSHeroValues.ShowAssesmentPopUpLevel - 1 + SSHeroValues.ShowAgainIfNoVoteLevel));
@@ -177,7 +131,7 @@ namespace Game.Tests
             Tap(rating.VoteStarItems[4]);
             Tap(rating.VoteButton);
 
-            Assert.Contains(m_log, l => l.StartsWith("OpenURL: https://play.google.com/store/apps/details"));
+            Assert.Contains(LogMessages, l => l.StartsWith("OpenURL: https://play.google.com/store/apps/details"));
             Assert.Null(Popup02.GetComponentInChildren<SupportGUI>());
             Assert.Null(Popup02.GetComponentInChildren<AssesmentGUI>());
             Assert.False(SSHProgressData.Instance.CheckIfAssesmentLevel(SSHeroValues.ShowAssesmentPopUpLevel - 1 + SSHeroValues.ShowAgainIfNoVoteLevel));
@@ -193,7 +147,7 @@ namespace Game.Tests
             Tap(Popup02.GetComponentInChildren<AssesmentGUI>().LaterButton);
 
             Assert.Null(Popup02.GetComponentInChildren<AssesmentGUI>());
-            Assert.DoesNotContain(m_log, l => l.StartsWith("OpenURL"));
+            Assert.DoesNotContain(LogMessages, l => l.StartsWith("OpenURL"));
             Assert.True(SSHProgressData.Instance.CheckIfAssesmentLevel(SSHeroValues.ShowAssesmentPopUpLevel - 1 + SSHeroValues.ShowAgainIfNoVoteLevel));
         }
     }

@@ -95,17 +95,10 @@ namespace Game.Tests
         public void MapVideoBubbleWithoutAnAdShowsTheErrorAndGivesNoCoins()
         {
             SeedServer(likes: 0, moreTitleData: SeasonRules(20, 10));
-            BootToMap();
-            SSHProgressData.Instance.SetInitialPlayfabData("Alex");
             int videoLevel = TutorialConfiguration.Instance.VideoRewardLevels[0];
-            for (int level = 0; level < videoLevel; level++)
-                SSHProgressData.Instance.SetLevelCleared(level);
-            Restart();
-            BootToMap();
+            BootWithLevelsCleared(videoLevel - 1);
 
-            SSHProgressData.Instance.SetLevelCleared(videoLevel);
-            SSHMenu.Instance.MapUI.PostMatch();
-            EngineLoop.Run(1f);
+            ClearOnTheMap(videoLevel);
 
             Transform bubble = Object.FindObjectsOfType<SeasonGUI>().First(s => s.Season == 0).transform.Find("Map/RewardedAds").GetChild(0).GetChild(0);
             Assert.Equal("+" + SSHeroValues.COINS_MAP_VIDEO_REWARD, bubble.Find("ContainerOffer/Base/LabelText").GetComponent<Text>().text);

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Linq;
 using Telvano.SS.Ball;
 using Telvano.SS.CameraSystem;
@@ -9,28 +8,10 @@ using Xunit;
 namespace Game.Tests
 {
     // J20: the swipe tutorials and the energy tutorial as TutorialConfiguration places them, played from the map.
-    public class TutorialTests : EngineTest, System.IDisposable
+    public class TutorialTests : EngineTest
     {
         static readonly Vector3 IntoTheGoal = new Vector3(1.5f, 1f, 45.5f);
         static readonly Vector3 WideOfThePost = new Vector3(4.3f, 1f, 45.5f);
-        readonly List<string> m_logs = new List<string>();
-
-        public TutorialTests()
-        {
-            Application.logMessageReceived += OnLog;
-        }
-
-        public new void Dispose()
-        {
-            Application.logMessageReceived -= OnLog;
-            base.Dispose();
-        }
-
-        void OnLog(string text, string stack, LogType type)
-        {
-            m_logs.Add(text);
-        }
-
         static Transform Tutorial(int index)
         {
             return MatchUI.Popup01 == null ? null : MatchUI.Popup01.Find("Tutorial" + index + "(Clone)");
@@ -41,12 +22,6 @@ namespace Game.Tests
             return MatchUI.Popup01.Cast<Transform>().FirstOrDefault(p => p.GetComponentsInChildren<Text>().Any(t => t.text == Localization.Get("K_EnergyTutorial")));
         }
 
-        static void ShootAt(Vector3 target)
-        {
-            Assert.True(EngineLoop.RunUntil(WaitingForSwipe, 30f));
-            Swipe(BallController.Instance.CurrentBallPosition(), target);
-        }
-
         // The first level's play shows the swipe tutorial TutorialConfiguration names for it (text, guide line, landmark); the shot removes it.
         [Fact]
         public void FirstLevelShowsItsSwipeTutorialUntilTheBallIsLaunched()
@@ -55,13 +30,13 @@ namespace Game.Tests
             BootToMap();
             Assert.Equal(0, TutorialConfiguration.Instance.TS1Level);
 
-            LevelPlay.TapLevelThenPlay(0);
+            TapLevelThenPlay(0);
             Assert.True(EngineLoop.RunUntil(() => Tutorial(1) != null, 30f));
 
             Assert.Equal(Localization.Get("K_Tutorial1"), Tutorial(1).GetComponentInChildren<Text>().text);
             Transform lines = TutorialLines.Instance.transform;
             Assert.Equal(new[] { "TutorialLine01" }, lines.Cast<Transform>().Where(t => t.gameObject.activeSelf).Select(t => t.name));
-            Assert.Contains("[FTUE] Tutorial_ShootLeft_Start", m_logs);
+            Assert.Contains("[FTUE] Tutorial_ShootLeft_Start", LogMessages);
             Assert.False(SSHFlow.AllowCameraInput);
 
             ShootAt(IntoTheGoal);
@@ -77,12 +52,12 @@ namespace Game.Tests
         public void EnergyTutorialShowsOnTheFirstMissOnly()
         {
             SeedServer();
-            LevelPlay.BootWithLevelsCleared(TutorialConfiguration.Instance.EnergyUnlockLevel);
+            BootWithLevelsCleared(TutorialConfiguration.Instance.EnergyUnlockLevel);
             Assert.False(SSHFlow.EnergyTutorialAlreadyShowed());
             int loads = 0, ends = 0;
             SCEvents.Subscribe(SCEvents.SCEventTypes.SequenceLoaded, () => loads++);
             SCEvents.Subscribe(SCEvents.SCEventTypes.SequenceEnd, () => ends++);
-            LevelPlay.TapLevelThenPlay(0);
+            TapLevelThenPlay(0);
 
             ShootAt(WideOfThePost);
             Assert.True(EngineLoop.RunUntil(() => EnergyTutorial() != null, 20f));
