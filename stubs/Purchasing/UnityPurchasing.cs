@@ -9,20 +9,16 @@ namespace UnityEngine.Purchasing
 {
     public enum PurchaseProcessingResult
     {
-        Complete,
-        Pending
+        Complete
     }
 
     public enum PurchaseFailureReason
     {
-        UserCancelled,
         PaymentDeclined
     }
 
     public enum InitializationFailureReason
     {
-        PurchasingUnavailable,
-        NoProductsAvailable
     }
 
     public class PurchaseEventArgs

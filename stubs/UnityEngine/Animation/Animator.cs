@@ -248,10 +248,7 @@ namespace UnityEngine
 
         public float normalizedTime { get; }
         public float length { get; }
-        public int shortNameHash { get { return Animator.StateHash(m_Name ?? ""); } }
         public int fullPathHash { get { return Animator.StateHash("Base Layer." + m_Name); } }
-
-        public bool IsName(string name) { return name == m_Name || name == "Base Layer." + m_Name; }
     }
 
     public struct AnimatorTransitionInfo

@@ -24,11 +24,6 @@ namespace UnityEngine.Audio
         }
     }
 
-    public class AudioMixerGroup : Object
-    {
-        public AudioMixer audioMixer { get; internal set; }
-    }
-
     public class AudioMixerSnapshot : Object
     {
         public AudioMixer audioMixer { get; internal set; }

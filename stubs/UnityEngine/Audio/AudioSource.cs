@@ -10,12 +10,9 @@ namespace UnityEngine
     {
         public AudioClip clip { get; set; }
         public float volume { get; set; } = 1f;
-        public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
-        public bool mute { get; set; }
         public float time { get; set; }
         public bool isPlaying { get; private set; }
-        public Audio.AudioMixerGroup outputAudioMixerGroup { get; set; }
 
         public void Play()
         {
@@ -25,17 +22,11 @@ namespace UnityEngine
 
         public void PlayDelayed(float delay) { Play(); }
 
-        public void PlayOneShot(AudioClip clip, float volumeScale = 1f) { isPlaying = true; }
-
         public void Stop()
         {
             time = 0f;
             isPlaying = false;
         }
-
-        public void Pause() { isPlaying = false; }
-
-        public void UnPause() { isPlaying = true; }
     }
 
     public class AudioListener : Behaviour

@@ -77,14 +77,6 @@ namespace UnityEngine
             m_Components.Add(c);
         }
 
-        internal void ReplaceTransform(Transform t)
-        {
-            Transform old = transform;
-            t.m_GameObject = this;
-            t.CopyFrom(old);
-            m_Components[0] = t;
-        }
-
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 
         public Component AddComponent(Type type)

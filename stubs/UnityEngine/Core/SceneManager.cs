@@ -23,7 +23,6 @@ namespace UnityEngine.SceneManagement
         public string name { get { return m_Data?.name; } }
         public bool isLoaded { get { return m_Data != null && m_Data.loaded; } }
         public int handle { get { return m_Data?.handle ?? 0; } }
-        public bool IsValid() { return m_Data != null; }
         public GameObject[] GetRootGameObjects() { return m_Data?.roots.ToArray() ?? new GameObject[0]; }
         public static bool operator ==(Scene a, Scene b) { return a.m_Data == b.m_Data; }
         public static bool operator !=(Scene a, Scene b) { return a.m_Data != b.m_Data; }

@@ -14,19 +14,6 @@ namespace UnityEngine
         public Quaternion localRotation { get; set; } = Quaternion.identity;
         public Vector3 localScale { get; set; } = Vector3.one;
 
-        internal void CopyFrom(Transform o)
-        {
-            m_Parent = o.m_Parent;
-            m_Children.AddRange(o.m_Children);
-            localPosition = o.localPosition;
-            localRotation = o.localRotation;
-            localScale = o.localScale;
-            if (m_Parent != null)
-                m_Parent.m_Children[m_Parent.m_Children.IndexOf(o)] = this;
-            foreach (Transform c in m_Children)
-                c.m_Parent = this;
-        }
-
         public Transform parent
         {
             get { return m_Parent; }
@@ -192,8 +179,6 @@ namespace UnityEngine
 
     public class RectTransform : Transform
     {
-        public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
-        public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
         public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
         public Vector2 sizeDelta { get; set; } = new Vector2(100f, 100f);
         public Vector2 anchoredPosition

@@ -66,11 +66,6 @@ namespace UnityEngine
 
         public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
 
-        // The project's layer collision matrix and single pairs; trigger and collision messages skip these.
-        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true) { PhysicsWorld.IgnoreLayers(layer1, layer2, ignore); }
-
-        public static void IgnoreCollision(Collider collider1, Collider collider2, bool ignore = true) { PhysicsWorld.IgnorePair(collider1, collider2, ignore); }
-
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
         {
             hitInfo = Cast(ray, maxDistance, layerMask, queryTriggerInteraction).OrderBy(h => h.distance).FirstOrDefault();

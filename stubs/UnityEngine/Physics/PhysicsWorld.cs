@@ -39,14 +39,6 @@ namespace UnityEngine
             }
         }
 
-        internal static void IgnorePair(Collider a, Collider b, bool ignore)
-        {
-            if (ignore)
-                s_IgnoredPairs.Add(Key(a, b));
-            else
-                s_IgnoredPairs.Remove(Key(a, b));
-        }
-
         static bool Live(Component c) { return c != null && c.gameObject.activeInHierarchy && c.gameObject.scene.isLoaded; }
 
         internal static List<Collider> Colliders()

@@ -30,8 +30,6 @@ namespace UnityEngine
 
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 
-        public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
-
         T Get<T>(string name) { return m_Properties.TryGetValue(name, out object v) && v is T t ? t : default; }
 
         public void SetColor(string name, Color value) { m_Properties[name] = value; }
@@ -40,6 +38,5 @@ namespace UnityEngine
         public float GetFloat(string name) { return Get<float>(name); }
         public void SetVector(string name, Color value) { m_Properties[name] = value; }
         public void SetTexture(string name, Texture value) { m_Properties[name] = value; }
-        public Texture GetTexture(string name) { return Get<Texture>(name); }
     }
 }

@@ -35,8 +35,6 @@ namespace UnityEngine.EventSystems
         public Vector2 position { get; set; }
         public Vector2 delta { get; set; }
         public Vector2 pressPosition { get; set; }
-        public int pointerId { get; set; }
-        public InputButton button { get; set; }
     }
 
     public interface IEventSystemHandler { }
@@ -58,9 +56,6 @@ namespace UnityEngine.EventSystems
         public static EventFunction<IPointerDownHandler> pointerDownHandler { get; } = (h, e) => h.OnPointerDown((PointerEventData)e);
         public static EventFunction<IPointerUpHandler> pointerUpHandler { get; } = (h, e) => h.OnPointerUp((PointerEventData)e);
         public static EventFunction<IPointerClickHandler> pointerClickHandler { get; } = (h, e) => h.OnPointerClick((PointerEventData)e);
-        public static EventFunction<IBeginDragHandler> beginDragHandler { get; } = (h, e) => h.OnBeginDrag((PointerEventData)e);
-        public static EventFunction<IDragHandler> dragHandler { get; } = (h, e) => h.OnDrag((PointerEventData)e);
-        public static EventFunction<IEndDragHandler> endDragHandler { get; } = (h, e) => h.OnEndDrag((PointerEventData)e);
 
         // Calls the handler on every active and enabled component of target that implements T; exceptions are logged.
         public static bool Execute<T>(GameObject target, BaseEventData eventData, EventFunction<T> functor) where T : IEventSystemHandler
@@ -108,26 +103,6 @@ namespace UnityEngine.EventSystems
             ExecuteHierarchy(target, e, pointerClickHandler);
             for (Transform t = target.transform; t != null; t = t.parent)
                 Execute(t.gameObject, e, pointerExitHandler);
-        }
-
-        // A drag from one screen point to another in steps: down, begin drag, drag per step, up, end drag (no click).
-        public static void Drag(GameObject target, Vector2 from, Vector2 to, int steps)
-        {
-            var e = new PointerEventData(EventSystem.current) { position = from, pressPosition = from };
-            GameObject press = ExecuteHierarchy(target, e, pointerDownHandler);
-            GameObject drag = GetEventHandler<IDragHandler>(target);
-            Execute(drag, e, beginDragHandler);
-            steps = Math.Max(1, steps);
-            for (int i = 1; i <= steps; i++)
-            {
-                Vector2 p = from + (to - from) * ((float)i / steps);
-                e.delta = p - e.position;
-                e.position = p;
-                Execute(drag, e, dragHandler);
-            }
-            e.delta = Vector2.zero;
-            Execute(press, e, pointerUpHandler);
-            Execute(drag, e, endDragHandler);
         }
 
         static T[] Handlers<T>(GameObject go)

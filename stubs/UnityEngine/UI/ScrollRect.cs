@@ -16,7 +16,6 @@ namespace UnityEngine.UI
 
         public RectTransform content { get { return m_Content; } set { m_Content = value; } }
         public RectTransform viewport { get { return m_Viewport; } set { m_Viewport = value; } }
-        public bool horizontal { get { return m_Horizontal; } set { m_Horizontal = value; } }
         public bool vertical { get { return m_Vertical; } set { m_Vertical = value; } }
         public UnityEvent<Vector2> onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
 
@@ -26,7 +25,6 @@ namespace UnityEngine.UI
             set { SetNormalized(value.x, 0); SetNormalized(value.y, 1); }
         }
 
-        public float horizontalNormalizedPosition { get { return GetNormalized(0); } set { SetNormalized(value, 0); } }
         public float verticalNormalizedPosition { get { return GetNormalized(1); } set { SetNormalized(value, 1); } }
 
         public virtual void OnBeginDrag(PointerEventData eventData) { }
