@@ -71,6 +71,17 @@ namespace Game.Tests
             Assert.True(EngineLoop.RunUntil(() => LevelManager.Instance.GetCurrentMinute() == 85 && WaitingForSwipe(), 30f));
         }
 
+        // Level three played with these coins to its second shot, missed wide: the retry offer (the free roll seeded as given).
+        Transform MissAfterTheFirstShot(int coins, int randomSeedAtTheFail, System.Action onRewound)
+        {
+            SeedServer(coins: coins, energy: 16);
+            BootWithLevelsCleared(TutorialConfiguration.Instance.EnergyUnlockLevel);
+            SCEvents.Subscribe(SCEvents.SCEventTypes.RetryRewindFinished, () => onRewound());
+            PlayLevelThreeToItsSecondShot(randomSeedAtTheFail);
+            ShootAt(WideOfThePost);
+            return RetryOffer();
+        }
+
         static Transform RetryOffer()
         {
             Transform offer = null;
@@ -125,14 +136,8 @@ namespace Game.Tests
         [Fact]
         public void PaidRetryRewindsThePlayForCoins()
         {
-            SeedServer(coins: 120, energy: 16);
-            BootWithLevelsCleared(TutorialConfiguration.Instance.EnergyUnlockLevel);
             bool rewound = false;
-            SCEvents.Subscribe(SCEvents.SCEventTypes.RetryRewindFinished, () => rewound = true);
-            PlayLevelThreeToItsSecondShot(1);
-
-            ShootAt(WideOfThePost);
-            Transform offer = RetryOffer();
+            Transform offer = MissAfterTheFirstShot(120, 1, () => rewound = true);
             Assert.True(offer.Find("PriceRewind").gameObject.activeSelf);
             Assert.False(offer.Find("FreeSticker").gameObject.activeSelf);
             Assert.Equal("10", offer.Find("PriceRewind/LabelValue").GetComponent<Text>().text);
@@ -149,14 +154,8 @@ namespace Game.Tests
         [Fact]
         public void FreeRetryRewindsThePlayWithoutPaying()
         {
-            SeedServer(coins: 120, energy: 16);
-            BootWithLevelsCleared(TutorialConfiguration.Instance.EnergyUnlockLevel);
             bool rewound = false;
-            SCEvents.Subscribe(SCEvents.SCEventTypes.RetryRewindFinished, () => rewound = true);
-            PlayLevelThreeToItsSecondShot(6);
-
-            ShootAt(WideOfThePost);
-            Transform offer = RetryOffer();
+            Transform offer = MissAfterTheFirstShot(120, 6, () => rewound = true);
             Assert.True(LevelManager.Instance.IsFreeRetry());
             Assert.False(offer.Find("PriceRewind").gameObject.activeSelf);
             Assert.Equal("Free!", offer.Find("FreeSticker/Text").GetComponent<Text>().text);
@@ -171,12 +170,7 @@ namespace Game.Tests
         [Fact]
         public void RetryWithoutCoinsOpensTheCoinShop()
         {
-            SeedServer(coins: 5, energy: 16);
-            BootWithLevelsCleared(TutorialConfiguration.Instance.EnergyUnlockLevel);
-            PlayLevelThreeToItsSecondShot(1);
-
-            ShootAt(WideOfThePost);
-            RetryOffer().Find("CircleContainer").GetComponent<Button>().Press();
+            MissAfterTheFirstShot(5, 1, () => { }).Find("CircleContainer").GetComponent<Button>().Press();
             float left = ReplayMNG.Instance.GetNormalizedRemainingTimeout();
             EngineLoop.Run(6f);
 
