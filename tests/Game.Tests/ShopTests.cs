@@ -69,7 +69,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void BuyingLikesWithEnoughCoinsMovesCoinsToLikesInTheWalletAndTheHudCoins()
+        public void BuyingLikesWithEnoughCoinsMovesCoinsToLikesInTheWalletAndTheHud()
         {
             SeedServer(catalogAndAccounts: CatalogAndDeviceAccount(1000, 16));
             BootToMap();
@@ -82,6 +82,7 @@ namespace Game.Tests
             Assert.Equal(950, SSHProgressData.Instance.Coins);
             Assert.Equal(2500, SSHProgressData.Instance.PopularityCurrency);
             Assert.Equal("950", Label(HudPath + "Coins/Base/Text"));
+            Assert.Equal("2500", Label(HudPath + "PopularityCurrency/Base/Text"));
         }
 
         [Fact]
@@ -132,6 +133,27 @@ namespace Game.Tests
             Assert.Contains(log, line => line.Contains("Error comprando producto:com.braretor.sshero.coins500") && line.Contains("PaymentDeclined"));
             Assert.Equal(1000, SSHProgressData.Instance.Coins);
             Assert.Equal("1000", Label(HudPath + "Coins/Base/Text"));
+        }
+
+        // A paid coin pack: its coins fly to the HUD, which counts them up to the wallet.
+        [Fact]
+        public void PaidCoinPackReachesTheWalletAndTheHudCoins()
+        {
+            SeedServer(catalogAndAccounts: CatalogAndDeviceAccount(1000, 16));
+            BootToMap();
+            StandInStore.PayPurchases = true;
+            try
+            {
+                Tap("CoinsCategory", 1);
+                EngineLoop.Run(3f);
+            }
+            finally
+            {
+                StandInStore.PayPurchases = false;
+            }
+
+            Assert.Equal(1500, SSHProgressData.Instance.Coins);
+            Assert.Equal("1500", Label(HudPath + "Coins/Base/Text"));
         }
 
         [Fact]
