@@ -43,7 +43,7 @@ namespace Game.Tests
         }
 
         // The sequence config as LevelManager builds it for a match sequence (replays off).
-        static void Launch(string sequence, SoccerCore.SCSequenceType type = SoccerCore.SCSequenceType.PlayerGamePlay,
+        internal static void Launch(string sequence, SoccerCore.SCSequenceType type = SoccerCore.SCSequenceType.PlayerGamePlay,
             SoccerCore.SCSequenceDifficulty difficulty = SoccerCore.SCSequenceDifficulty.NORMAL)
         {
             SoccerCore.LaunchSequence(new SoccerCore.SCSequenceConfig

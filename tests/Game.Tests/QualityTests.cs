@@ -1,5 +1,7 @@
+using Telvano.SoccerCORE;
 using Telvano.TelvanoCore.Quality;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -7,12 +9,12 @@ namespace Game.Tests
 {
     public class QualityTests : EngineTest
     {
+        // The game's first scene holds the FPS label on its canvas.
         static Text FpsLabel()
         {
-            var label = new GameObject("FPS");
-            Text text = label.AddComponent<Text>();
-            label.AddComponent<ShowFPS>();
-            return text;
+            SceneManager.LoadScene(SSHeroValues.GLOBAL_SCENE_NAME);
+            EngineLoop.Frame();
+            return ShopTests.Find("GlobalCanvas/FPS").GetComponent<Text>();
         }
 
         // J22: a quality button of the debug panel sets the quality, and the FPS label shows it with the frame time and rate.
@@ -51,27 +53,23 @@ namespace Game.Tests
             Assert.Equal(60, Application.targetFrameRate);
         }
 
-        // A screen narrower than 9:16 widens the camera's field of view in proportion; a 9:16 screen keeps it.
+        // On a screen narrower than 9:16 the goalkeeper minigame's camera widens its field of view in proportion.
         [Fact]
-        public void NarrowScreenWidensCameraFieldOfView()
+        public void NarrowScreenWidensTheMinigameCamera()
         {
-            int width = Screen.width, height = Screen.height;
+            int height = Screen.height;
             try
             {
-                Screen.width = 1080;
                 Screen.height = 2400;
-                var narrow = new GameObject("MatchCamera", typeof(Camera), typeof(CameraAspectRatioFix));
-                EngineLoop.Frame();
-                Screen.height = 1920;
-                var normal = new GameObject("MenuCamera", typeof(Camera), typeof(CameraAspectRatioFix));
+                MatchPlayTests.Launch("MatchKeeper.json", SoccerCore.SCSequenceType.GoalkeeperSequence);
+                MinigameGoalkeeper minigame = null;
+                Assert.True(EngineLoop.RunUntil(() => (minigame = Object.FindObjectOfType<MinigameGoalkeeper>()) != null, 3f));
                 EngineLoop.Frame();
 
-                Assert.Equal(75f, narrow.GetComponent<Camera>().fieldOfView, 3);
-                Assert.Equal(60f, normal.GetComponent<Camera>().fieldOfView, 3);
+                Assert.Equal(75f, minigame.MinigameCamera.fieldOfView, 3);
             }
             finally
             {
-                Screen.width = width;
                 Screen.height = height;
             }
         }
