@@ -49,6 +49,14 @@ static class Program
                 Tap(string.Join(" ", words.Skip(1)));
                 EngineLoop.Run(0.5f, Frame);
                 break;
+            case "type":
+                Type(Find(string.Join(" ", words.Skip(1).Take(words.Length - 2))).GetComponent<InputField>(), words[words.Length - 1]);
+                EngineLoop.Run(0.5f, Frame);
+                break;
+            case "set":
+                Find(string.Join(" ", words.Skip(1).Take(words.Length - 2))).GetComponent<Slider>().value = Number(words[words.Length - 1]);
+                EngineLoop.Run(0.5f, Frame);
+                break;
             case "swipe":
                 Swipe(new Vector3(Number(words[1]), Number(words[2])), new Vector3(Number(words[3]), Number(words[4])));
                 break;
@@ -56,21 +64,26 @@ static class Program
                 Screen();
                 break;
             default:
-                Console.WriteLine("! unknown action: " + words[0] + " (tap <path>, swipe x1 y1 x2 y2, wait <seconds>, screen, quit)");
+                Console.WriteLine("! unknown action: " + words[0] + " (tap <path>, type <path> <text>, set <path> <value>, swipe x1 y1 x2 y2, wait <seconds>, screen, quit)");
                 break;
         }
     }
 
-    // The object at that path that a person could tap: of the objects named so, the first active one whose control takes taps.
+    // The object at that path that a person could tap: of the objects named so, the first active one whose control takes
+    // taps, or with "[n]" after the path the n-th such one (as they come in the hierarchy).
     static GameObject Find(string path)
     {
-        string[] parts = path.Split('/');
+        int n = 0, at = path.LastIndexOf('[');
+        if (path.EndsWith("]") && at > 0)
+            n = int.Parse(path.Substring(at + 1, path.Length - at - 2));
+        string[] parts = (n > 0 ? path.Substring(0, at) : path).Split('/');
         GameObject found = Enumerable.Range(0, SceneManager.sceneCount)
             .SelectMany(i => SceneManager.GetSceneAt(i).GetRootGameObjects())
             .Where(root => root.name == parts[0])
             .SelectMany(root => Matches(root.transform, parts, 1))
             .Select(t => t.gameObject)
-            .FirstOrDefault(g => g.activeInHierarchy && (g.GetComponent<Selectable>() == null || g.GetComponent<Selectable>().IsInteractable()));
+            .Where(g => g.activeInHierarchy && (g.GetComponent<Selectable>() == null || g.GetComponent<Selectable>().IsInteractable()))
+            .ElementAtOrDefault(Math.Max(n, 1) - 1);
         if (found == null)
             throw new ArgumentException("nothing to tap at " + path);
         return found;
@@ -86,6 +99,15 @@ static class Program
     static void Tap(string path)
     {
         ExecuteEvents.Tap(Find(path), Vector2.zero);
+    }
+
+    // Tapping the field selects its text, so the first key typed replaces it and each key adds to what the field then holds
+    // (its onValueChanged on every key); Done on the keyboard ends the edit (onEndEdit).
+    static void Type(InputField field, string text)
+    {
+        for (int i = 0; i < text.Length; i++)
+            field.text = (i == 0 ? "" : field.text) + text[i];
+        field.onEndEdit.Invoke(field.text);
     }
 
     static void Swipe(Vector3 from, Vector3 to)
@@ -107,6 +129,9 @@ static class Program
         foreach (Text text in UnityEngine.Object.FindObjectsOfType<Text>())
             if (!string.IsNullOrEmpty(text.text) && Shown(text.transform))
                 Console.WriteLine(Path(text.transform) + ": " + text.text);
+        foreach (Slider slider in UnityEngine.Object.FindObjectsOfType<Slider>())
+            if (Shown(slider.transform))
+                Console.WriteLine(Path(slider.transform) + ": " + slider.value.ToString(CultureInfo.InvariantCulture));
     }
 
     static bool Shown(Transform t)

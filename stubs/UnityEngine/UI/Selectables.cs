@@ -104,8 +104,10 @@ namespace UnityEngine.UI
     {
         [SerializeField] protected string m_Text = "";
         [SerializeField] UnityEvent<string> m_OnValueChanged = new UnityEvent<string>();
+        [SerializeField] UnityEvent<string> m_OnEndEdit = new UnityEvent<string>();
 
         public UnityEvent<string> onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
+        public UnityEvent<string> onEndEdit { get { return m_OnEndEdit; } set { m_OnEndEdit = value; } }
 
         public string text
         {
