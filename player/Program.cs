@@ -12,9 +12,13 @@ static class Program
 {
     const float Frame = 1f / 30f;
 
-    static void Main()
+    // The scenes named, as the editor's Play loads the scenes open in it (the first one active); else the game's first scene.
+    static void Main(string[] scenes)
     {
-        SceneManager.LoadScene(SSHeroValues.GLOBAL_SCENE_NAME);
+        if (scenes.Length == 0)
+            scenes = new[] { SSHeroValues.GLOBAL_SCENE_NAME };
+        for (int i = 0; i < scenes.Length; i++)
+            SceneManager.LoadScene(scenes[i], i == 0 ? LoadSceneMode.Single : LoadSceneMode.Additive);
         EngineLoop.Run(2f, Frame);
         string line;
         while ((line = Console.ReadLine()) != null)

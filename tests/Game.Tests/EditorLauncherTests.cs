@@ -9,16 +9,15 @@ namespace Game.Tests
 {
     public class EditorLauncherTests : EngineTest
     {
-        // The scenes a designer has open for a play-test: the global scene, the gameplay scene with a play laid out in it, and the launcher's.
-        void OpenPlayTest(string sequence)
+        // The scenes a designer has open for a play-test, loaded as the player loads the scenes named at its start:
+        // the global scene, the gameplay scene with the play laid out in it, and the launcher's.
+        void OpenPlayTest()
         {
             SeedServer();
-            BootToMap();
+            SceneManager.LoadScene(SSHeroValues.GLOBAL_SCENE_NAME);
             SceneManager.LoadScene("MatchGamePlay", LoadSceneMode.Additive);
-            EngineLoop.Frame();
-            SequenceMNG.Instance.New();
-            SequenceMNG.Instance.LoadJsonData(sequence);
             SceneManager.LoadScene("EditorPlayTest", LoadSceneMode.Additive);
+            EngineLoop.Frame();
         }
 
         // A sequence JSON without the ball, which the start of a play puts at the starting agent's feet.
@@ -33,8 +32,7 @@ namespace Game.Tests
         [Fact]
         public void LauncherPlaysTheScenesSequenceFromJsonAndExportsItBack()
         {
-            string layout = Resources.Load<TextAsset>("Sequences/Level001_Play01").text;
-            OpenPlayTest(layout);
+            OpenPlayTest();
             string exported = SequenceMNG.Instance.GetJson();
             int loads = 0;
             string reexported = null;
@@ -49,7 +47,7 @@ namespace Game.Tests
 
             Assert.True(SceneManager.GetSceneByName("MatchArt").isLoaded);
             Assert.True(Telvano.SoccerCORE.SoccerCore.IsSCEditorLauncher);
-            Assert.Equal(new Vector3(0, 0, 18), SequenceMNG.Instance.PlayerAgent.transform.position);
+            Assert.Equal(new Vector3(0, 0, 26), SequenceMNG.Instance.PlayerAgent.transform.position);
             Assert.Contains(SequenceMNG.Instance.PlayerAgent.transform.Cast<Transform>(), t => t.name == "HeroAgentMark(Clone)");
             Assert.Equal(Layout(exported), Layout(reexported));
         }
@@ -58,7 +56,7 @@ namespace Game.Tests
         [Fact]
         public void MissedPlayIsRetriedFreeThenLaunchedAgain()
         {
-            OpenPlayTest(Data("MatchShot.json"));
+            OpenPlayTest();
             var starts = new List<Vector3>();
             SCEvents.Subscribe(SCEvents.SCEventTypes.SequenceLoaded, () => starts.Add(SequenceMNG.Instance.PlayerAgent.transform.position));
             Assert.True(EngineLoop.RunUntil(WaitingForSwipe, 10f));
