@@ -151,11 +151,16 @@ namespace Game.Tests
         }
 
         // As the player does, seen by the match camera unless another is given: press on the ball, drag in steps, release.
+        // On the match camera a person first looks at the screen a moment, and swipes only within it.
         protected static void Swipe(Vector3 worldFrom, Vector3 worldTo, Camera camera = null)
         {
+            bool match = camera == null;
             camera = camera ?? SSCamera.Instance.Camera;
+            if (match)
+                EngineLoop.Run(1f);
             Vector3 from = camera.WorldToScreenPoint(worldFrom);
             Vector3 to = camera.WorldToScreenPoint(worldTo);
+            Assert.True(!match || OnScreen(from) && OnScreen(to), "a swipe off the screen: " + from + " -> " + to);
             Input.SetMouse(from, true);
             EngineLoop.Frame();
             for (int i = 1; i <= 10; i++)
@@ -165,6 +170,11 @@ namespace Game.Tests
             }
             Input.SetMouse(to, false);
             EngineLoop.Frame();
+        }
+
+        static bool OnScreen(Vector3 p)
+        {
+            return p.z > 0f && p.x >= 0f && p.x <= Screen.width && p.y >= 0f && p.y <= Screen.height;
         }
 
         // Waits for the shot's swipe, then swipes the ball towards the target.
