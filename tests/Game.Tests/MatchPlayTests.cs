@@ -103,6 +103,22 @@ namespace Game.Tests
             Assert.False(SequenceMNG.Instance.SequenceResultData.playerGoal);
         }
 
+        // A swipe that ends short of the shoot zone fails and the zone flashes; the next swipe still shoots.
+        [Fact]
+        public void SwipeShortOfTheShootZoneFailsAndTheNextOneShoots()
+        {
+            Record(SCEvents.SCEventTypes.BallSwipeFailed, SCEvents.SCEventTypes.BallLaunched, SCEvents.SCEventTypes.BallGoal);
+            Launch("MatchShot.json");
+            Assert.True(EngineLoop.RunUntil(WaitingForSwipe, 5f), string.Join("\n", m_errors));
+            Vector3 ball = BallController.Instance.CurrentBallPosition();
+
+            Swipe(ball, ball + new Vector3(0f, 0f, 3f));
+            Swipe(ball, new Vector3(1.5f, 1f, 45.5f));
+
+            Assert.True(EngineLoop.RunUntil(() => m_events.Contains(SCEvents.SCEventTypes.BallGoal), 6f), string.Join("\n", m_errors));
+            Assert.Equal(new[] { SCEvents.SCEventTypes.BallSwipeFailed, SCEvents.SCEventTypes.BallLaunched, SCEvents.SCEventTypes.BallGoal }, m_events);
+        }
+
         // The goalkeeper reaches every shot on IMPOSSIBLE: it catches the ball before the line and the sequence fails.
         [Fact]
         public void GoalkeeperCatchesAReachableShot()
