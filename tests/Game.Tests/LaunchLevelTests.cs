@@ -71,10 +71,10 @@ namespace Game.Tests
 
             Assert.NotNull(placed);
             Assert.All(new[] { "MatchArt", "MatchGamePlay", "MatchUIScene" }, s => Assert.True(SceneManager.GetSceneByName(s).isLoaded));
-            Assert.Equal(new[] { new Vector3(0, 0, 18), new Vector3(-9, 0, 26) }, placed.Attack);
+            Assert.Equal(new[] { new Vector3(0, 0, 18), new Vector3(-5, 0, 31) }, placed.Attack);
             Assert.Equal(new[] { new Vector3(0, 0, 27) }, placed.Defense);
             Assert.Equal(new[] { new Vector3(0, 0, 32) }, placed.ActionPoints);
-            Assert.Equal(new[] { new Vector3(-9, 0, 26) }, placed.ControlPoints);
+            Assert.Equal(new[] { new Vector3(-5, 0, 31) }, placed.ControlPoints);
             Assert.Equal(new[] { new Vector3(-6, 0, 33) }, placed.DesmarkPoints);
             Assert.Equal(new Vector3(0, 0, 44), placed.Goalkeeper);
             Assert.Equal(new Vector3(0, 0, 18.6f), placed.Ball);

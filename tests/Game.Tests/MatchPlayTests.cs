@@ -157,6 +157,28 @@ namespace Game.Tests
         }
     
 
+        // J06 from the player's swipe: in level 1 a swipe from the ball onto the team-mate passes to him; he controls it, runs to his
+        // action point and shoots, so time stops again for the player's swipe from his ball.
+        [Fact]
+        public void SwipeOntoTheTeamMatePassesToHim()
+        {
+            SeedServer(energy: 16);
+            BootWithLevelsCleared(-1);
+            TapLevelThenPlay(0);
+            Assert.True(EngineLoop.RunUntil(WaitingForSwipe, 30f), string.Join("\n", m_errors));
+            Agent hero = SequenceMNG.Instance.PlayerAgent.GetComponent<Agent>();
+            Agent mate = SequenceMNG.Instance.AttackAgents[1].GetComponent<Agent>();
+
+            Swipe(BallController.Instance.CurrentBallPosition(), mate.transform.position + new Vector3(0f, 0.5f, 0f));
+            Assert.Equal(SwipeMode.Pass, BallController.Instance.SwipeMode);
+
+            Assert.True(EngineLoop.RunUntil(() => mate.IHaveTheBall, 8f), string.Join("\n", m_errors));
+            Assert.Equal(hero, mate.WhoPassedMe);
+            Assert.True(EngineLoop.RunUntil(WaitingForSwipe, 10f), string.Join("\n", m_errors));
+            Assert.Equal(mate, AIManager.Instance.AgentWithBall);
+            Assert.Equal(Agent.AgentStatus.SHOOTING, mate.CurrentAgentStatus);
+        }
+
         // J09: the first goalkeeper minigame is a tutorial: time stops while the long shot flies; a swipe onto the shot makes the keeper catch it.
         [Fact]
         public void GoalkeeperMinigameSwipeOnTheShotSaves()
