@@ -1,7 +1,6 @@
 // Stand-in for PlayFab's client API (the PlayFab SDK and server are not here): answers each call from what the client stored in the stand-in server's file.
 // Callbacks run at the end of the frame, as the SDK's come back on a later frame; an exception thrown by a callback is logged, as the SDK does.
-// CloudScript (the title's own server logic) is not rebuilt: each function answers success with an empty result (a new TOut, or an empty JSON object),
-// but for UploadDataModel/GetDataModel, which keep and give back the model the client stored under its Id.
+// CloudScript (the title's own server logic) is answered by the CloudScript stand-in (CloudScript.cs).
 // While StandInServer.Unavailable is set (by a test, or GAME_PLAYFAB_UNAVAILABLE=1 for the player), every call answers ServiceUnavailable.
 using System;
 using System.Collections.Generic;
@@ -49,32 +48,22 @@ namespace PlayFab
             ExecuteCloudScript(request, typeof(TOut), resultCallback, errorCallback);
         }
 
-        // The title's own functions are not rebuilt; only the two that store and fetch a client's data model by its Id keep what the client sent.
+        // The title's own functions run in the CloudScript stand-in, on the client's account; what they change is saved.
         static void ExecuteCloudScript(ExecuteCloudScriptRequest request, Type resultType, Action<ExecuteCloudScriptResult> resultCallback, Action<PlayFabError> errorCallback)
         {
             WithAccount(errorCallback, null, (title, account) =>
             {
-                string json = "{}";
                 string parameter = request.FunctionParameter as string ?? (request.FunctionParameter == null ? "{}" : PlayFabSimpleJson.SerializeObject(request.FunctionParameter));
-                string key = "DataModel" + DataModelId(parameter);
-                if (request.FunctionName == "UploadDataModel")
+                string json = CloudScript.Run(title, account, request.FunctionName, parameter, out PlayFabError error);
+                StandInServer.Save(title);
+                if (error != null)
                 {
-                    account.Data[key] = parameter;
-                    StandInServer.Save(title);
+                    Answer(errorCallback, error);
+                    return;
                 }
-                else if (request.FunctionName == "GetDataModel" && account.Data.ContainsKey(key))
-                    json = account.Data[key];
-                else if (request.FunctionName != "GetDataModel")
-                    Debug.Log("PlayFab stand-in: CloudScript " + request.FunctionName + " is not rebuilt here; it answers an empty result.");
                 object result = resultType.IsAbstract ? null : PlayFabSimpleJson.DeserializeObject(json, resultType);
                 Answer(resultCallback, new ExecuteCloudScriptResult { FunctionName = request.FunctionName, FunctionResult = result });
             });
-        }
-
-        static string DataModelId(string json)
-        {
-            using var doc = System.Text.Json.JsonDocument.Parse(json);
-            return doc.RootElement.ValueKind == System.Text.Json.JsonValueKind.Object && doc.RootElement.TryGetProperty("Id", out var id) ? id.ToString() : "";
         }
 
         public static void GetUserData(GetUserDataRequest request, Action<GetUserDataResult> resultCallback, Action<PlayFabError> errorCallback)

@@ -17,7 +17,9 @@ namespace PlayFab
         AccountNotFound,
         NotAuthenticated,
         InvalidFacebookToken,
-        InvalidReceipt
+        InvalidReceipt,
+        InsufficientFunds,
+        InvalidParams
     }
 
     public class PlayFabError

@@ -1,5 +1,5 @@
 // Stand-in for the game's PlayFab server (not rebuilt, never reached over the network): one JSON file beside PlayerPrefs keeps the title data,
-// catalog and stores (written by hand or by tests; the game cannot write them; a new server starts from PlayFabTitle.json, the title's settings) and each player's account, user data, read-only data,
+// catalog, stores, the CloudScript tables (written by hand or by tests; the game cannot write them; a new server starts from PlayFabTitle.json, the title's settings) and each player's account, user data, read-only data,
 // inventory, virtual currencies and statistics. Every client call reads the file, and calls that change an account write it back.
 using System;
 using System.Collections.Generic;
@@ -16,6 +16,7 @@ namespace PlayFab
         public List<CatalogItem> Catalog = new List<CatalogItem>();
         public Dictionary<string, List<StoreItem>> Stores = new Dictionary<string, List<StoreItem>>();
         public Dictionary<string, int> VirtualCurrencyDefaults = new Dictionary<string, int>();
+        public System.Text.Json.Nodes.JsonObject CloudScript = new System.Text.Json.Nodes.JsonObject();
         public List<StandInAccount> Accounts = new List<StandInAccount>();
     }
 

@@ -25,7 +25,11 @@ namespace Game.Tests
             return state + " " + MapLevelStars(level);
         }
 
-        // J01/J03: login, title data, progress, then the map with its HUD and levels; a tab switches page; the progress is the same after a restart.
+        // A new player's first likes wait to be collected, on the map's popup layer.
+        const string LikesToCollect = "PopularityRangeCollectPopup(Clone)";
+
+        // J01/J03: login, title data, progress, then the map with its HUD (wallet, rank bar, name) and levels; a tab switches page;
+        // the progress is the same after a restart, and nothing throws.
         [Fact]
         public void BootShowsTheMapAsSavedAndKeepsItAcrossARestart()
         {
@@ -36,12 +40,13 @@ namespace Game.Tests
             Assert.Equal("1.0.0", SSHeroValues.IOS_VERSION);
             Assert.Equal("00", Hud("TotalStars"));
             Assert.Equal("35", Hud("PopularityCurrency"));
+            Assert.Equal("0/20", Navigation("HUD/Floating/Player/Bar/ProgressBar/Progress/Label").GetComponent<Text>().text);
             Assert.Equal("Current ...", Level(0));
             Assert.Equal("Locked ...", Level(1));
             Transform privacy = Navigation("PopUpLayers/PopUp01").GetChild(0);
             Assert.Contains(Localization.Get("K_PrivacyPolicyContent"), privacy.GetComponentsInChildren<Text>().Select(t => t.text));
             Tap(privacy.Find("ContainerPrefabs/ButtonPrincipal(Clone)"));
-            Assert.Equal(0, Navigation("PopUpLayers/PopUp01").childCount);
+            Assert.Equal(new[] { LikesToCollect }, Navigation("PopUpLayers/PopUp01").Cast<Transform>().Select(t => t.name));
 
             // What a few played levels leave in the save.
             SSHProgressData progress = SSHProgressData.Instance;
@@ -68,7 +73,8 @@ namespace Game.Tests
             Assert.Equal("Left **.", Level(2));
             Assert.Equal("Current ...", Level(3));
             Assert.Equal("Locked ...", Level(4));
-            Assert.Equal(0, Navigation("PopUpLayers/PopUp01").childCount);
+            Assert.Equal("Alex", Navigation("HUD/Floating/Player/Bar/Name").GetComponent<Text>().text);
+            Assert.Equal(new[] { LikesToCollect }, Navigation("PopUpLayers/PopUp01").Cast<Transform>().Select(t => t.name));
 
             Tap(Navigation("TabsNavigation/ShopTab"));
             Assert.Equal(SSHeroValues.MainTab.SHOP, MainTabsMNG.Instance.CurrentTab);
@@ -78,6 +84,7 @@ namespace Game.Tests
             Assert.Equal(SSHeroValues.MainTab.MAP, MainTabsMNG.Instance.CurrentTab);
             Assert.True(Navigation("Pages/Tabs/Content/MapCanvas").GetComponent<Canvas>().enabled);
             Assert.True(Navigation("HUD/Floating").gameObject.activeSelf);
+            Assert.DoesNotContain(LogMessages, line => line.Contains("Exception"));
         }
     }
 }

@@ -12,27 +12,6 @@ namespace Game.Tests
 {
     public class CustomizationTests : EngineTest
     {
-        // The server's title: what the boot checks, the wallet, and the catalog (every personalization item at 100 likes;
-        // two media actions for coins); with owned items, the device's account holding them. Its popularity CloudScript is not rebuilt:
-        // ranks, popularity, rewards and collect times come back empty.
-        void SeedServerWithCatalog(int likes, params string[] owned)
-        {
-            string[] catalog = CharacterCustomization.Instance.Items.Select(item => Item(item.ID, "Personalization", "\"PO\":100", null))
-                .Concat(new[]
-                {
-                    Item("MediaAction1", "PopularityConsumible", "\"CO\":60", "{\"Bonus\":0.25}"),
-                    Item("MediaAction2", "PopularityConsumible", "\"CO\":500", "{\"Bonus\":0.5}")
-                }).ToArray();
-            string account = owned.Length == 0 ? "" : ",\"Accounts\":[{\"PlayFabId\":\"DEVICEPLAYER\",\"AndroidDeviceId\":\"" + SystemInfo.deviceUniqueIdentifier
-                + "\",\"Inventory\":[" + string.Join(",", owned.Select((id, i) => "{\"ItemId\":\"" + id + "\",\"ItemInstanceId\":\"" + i + "\"}")) + "],\"VirtualCurrency\":" + Wallet(100, likes, 16) + "}]";
-            SeedServer(100, likes, 16, catalogAndAccounts: "\"Catalog\":[" + string.Join(",", catalog) + "]" + account);
-        }
-
-        static string Item(string id, string itemClass, string price, string customData)
-        {
-            return "{\"ItemId\":\"" + id + "\",\"ItemClass\":\"" + itemClass + "\",\"VirtualCurrencyPrices\":{" + price + "},\"CustomData\":" + System.Text.Json.JsonSerializer.Serialize(customData) + "}";
-        }
-
         static Transform Selection(string path)
         {
             return SceneManager.GetSceneByName(SoccerCore.CharacterSelectionScene).GetRootGameObjects()
@@ -74,7 +53,7 @@ namespace Game.Tests
         [Fact]
         public void NewPlayerPicksCharacterNationAndNameThenReachesTheMap()
         {
-            SeedServerWithCatalog(0);
+            SeedServer();
             BootToMap();
             SSHProgressData.Instance.SetLevelCleared(0);
             SSHMenu.Instance.LoadMenu(false, false);
@@ -109,60 +88,71 @@ namespace Game.Tests
             Assert.Contains("\"DisplayName\": \"Ana\"", File.ReadAllText(Path.Combine(SaveFolder, "PlayFabStandIn.json")));
         }
 
-        // J15: the player owns items on the server (buying one needs the ranks the popularity CloudScript gives, which are not rebuilt here).
-        // An owned item is equipped and coloured in personalization, saved on closing, and the same after a restart; no likes are spent.
+        // J15: an item bought with likes in personalization is owned, equipped and coloured, saved with the look on closing, and the same after a restart.
         [Fact]
-        public void OwnedItemIsEquippedColouredAndSaved()
+        public void ItemBoughtWithLikesIsEquippedColouredAndSaved()
         {
-            SeedServerWithCatalog(300, CharacterCustomization.Instance.Items.Select(item => item.ID).ToArray());
+            SeedServer(likes: 300);
             BootToMap();
             OpenBusiness("PersonalizationButton");
             PersonalizationGUI shop = Object.FindObjectOfType<PersonalizationGUI>();
 
             Tap(ShopItem(shop, "Headband01"));
-            Assert.True(shop.ButtonEquip.activeSelf);
-            Assert.False(shop.ButtonBuy.activeSelf);
-            Tap(shop.ButtonEquip.transform);
+            Assert.True(shop.ButtonBuy.activeSelf);
+            Tap(shop.ButtonBuy.transform);
             Assert.True(CharacterCustomization.Instance.CurrentModel.EquippedItems.IsItemEquip("Headband01", -1));
             Assert.True(shop.ButtonUnEquip.activeSelf);
+            Assert.Equal(200, SSHProgressData.Instance.PopularityCurrency);
 
             Tap(shop.ColorGrid.GetComponentsInChildren<ButtonColor>().First(color => color.ColorID == 1).transform);
-            Assert.Equal(1, CharacterCustomization.Instance.CurrentModel.EquippedItems.GetEquippedVariant(CustomizationItemType.Headband).Color);
             Tap(shop.transform.Find("ButtonClose"));
-            EquippedVariant saved = SSHProgressData.Instance.PlayerOutfit.GetByType(CustomizationItemType.Headband);
-            Assert.Equal("Headband01", saved.Id);
-            Assert.Equal(1, saved.Color);
-            Assert.Equal(300, SSHProgressData.Instance.PopularityCurrency);
+            string hair = SSHProgressData.Instance.PlayerLook.hairStyle;
 
             Restart();
             BootToMap();
-            saved = SSHProgressData.Instance.PlayerOutfit.GetByType(CustomizationItemType.Headband);
+            EquippedVariant saved = SSHProgressData.Instance.PlayerOutfit.GetByType(CustomizationItemType.Headband);
             Assert.Equal("Headband01", saved.Id);
             Assert.Equal(1, saved.Color);
+            Assert.Equal(hair, SSHProgressData.Instance.PlayerLook.hairStyle);
+            Assert.True(InventoryAndCatalogMNG.Instance.OwnItem("Headband01"));
+            Assert.Equal(200, SSHProgressData.Instance.PopularityCurrency);
         }
 
-        // J14: the server gives no collect time, so the business tab shows the likes ready to collect; the media actions show their
-        // bonus and cost from the catalog, and while a collect waits a media action is not sold: no coins go, nothing is owned.
+        // J14: a new player's first collect waits, and no media action is sold meanwhile; the one owned raises the collect by its bonus and is used up by it.
+        // One bought with coins then waits for the next collect; the server keeps the likes, the coins and the item.
         [Fact]
-        public void MediaActionsShowTheirBonusAndWaitForThePendingCollect()
+        public void CollectUsesTheOwnedMediaActionAndTheNextOneIsBoughtWithCoins()
         {
-            SeedServerWithCatalog(0);
+            SeedServer(catalogAndAccounts: DeviceAccount(100, 0, 16, "\"Inventory\":[{\"ItemId\":\"MediaAction1\",\"ItemInstanceId\":\"1\"}]"));
             BootToMap();
             OpenBusiness("MediaActionsButton");
-            Transform likes = Navigation("Pages/Tabs/Content/BusinessCanvas/Grid/LikesCollecting");
-            Assert.True(likes.Find("Button/OnIcon").gameObject.activeSelf);
-            Assert.False(likes.Find("Counter").gameObject.activeSelf);
-
             Transform popup = SSHMenu.Instance.MapUI.Popup01.GetComponentInChildren<MediaActionGUI>().transform;
             MediaAction first = popup.Find("Slots/Slot1/MediaAction").GetComponent<MediaAction>();
+            MediaAction second = popup.Find("Slots/Slot2/MediaAction").GetComponent<MediaAction>();
             Assert.Equal("+25%", first.transform.Find("Bonus").GetComponent<Text>().text);
             Assert.Equal("60", first.transform.Find("Cost").GetComponent<Text>().text);
-            Assert.Equal("+50%", popup.Find("Slots/Slot2/MediaAction/Bonus").GetComponent<Text>().text);
-
-            Tap(first.transform);
-            Assert.Equal(MediaAction.MediaActionState.WAITING, first.State);
+            Assert.Equal(MediaAction.MediaActionState.ON, first.State);
+            Tap(second.transform);
+            Assert.Equal(MediaAction.MediaActionState.WAITING, second.State);
             Assert.Equal(100, SSHProgressData.Instance.Coins);
-            Assert.False(InventoryAndCatalogMNG.Instance.OwnItem("MediaAction1"));
+
+            Transform likes = Navigation("Pages/Tabs/Content/BusinessCanvas/Grid/LikesCollecting");
+            Assert.True(likes.Find("Button/OnIcon").gameObject.activeSelf);
+            Tap(likes.Find("Button"));
+            EngineLoop.Run(1f);
+            Assert.False(likes.Find("Button/OnIcon").gameObject.activeSelf);
+            Assert.Matches("^00:59:[0-9]{2}$", likes.Find("Counter/Time").GetComponent<Text>().text);
+
+            OpenBusiness("MediaActionsButton");
+            first = SSHMenu.Instance.MapUI.Popup01.GetComponentInChildren<MediaActionGUI>().transform.Find("Slots/Slot1/MediaAction").GetComponent<MediaAction>();
+            Tap(first.transform);
+            Assert.Equal(MediaAction.MediaActionState.ON, first.State);
+
+            Restart();
+            BootToMap();
+            Assert.Equal(125, SSHProgressData.Instance.PopularityCurrency);
+            Assert.Equal(40, SSHProgressData.Instance.Coins);
+            Assert.True(InventoryAndCatalogMNG.Instance.OwnItem("MediaAction1"));
         }
     }
 }

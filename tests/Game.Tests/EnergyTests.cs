@@ -28,40 +28,34 @@ namespace Game.Tests
             EngineLoop.Run(1f);
         }
 
+        // A unit spent (a missed shot) leaves 15 and the bar counts down to the next unit; after a restart the server gives the same.
         [Fact]
-        public void EnergyBarCountsDownThenShowsTheEnergyTheServerAnswers()
+        public void SpentEnergyCountsDownToTheNextUnitAndTheServerKeepsIt()
         {
-            // Below full energy the timer asks the server at once; its stand-in answers 0 units and no time left.
-            SeedServer(catalogAndAccounts: ShopTests.CatalogAndDeviceAccount(1000, 12));
-            BootToMap();
-            Assert.True(EngineLoop.RunUntil(() => EnergyRecovery.Instance.DataFetched && SSHProgressData.Instance.EnergyUnits == 0, 5f));
-            UnlockEnergyOnTheMap();
-            Assert.True(Bar("").gameObject.activeInHierarchy);
-            Assert.Equal(0, PiecesShown());
-
-            // A refill bought with coins fills the bar; a missed shot then costs a unit, with 3 s to the next one.
-            ShopTests.Tap("EnergyCategory", 1);
-            EngineLoop.Run(1f);
+            SeedServer();
+            BootWithLevelsCleared(TutorialConfiguration.Instance.EnergyUnlockLevel + 4);
             Assert.Equal(16, PiecesShown());
+            Assert.False(Bar("BaseTimer").gameObject.activeSelf);
+
             SSHProgressData.Instance.DecreaseEnergy();
-            EnergyRecovery.Instance.TimeToRecover = TimeSpan.FromSeconds(3);
             EngineLoop.Run(1.5f);
             Assert.Equal(15, PiecesShown());
             Assert.True(Bar("BaseTimer").gameObject.activeSelf);
-            Assert.Matches("^00:0[12]$", ShopTests.Label("MainNavigationCanvas/HUD/Floating/Energy/BaseTimer/LabelTimer"));
+            Assert.Matches("^04:[23][0-9]$", ShopTests.Label("MainNavigationCanvas/HUD/Floating/Energy/BaseTimer/LabelTimer"));
 
-            // At the countdown's end the server's answer is applied and shown.
-            Assert.True(EngineLoop.RunUntil(() => SSHProgressData.Instance.EnergyUnits == 0, 5f));
-            EngineLoop.Run(1f);
-            Assert.Equal(0, PiecesShown());
-            Assert.False(Bar("BaseTimer").gameObject.activeSelf);
+            Restart();
+            BootToMap();
+            Assert.True(EngineLoop.RunUntil(() => EnergyRecovery.Instance.DataFetched, 5f));
+            EngineLoop.Run(1.5f);
+            Assert.Equal(15, PiecesShown());
+            Assert.Matches("^04:[23][0-9]$", ShopTests.Label("MainNavigationCanvas/HUD/Floating/Energy/BaseTimer/LabelTimer"));
         }
 
         [Fact]
         public void UnlimitedEnergyFromTheInventoryShowsItsTimeLeft()
         {
             DateTime expiry = DateTime.UtcNow.AddHours(2);
-            SeedServer(catalogAndAccounts: ShopTests.CatalogAndDeviceAccount(1000, 16, EnergyRecovery.UNLIMITED_ENERGY_ID_GP, expiry));
+            SeedServer(catalogAndAccounts: DeviceAccount(1000, 0, 16, "\"Inventory\":[{\"ItemId\":\"" + EnergyRecovery.UNLIMITED_ENERGY_ID_GP + "\",\"ItemInstanceId\":\"1\",\"Expiration\":\"" + expiry.ToString("o") + "\"}]"));
             BootToMap();
             UnlockEnergyOnTheMap();
 
@@ -76,7 +70,7 @@ namespace Game.Tests
         public void LeavingTheGameSchedulesTheFullEnergyAndFansNotifications()
         {
             LocalNotificationProvider.Scheduled.Clear();
-            SeedServer(catalogAndAccounts: ShopTests.CatalogAndDeviceAccount(1000, 16));
+            SeedServer();
             BootToMap();
             SSHProgressData.Instance.SetInitialPlayfabData("Ana");
             DateTime quitTime = DateTime.Now;
@@ -96,7 +90,7 @@ namespace Game.Tests
         public void APlayerWithoutANameGetsNoNotifications()
         {
             LocalNotificationProvider.Scheduled.Clear();
-            SeedServer(catalogAndAccounts: ShopTests.CatalogAndDeviceAccount(1000, 16));
+            SeedServer();
             BootToMap();
 
             EngineLoop.Quit();

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
+using System.Text.Json.Nodes;
 using Telvano.SS.Ball;
 using Telvano.SS.CameraSystem;
 using UnityEngine;
@@ -38,19 +39,29 @@ namespace Game.Tests
                 Directory.Delete(SaveFolder, true);
         }
 
-        // The server stand-in's file: the title data the boot checks with moreTitleData's entries, the wallet a new player gets,
-        // and the catalog and accounts a test adds (JSON members, e.g. "\"Accounts\":[...]").
+        // The server stand-in's file: the title's settings (PlayFabTitle.json) with moreTitleData's entries, the wallet a new player gets,
+        // and the accounts (or catalog) a test puts in (JSON members, e.g. "\"Accounts\":[...]").
         protected void SeedServer(int coins = 120, int likes = 35, int energy = 16, string moreTitleData = "", string catalogAndAccounts = "")
         {
+            JsonObject title = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "PlayFabTitle.json"))).AsObject();
+            foreach (var entry in JsonNode.Parse("{" + moreTitleData + "}").AsObject().ToList())
+                title["TitleData"][entry.Key] = entry.Value.DeepClone();
+            foreach (var member in JsonNode.Parse("{\"VirtualCurrencyDefaults\":" + Wallet(coins, likes, energy) + (catalogAndAccounts == "" ? "" : "," + catalogAndAccounts) + "}").AsObject().ToList())
+                title[member.Key] = member.Value.DeepClone();
             Directory.CreateDirectory(SaveFolder);
-            File.WriteAllText(Path.Combine(SaveFolder, "PlayFabStandIn.json"),
-                "{\"TitleData\":{\"IOS_VERSION\":\"1.0.0\",\"ANDROID_VERSION\":\"1.0.0\"" + (moreTitleData == "" ? "" : "," + moreTitleData) + "}," +
-                "\"VirtualCurrencyDefaults\":" + Wallet(coins, likes, energy) + (catalogAndAccounts == "" ? "" : "," + catalogAndAccounts) + "}");
+            File.WriteAllText(Path.Combine(SaveFolder, "PlayFabStandIn.json"), title.ToJsonString());
         }
 
         protected static string Wallet(int coins, int likes, int energy)
         {
             return "{\"CO\":" + coins + ",\"PO\":" + likes + ",\"EN\":" + energy + "}";
+        }
+
+        // The server's account of this device's player, as SeedServer's accounts: its wallet and more of its JSON members (e.g. "\"Statistics\":{...}").
+        protected static string DeviceAccount(int coins, int likes, int energy, string members = "")
+        {
+            return "\"Accounts\":[{\"PlayFabId\":\"DEVICEPLAYER\",\"AndroidDeviceId\":\"" + SystemInfo.deviceUniqueIdentifier + "\",\"VirtualCurrency\":"
+                + Wallet(coins, likes, energy) + (members == "" ? "" : "," + members) + "}]";
         }
 
         // The game from its first scene to the map screen, settled.

@@ -25,7 +25,8 @@ namespace Game.Tests
                 && !SceneManager.GetSceneByName("MatchGamePlay").isLoaded;
         }
 
-        // J07: a goal in the level's last sequence saves the level's stars (kept across a restart) and shows the level-end popup with them; Home goes back to the map showing them.
+        // J07: a goal in the level's last sequence saves the level's stars (kept across a restart), raises the player's popularity and shows the level-end popup
+        // with the stars; Home goes back to the map showing them.
         [Fact]
         public void GoalInTheLastSequenceSavesStarsAndShowsTheLevelEnd()
         {
@@ -41,7 +42,9 @@ namespace Game.Tests
             bool[] stars = Enumerable.Range(0, 3).Select(c => SSHProgressData.Instance.IsLevelChallengeCompleted(0, c)).ToArray();
             Assert.True(SSHProgressData.Instance.IsLevelCleared(0));
             Assert.True(stars[0]);
-            Assert.NotNull(LevelManager.Instance.LastLevelPlayfabResponse);
+            int earned = LevelManager.Instance.LastLevelPlayfabResponse.PopularityRangeEarn;
+            Assert.True(earned > 0);
+            Assert.Equal(earned, SSHPopularityMNG.Instance.CurrentPopularity);
             Assert.Equal(stars, new[] { "Left/StarFullL", "Middle/StarFullM", "Right/StarFullR" }.Select(s => popup.transform.Find("StarsContainer/ScoreStar" + s).GetComponent<Image>().enabled));
             Assert.Equal(Localization.Get("K_StandardGoals1"), popup.transform.Find("HeaderContainer/BaseMissions/MissionInfo01/Mission01").GetComponent<Text>().text);
 
@@ -59,6 +62,7 @@ namespace Game.Tests
             Restart();
             BootToMap();
             Assert.Equal(stars, Enumerable.Range(0, 3).Select(c => SSHProgressData.Instance.IsLevelChallengeCompleted(0, c)));
+            Assert.Equal(earned, SSHPopularityMNG.Instance.CurrentPopularity);
         }
 
         // Plays the first sequence of the two-sequence level 3 into the goal, then waits for the second sequence's shot.
@@ -100,36 +104,32 @@ namespace Game.Tests
             TapLevelThenPlay(0);
 
             ShootAt(WideOfThePost);
-            bool oneUnitSpent = false;
-            Assert.True(EngineLoop.RunUntil(() => (oneUnitSpent |= SSHProgressData.Instance.EnergyUnits == 15) && loads == 2, 20f));
+            Assert.True(EngineLoop.RunUntil(() => SSHProgressData.Instance.EnergyUnits == 15 && loads == 2, 20f));
 
             Assert.True(EngineLoop.RunUntil(WaitingForSwipe, 30f));
+            Assert.Equal(15, SSHProgressData.Instance.EnergyUnits);
             Assert.Null(MatchUI.Popup01.Find("PopUpRewind(Clone)"));
             Assert.Null(MatchUI.Popup02.GetComponentInChildren<ShopGUI>());
             Assert.Equal(Localization.Get("K_EnergyTutorial"), MatchUI.Popup01.Find("PopUpMessage(Clone)/ContainerPrefabs/LabelInfo").GetComponent<Text>().text);
         }
 
-        // A miss with no energy left (the server counts none after the first miss): the energy shop opens in the match; closed without buying, the level ends on the map.
+        // A miss that spends the last energy unit: the energy shop opens in the match; closed without buying, the level ends on the map.
         [Fact]
         public void MissWithoutEnergyOpensTheEnergyShopThenEndsTheLevel()
         {
-            SeedServer(energy: 16);
+            SeedServer(energy: 1);
             BootWithLevelsCleared(TutorialConfiguration.Instance.EnergyUnlockLevel);
             int loads = 0;
             SCEvents.Subscribe(SCEvents.SCEventTypes.SequenceLoaded, () => loads++);
             TapLevelThenPlay(0);
             ShootAt(WideOfThePost);
-            Assert.True(EngineLoop.RunUntil(() => loads == 2 && SSHProgressData.Instance.EnergyUnits == 0, 20f));
-            MatchUI.Popup01.Find("PopUpMessage(Clone)/ContainerPrefabs/ButtonPrincipal").GetComponent<Button>().Press();
-
-            ShootAt(WideOfThePost);
             ShopGUI shop = null;
             Assert.True(EngineLoop.RunUntil(() => (shop = MatchUI.Popup02.GetComponentInChildren<ShopGUI>()) != null, 20f));
-            Assert.Equal(2, loads);
+            Assert.Equal(0, SSHProgressData.Instance.EnergyUnits);
             shop.transform.Find("ButtonClose").GetComponent<Button>().Press();
 
             Assert.True(EngineLoop.RunUntil(() => OnTheMap(), 15f));
-            Assert.Equal(2, loads);
+            Assert.Equal(1, loads);
         }
 
         // J07: a miss after the level's first shot offers the retry at its price; paid with coins, the play rewinds to the shot, and no energy is spent.

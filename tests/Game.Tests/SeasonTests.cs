@@ -66,11 +66,12 @@ namespace Game.Tests
             Assert.True(SSHProgressData.Instance.IsLevelUnlocked(SSHeroValues.LEVELS_PER_SEASON));
         }
 
-        // Too few stars: the buy popup asks coins for the missing stars; paying unlocks the season and keeps it.
+        // Too few stars: the buy popup asks coins for the missing stars; paying unlocks the season, and the server keeps it and the coins spent
+        // (its stars are those the level results gave it).
         [Fact]
         public void TooFewStarsOpenTheBuyPopupAndCoinsUnlockTheSeason()
         {
-            SeedServer(likes: 0, moreTitleData: SeasonRules(30, 10));
+            SeedServer(moreTitleData: SeasonRules(30, 10), catalogAndAccounts: DeviceAccount(120, 0, 16, "\"Statistics\":{\"TotalStars\":20}"));
             ClearFirstSeason(1);
 
             Tap(SeasonInfo(1).Find("SeasonUnlock/Button"));
@@ -88,6 +89,7 @@ namespace Game.Tests
             Restart();
             BootToMap();
             Assert.True(SSHProgressData.Instance.IsSeasonUnlocked(1));
+            Assert.Equal(20, SSHProgressData.Instance.Coins);
         }
 
         // A video-reward level puts a video bubble on the season's map; with no ad to show, tapping it tells the player and gives nothing.

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Text.Json;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using UnityEngine.SceneManagement;
@@ -15,32 +14,6 @@ namespace Game.Tests
     {
         internal const string ShopPath = "MainNavigationCanvas/Pages/Tabs/Content/ShopCanvas/ShopScreen/ShopContainer/ShopPages/ShopTabs/ShopScrollContent/";
         internal const string HudPath = "MainNavigationCanvas/HUD/CurrencyBar/CurrenciesLayout/";
-
-        // The server's catalog holds the shop's coin prices and bundles; the player's device account holds the wallet and inventory.
-        internal static string CatalogAndDeviceAccount(int coins, int energy, string inventoryItem = null, DateTime? expiration = null)
-        {
-            var inventory = new List<object>();
-            if (inventoryItem != null)
-                inventory.Add(new { ItemId = inventoryItem, ItemInstanceId = "1", Expiration = expiration });
-            var catalog = new object[]
-            {
-                new { ItemId = "LikesPack2500", VirtualCurrencyPrices = new Dictionary<string, uint> { { "CO", 50 } }, Bundle = new { BundledVirtualCurrencies = new Dictionary<string, uint> { { "PO", 2500 } } } },
-                new { ItemId = "EnergyRefill", VirtualCurrencyPrices = new Dictionary<string, uint> { { "CO", 50 } } },
-                new { ItemId = "com.braretor.sshero.coins500", Bundle = new { BundledVirtualCurrencies = new Dictionary<string, uint> { { "CO", 500 } } } }
-            };
-            var accounts = new object[]
-            {
-                new
-                {
-                    PlayFabId = "DEVICEPLAYER",
-                    AndroidDeviceId = SystemInfo.deviceUniqueIdentifier,
-                    Created = DateTime.UtcNow,
-                    Inventory = inventory,
-                    VirtualCurrency = new Dictionary<string, int> { { "CO", coins }, { "PO", 0 }, { "EN", energy } }
-                }
-            };
-            return "\"Catalog\":" + JsonSerializer.Serialize(catalog) + ",\"Accounts\":" + JsonSerializer.Serialize(accounts);
-        }
 
         // An object of a loaded scene by its path from a root, active or not.
         internal static Transform Find(string path)
@@ -69,9 +42,9 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void BuyingLikesWithEnoughCoinsMovesCoinsToLikesInTheWalletAndTheHud()
+        public void BuyingLikesWithEnoughCoinsMovesCoinsToLikesInTheWalletAndTheHudAndTheServerKeepsThem()
         {
-            SeedServer(catalogAndAccounts: CatalogAndDeviceAccount(1000, 16));
+            SeedServer(catalogAndAccounts: DeviceAccount(1000, 0, 16));
             BootToMap();
             Assert.Equal("2500\n" + Localization.Get("K_Shop_Likes"), Label(ShopPath + "PopularityCurrencyCategory/CategoryContent/ShopSlot(Clone)/NameBase/LabelValue"));
             Assert.Equal("50", Label(ShopPath + "PopularityCurrencyCategory/CategoryContent/ShopSlot(Clone)/Price/LabelPrice"));
@@ -83,12 +56,17 @@ namespace Game.Tests
             Assert.Equal(2500, SSHProgressData.Instance.PopularityCurrency);
             Assert.Equal("950", Label(HudPath + "Coins/Base/Text"));
             Assert.Equal("2500", Label(HudPath + "PopularityCurrency/Base/Text"));
+
+            Restart();
+            BootToMap();
+            Assert.Equal(950, SSHProgressData.Instance.Coins);
+            Assert.Equal(2500, SSHProgressData.Instance.PopularityCurrency);
         }
 
         [Fact]
         public void BuyingLikesWithTooFewCoinsShowsTheRefusalAndKeepsTheWallet()
         {
-            SeedServer(catalogAndAccounts: CatalogAndDeviceAccount(40, 16));
+            SeedServer(catalogAndAccounts: DeviceAccount(40, 0, 16));
             BootToMap();
 
             Tap("PopularityCurrencyCategory", 0);
@@ -102,7 +80,7 @@ namespace Game.Tests
         [Fact]
         public void RefillingEnergyWithFullEnergyShowsTheRefusalAndKeepsTheCoins()
         {
-            SeedServer(catalogAndAccounts: CatalogAndDeviceAccount(1000, 16));
+            SeedServer(catalogAndAccounts: DeviceAccount(1000, 0, 16));
             BootToMap();
 
             Tap("EnergyCategory", 1);
@@ -115,7 +93,7 @@ namespace Game.Tests
         [Fact]
         public void BuyingCoinsWithRealMoneyEndsUnpaidWithNoCoins()
         {
-            SeedServer(catalogAndAccounts: CatalogAndDeviceAccount(1000, 16));
+            SeedServer(catalogAndAccounts: DeviceAccount(1000, 0, 16));
             BootToMap();
             var log = new List<string>();
             Application.LogCallback record = (text, stack, type) => log.Add(text);
@@ -139,7 +117,7 @@ namespace Game.Tests
         [Fact]
         public void PaidCoinPackReachesTheWalletAndTheHudCoins()
         {
-            SeedServer(catalogAndAccounts: CatalogAndDeviceAccount(1000, 16));
+            SeedServer(catalogAndAccounts: DeviceAccount(1000, 0, 16));
             BootToMap();
             StandInStore.PayPurchases = true;
             try
@@ -159,7 +137,7 @@ namespace Game.Tests
         [Fact]
         public void PaidUnlimitedEnergyPassesReceiptValidationAndLastsADay()
         {
-            SeedServer(catalogAndAccounts: CatalogAndDeviceAccount(1000, 16));
+            SeedServer(catalogAndAccounts: DeviceAccount(1000, 0, 16));
             BootToMap();
             StandInStore.PayPurchases = true;
             try
@@ -180,7 +158,7 @@ namespace Game.Tests
         [Fact]
         public void CoinsForAVideoEndInTheNoAdPath()
         {
-            SeedServer(catalogAndAccounts: CatalogAndDeviceAccount(1000, 16));
+            SeedServer(catalogAndAccounts: DeviceAccount(1000, 0, 16));
             BootToMap();
 
             Tap("CoinsCategory", 0);
