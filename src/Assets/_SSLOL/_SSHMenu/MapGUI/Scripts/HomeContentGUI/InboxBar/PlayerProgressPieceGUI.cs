@@ -73,7 +73,7 @@ public class PlayerProgressPieceGUI : MonoBehaviour {
 
         GameObject handle = m_progressSlider.handleRect.gameObject;
         handle.SetActive(IsCurrentPiece(currentValue, pieceTopValue, MilestoneValues));
-        handle.GetComponentInChildren<Text>().text = currentValue.ToString();
+        handle.GetComponentInChildren<Text>(true).text = currentValue.ToString();
 
         isCurrent = IsCurrentPiece(currentValue, pieceTopValue, MilestoneValues);
     }

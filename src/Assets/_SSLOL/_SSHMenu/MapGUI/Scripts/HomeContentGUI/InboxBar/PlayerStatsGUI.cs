@@ -55,7 +55,7 @@ public class PlayerStatsGUI : MonoBehaviour {
         FillSliders(Singleton<SSHPopularityMNG>.Instance.CurrentPopularity, (int)Singleton<SSHPopularityMNG>.Instance.MaxPopularityReached);
 
         m_bookmarkBlock.SetActive(false);
-        m_bookmarkUp.GetComponentInChildren<Text>().text = Singleton<SSHPopularityMNG>.Instance.CurrentPopularity.ToString();
+        m_bookmarkUp.GetComponentInChildren<Text>(true).text = Singleton<SSHPopularityMNG>.Instance.CurrentPopularity.ToString();
 
         SetReferences();
         OnBookMarkUp();
