@@ -1,4 +1,4 @@
-// Replacement for Unity's physics scene (Unity engine is not here): registry of colliders and bodies, the fixed-step integration and the trigger and collision messages of overlapping rounded shapes.
+// Replacement for Unity's physics scene (Unity engine is not here): registry of colliders and bodies, the fixed-step integration, the trigger and collision messages of overlapping rounded shapes and a body put back on the still solid it sank into.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -81,11 +81,15 @@ namespace UnityEngine
                     if ((s_IgnoredLayers[a.gameObject.layer] & (1 << b.gameObject.layer)) != 0 || s_IgnoredPairs.Contains(Key(a, b)))
                         continue;
                     float margin = trigger ? 0f : ContactDistance;
-                    if (!Touch(boxes[i], boxes[j], margin) || a == null || b == null || !Overlap(a, b, margin, out Vector3 point, out Vector3 normal))
+                    if (!Touch(boxes[i], boxes[j], margin) || a == null || b == null || !Overlap(a, b, margin, out Vector3 point, out Vector3 normal, out float depth))
                         continue;
                     var key = Key(a, b);
                     now[key] = trigger;
                     Send(a, b, trigger, s_Touching.ContainsKey(key) ? "Stay" : "Enter", point, normal);
+                    if (!trigger && rb == null)
+                        PushOut(ra, normal, depth);
+                    else if (!trigger && ra == null)
+                        PushOut(rb, -normal, depth);
                 }
             foreach (var pair in s_Touching)
                 if (!now.ContainsKey(pair.Key) && pair.Key.Item1 != null && pair.Key.Item2 != null)
@@ -99,8 +103,19 @@ namespace UnityEngine
             return System.Math.Abs(d.x) <= e.x && System.Math.Abs(d.y) <= e.y && System.Math.Abs(d.z) <= e.z;
         }
 
+        // The only contact response: a moving body that sank into a still solid (the ball resting on the pitch) is put back on its surface.
+        static void PushOut(Rigidbody body, Vector3 normal, float depth)
+        {
+            if (body == null || body.isKinematic || depth <= 0f)
+                return;
+            body.transform.position += normal * depth;
+            float into = Vector3.Dot(body.velocity, normal);
+            if (into < 0f)
+                body.velocity -= normal * into;
+        }
+
         // Closest points of the two cores by alternating projection; the normal points from b towards a.
-        static bool Overlap(Collider a, Collider b, float margin, out Vector3 point, out Vector3 normal)
+        static bool Overlap(Collider a, Collider b, float margin, out Vector3 point, out Vector3 normal, out float depth)
         {
             Vector3 q = b.CoreClosest(a.transform.position), p = a.CoreClosest(q);
             for (int k = 0; k < 16; k++)
@@ -110,6 +125,7 @@ namespace UnityEngine
             }
             float dist = (p - q).magnitude;
             point = normal = Vector3.zero;
+            depth = a.CoreRadius + b.CoreRadius - dist;
             if (dist > a.CoreRadius + b.CoreRadius + margin)
                 return false;
             if (dist > 1e-5f)
