@@ -147,7 +147,9 @@ public class MaterialConfigurer : MonoBehaviour
     public void SetPlayerAgentNameAndNumber(string playerName, int number)
     {
         PlayerName = playerName;
-        SequenceMNG.Instance.PlayerAgent.transform.Find(KIT).GetComponent<Renderer>().material.SetFloat("_Number", number);
+        // A goalkeeper sequence is played by the opponents alone: no agent wears the player's shirt.
+        if (SequenceMNG.Instance.PlayerAgent != null)
+            SequenceMNG.Instance.PlayerAgent.transform.Find(KIT).GetComponent<Renderer>().material.SetFloat("_Number", number);
     }
 
     void SetNumbers(List<GameObject> agents, int[] numbers)
