@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using Telvano.TimeManagement;
 using UnityEngine;
@@ -140,19 +141,25 @@ public class ReplayMNG : MonoBehaviour
         Play(true, 1f);
     }
 
-    // A fail opens the retry window (ReplayTimeStart); without replays the sequence ends at once.
+    // A fail opens the retry window (ReplayTimeStart); without replays the sequence ends on the next frame, after every listener of the fail.
     private void OnSequenceFailed()
     {
         StopRecordingAll();
         if (!m_enabled || SequenceMNG.Instance.Autoplay)
         {
-            SequenceMNG.Instance.EndSequence();
+            StartCoroutine(EndSequenceNextFrame());
             return;
         }
         ReplayOn = true;
         m_retryPaused = false;
         m_retryTimeLeft = RETRY_TIMEOUT;
         SCEvents.Notify(SCEvents.SCEventTypes.ReplayTimeStart);
+    }
+
+    private IEnumerator EndSequenceNextFrame()
+    {
+        yield return null;
+        SequenceMNG.Instance.EndSequence();
     }
 
     public float GetNormalizedRemainingTimeout()
