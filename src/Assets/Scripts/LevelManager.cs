@@ -232,7 +232,7 @@ public class LevelManager : MatchCore
         {
             Debugger.Log("HIGHLIGHTS", "<color=red>comprobar cinematica: indice fuera de rango A</color> ");
             Level.LevelSequence seq = m_currentLevelData.Sequences[m_sequenceIndex - 1];
-            return seq.sequenceType == SCSequenceType.GoalCinematic;
+            return seq.sequenceType is SCSequenceType.GoalCinematic or SCSequenceType.GoalkeeperSequence;
         }
 
 
@@ -241,10 +241,10 @@ public class LevelManager : MatchCore
         {
             Debugger.Log("HIGHLIGHTS", "<color=red>comprobar cinematica: indice fuera de rango B</color> ");
             Level.LevelSequence seq = m_currentLevelData.Sequences[m_sequenceIndex + 1];
-            return seq.sequenceType == SCSequenceType.GoalCinematic;
+            return seq.sequenceType is SCSequenceType.GoalCinematic or SCSequenceType.GoalkeeperSequence;
         }
         else
-            return m_currentLevelData.Sequences[m_sequenceIndex].sequenceType == SCSequenceType.GoalCinematic;
+            return m_currentLevelData.Sequences[m_sequenceIndex].sequenceType is SCSequenceType.GoalCinematic or SCSequenceType.GoalkeeperSequence;
     }
 
     public bool IsFirstLevelShoot()
