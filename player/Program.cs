@@ -50,6 +50,11 @@ static class Program
                 EngineLoop.Run(Number(words[1]), Frame);
                 break;
             case "tap":
+                if (words.Length == 1)
+                {
+                    TapTheScreen();
+                    break;
+                }
                 Tap(string.Join(" ", words.Skip(1)));
                 EngineLoop.Run(0.5f, Frame);
                 break;
@@ -68,7 +73,7 @@ static class Program
                 Screen();
                 break;
             default:
-                Console.WriteLine("! unknown action: " + words[0] + " (tap <path>, type <path> <text>, set <path> <value>, swipe x1 y1 x2 y2, wait <seconds>, screen, quit)");
+                Console.WriteLine("! unknown action: " + words[0] + " (tap <path>, tap, type <path> <text>, set <path> <value>, swipe x1 y1 x2 y2, wait <seconds>, screen, quit)");
                 break;
         }
     }
@@ -112,6 +117,16 @@ static class Program
         for (int i = 0; i < text.Length; i++)
             field.text = (i == 0 ? "" : field.text) + text[i];
         field.onEndEdit.Invoke(field.text);
+    }
+
+    // A finger down and up on the screen, away from any control: what the game reads through Input (a fight's taps), two frames long.
+    static void TapTheScreen()
+    {
+        Vector3 centre = new Vector3(UnityEngine.Screen.width / 2f, UnityEngine.Screen.height / 2f);
+        Input.SetMouse(centre, true);
+        EngineLoop.Frame(Frame);
+        Input.SetMouse(centre, false);
+        EngineLoop.Frame(Frame);
     }
 
     static void Swipe(Vector3 from, Vector3 to)
