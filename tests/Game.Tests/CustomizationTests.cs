@@ -49,7 +49,7 @@ namespace Game.Tests
             EngineLoop.Run(0.5f);
         }
 
-        // J02: a new player back on the menu after the first level picks a character, a nation and a name, and reaches the map with them.
+        // J02: a new player back on the menu after the first level picks a character, a nation (by its name) and a name, and reaches the map with them.
         [Fact]
         public void NewPlayerPicksCharacterNationAndNameThenReachesTheMap()
         {
@@ -85,7 +85,10 @@ namespace Game.Tests
             Assert.Equal("Ana", SSHProgressData.Instance.PlayerName);
             Assert.Equal("Hair05", SSHProgressData.Instance.PlayerLook.hairStyle);
             Assert.True(GameObject.Find("MainNavigationCanvas").transform.Find("Pages/Tabs/Content/MapCanvas").gameObject.activeInHierarchy);
-            Assert.Contains("\"DisplayName\": \"Ana\"", File.ReadAllText(Path.Combine(SaveFolder, "PlayFabStandIn.json")));
+            string server = File.ReadAllText(Path.Combine(SaveFolder, "PlayFabStandIn.json"));
+            Assert.Contains("\"DisplayName\": \"Ana\"", server);
+            // The nation is saved by the name the nations' data knows, not by its key.
+            Assert.Contains("\"Nation\":\"Spain\"", System.Text.Json.JsonDocument.Parse(server).RootElement.GetProperty("Accounts")[0].GetProperty("Data").GetProperty("DataModel0").GetString());
         }
 
         // J15: an item bought with likes in personalization is owned, equipped and coloured, saved with the look on closing, and the same after a restart.

@@ -82,6 +82,23 @@ namespace Game.Tests
             Assert.Equal(0, LevelManager.Instance.GetLaunchedLevelIndex());
         }
 
+        // J04: every level of the map's seasons has its asset: its teams are known and each of its sequences has its play.
+        [Fact]
+        public void EveryLevelHasItsTeamsAndSequences()
+        {
+            SeedServer();
+            BootToMap();
+
+            for (int index = 0; index <= SSHProgressData.Instance.MaxLevel; index++)
+            {
+                Level level = LevelManager.Instance.GetLevel(index);
+                Assert.NotNull(level.PlayerTeam);
+                Assert.True(level.IsTraining || level.OpponentTeam != null, level.name);
+                Assert.NotEmpty(level.Sequences);
+                Assert.All(level.Sequences, s => Assert.NotNull(s.sequence));
+            }
+        }
+
         // The training level loads the training scenes instead, with its drill: the agent, the action point and the target.
         [Fact]
         public void TrainingLevelLoadsTheTrainingScenes()

@@ -42,24 +42,18 @@ namespace Game.Tests
             Assert.DoesNotContain(Popup02.GetComponentsInChildren<Transform>(), t => t.name.StartsWith("LockUI") && t.gameObject.activeSelf);
         }
 
-        // A team-selection level (the title's configuration names one here) asks for a team; the choice is saved and rewarded.
+        // The team-selection level asks for one of its teams; the choice is welcomed, saved and rewarded, and the next levels are played for it.
         [Fact]
         public void TeamSelectionLevelSavesTheChosenTeam()
         {
-            BootHavingCleared(2);
-            TutorialConfiguration.Instance.TeamsSelection = new[]
-            {
-                new TutorialConfiguration.TeamSelectionData
-                {
-                    EventLevel = 2, TeamNames = new[] { "Northbridge", "Eastport", "Southvale" }, TeamShirts = new[] { "ShirtA", "ShirtB", "ShirtC" },
-                    NationName = "Germany", NationLocalizationKey = "K_Germany"
-                }
-            };
-            ClearOnTheMap(2);
+            TutorialConfiguration.TeamSelectionData selection = TutorialConfiguration.Instance.TeamsSelection[0];
+            BootHavingCleared(selection.EventLevel);
+            ClearOnTheMap(selection.EventLevel);
 
             Transform popup = SSHMenu.Instance.MapUI.Popup01.Cast<Transform>().Last();
             Button[] teams = popup.Find("ContainerPrefabs/TeamGroup").GetComponentsInChildren<Button>();
-            Assert.Equal(new[] { "Northbridge", "Eastport", "Southvale" }, teams.Select(b => b.transform.Find("LabelTeam").GetComponent<Text>().text));
+            Assert.Equal(selection.TeamNames, teams.Select(b => b.transform.Find("LabelTeam").GetComponent<Text>().text));
+            Assert.Equal("England", teams[0].transform.Find("LabelCountry").GetComponent<Text>().text);
             Button accept = popup.Find("ContainerPrefabs/ButtonPrincipal").GetComponent<Button>();
             Assert.False(accept.interactable);
             Tap(teams[1]);
@@ -67,13 +61,15 @@ namespace Game.Tests
             Tap(accept);
 
             Transform message = SSHMenu.Instance.MapUI.Popup01.Cast<Transform>().Last();
+            Assert.Equal("Welcome to " + selection.TeamNames[1] + "!", message.Find("ContainerPrefabs/LabelInfo").GetComponent<Text>().text);
             Tap(message.Find("ContainerPrefabs/ButtonPrincipal"));
-            Assert.Equal("Eastport", SSHProgressData.Instance.GetLastPlayerTeam());
+            Assert.Equal(selection.TeamNames[1], SSHProgressData.Instance.GetLastPlayerTeam());
             Assert.Equal(120 + SSHeroValues.COINS_CHOOSE_TEAM_REWARD, SSHProgressData.Instance.Coins);
 
             Restart();
             BootToMap();
-            Assert.Equal(new[] { "Eastport" }, SSHProgressData.Instance.GetPlayerTeams());
+            Assert.Equal(new[] { selection.TeamNames[1] }, SSHProgressData.Instance.GetPlayerTeams());
+            Assert.Equal(selection.TeamNames[1], LevelManager.Instance.GetLevel(selection.EventLevel + 1).PlayerTeam.Name);
         }
 
         // The season's last level cleared without the stars the next season needs: the map offers to buy it; closing keeps it locked.

@@ -58,6 +58,7 @@ namespace Game.Tests
         {
             SeedServer();
             PlayLevel(0);
+            Assert.False(Hud("ScoreMatch").gameObject.activeSelf);
             Assert.Equal("0-0", Label("ScoreMatch/BaseScore"));
             Assert.Equal("78'", Label("ScoreMatch/TimerContainer"));
 
@@ -68,6 +69,20 @@ namespace Game.Tests
             Assert.True(EngineLoop.RunUntil(() => Label("ScoreMatch/BaseScore") == "1-0", 6f));
             Assert.NotNull(SequenceMNG.Instance.transform.Find("GoalFX(Clone)"));
             Assert.True(EngineLoop.RunUntil(() => SSCamera.Instance.CurrentMode == CameraMode.CELEBRATION, 3f));
+        }
+
+        // J20: the match score, hidden in the first levels, shows in the level after MatchScoreUnlockLevel.
+        [Fact]
+        public void MatchScoreShowsAfterItsUnlockLevel()
+        {
+            SeedServer();
+            BootWithLevelsCleared(TutorialConfiguration.Instance.MatchScoreUnlockLevel);
+            bool loaded = false;
+            SCEvents.Subscribe(SCEvents.SCEventTypes.SequenceLoaded, () => loaded = true, true);
+            TapLevelThenPlay(TutorialConfiguration.Instance.MatchScoreUnlockLevel + 1);
+
+            Assert.True(EngineLoop.RunUntil(() => loaded, 30f));
+            Assert.True(Hud("ScoreMatch").gameObject.activeInHierarchy);
         }
 
         // The intro cut-scenes play before the first sequence: the players' walk seen by one of its cameras, then the handshake;
