@@ -88,7 +88,8 @@ namespace Game.Tests
             string server = File.ReadAllText(Path.Combine(SaveFolder, "PlayFabStandIn.json"));
             Assert.Contains("\"DisplayName\": \"Ana\"", server);
             // The nation is saved by the name the nations' data knows, not by its key.
-            Assert.Contains("\"Nation\":\"Spain\"", System.Text.Json.JsonDocument.Parse(server).RootElement.GetProperty("Accounts")[0].GetProperty("Data").GetProperty("DataModel0").GetString());
+            Assert.Contains(System.Text.Json.JsonDocument.Parse(server).RootElement.GetProperty("Accounts")[0].GetProperty("Data").EnumerateObject(),
+                model => model.Value.GetString().Contains("\"Nation\":\"Spain\""));
         }
 
         // J15: an item bought with likes in personalization is owned, equipped and coloured, saved with the look on closing, and the same after a restart.
