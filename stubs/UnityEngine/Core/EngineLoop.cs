@@ -46,14 +46,14 @@ namespace UnityEngine
             }
             Input.BeginFrame();
             CallStarts();
-            foreach (Component c in Components())
-                if (c.gameObject.activeInHierarchy && (!(c is Behaviour be) || be.enabled))
-                    c.EngineUpdate();
             foreach (MonoBehaviour b in Behaviours())
                 if (b.isActiveAndEnabled)
                     Message(b, "Update");
             RunInvokes();
             ResumeCoroutines(Coroutine.Phase.Update);
+            foreach (Component c in Components())
+                if (c.gameObject.activeInHierarchy && (!(c is Behaviour be) || be.enabled))
+                    c.EngineUpdate();
             foreach (MonoBehaviour b in Behaviours())
                 if (b.isActiveAndEnabled)
                     Message(b, "LateUpdate");
