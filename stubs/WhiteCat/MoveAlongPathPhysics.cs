@@ -1,4 +1,4 @@
-// Replacement for WhiteCat.Paths' MoveAlongPathPhysics (WhiteCat Paths is not here): each fixed step, after the scripts', it places its object at `distance` along `path`.
+// Replacement for WhiteCat.Paths' MoveAlongPathPhysics (WhiteCat Paths is not here): setting `distance` places its object at that distance along `path`, and so does each fixed step after the scripts'.
 using UnityEngine;
 
 namespace WhiteCat.Paths
@@ -12,7 +12,7 @@ namespace WhiteCat.Paths
         public float distance
         {
             get { return m_Distance; }
-            set { m_Distance = path != null ? Mathf.Clamp(value, 0f, path.length) : value; }
+            set { m_Distance = path != null ? Mathf.Clamp(value, 0f, path.length) : value; EngineFixedUpdate(); }
         }
 
         internal override void EngineFixedUpdate()
