@@ -13,6 +13,7 @@ namespace Game.Tests
         static readonly Vector3 IntoTheGoal = new Vector3(1.5f, 1f, 45.5f);
         static readonly Vector3 WideOfThePost = new Vector3(8f, 1f, 45.5f);
         static readonly Vector3 Target = new Vector3(0f, 1.5f, 44f);
+        static readonly Vector3 AtTheKeeper = new Vector3(0f, 1f, 45.5f);
 
         public LevelResultTests()
         {
@@ -63,6 +64,29 @@ namespace Game.Tests
             BootToMap();
             Assert.Equal(stars, Enumerable.Range(0, 3).Select(c => SSHProgressData.Instance.IsLevelChallengeCompleted(0, c)));
             Assert.Equal(earned, SSHPopularityMNG.Instance.CurrentPopularity);
+        }
+
+        // J07: the keeper saves a new player's first shot and the play rewinds to it; the retried shot scores and the level ends.
+        // (The rewound match camera takes its zoom from curves the view does not hold yet, so the retried shot is handed to the
+        // ball as a swipe into the goal hands it.)
+        [Fact]
+        public void ShotRetriedAfterAKeeperSaveScoresAndEndsTheLevel()
+        {
+            SeedServer(energy: 16);
+            BootWithLevelsCleared(-1);
+            bool saved = false, rewound = false;
+            SCEvents.Subscribe(SCEvents.SCEventTypes.GoalkeeperCatch, () => saved = true);
+            SCEvents.Subscribe(SCEvents.SCEventTypes.RetryRewindFinished, () => rewound = true);
+            TapLevelThenPlay(0);
+            Random.InitState(1);
+            ShootAt(AtTheKeeper);
+            Assert.True(EngineLoop.RunUntil(() => rewound, 20f));
+            Assert.True(saved);
+
+            Assert.True(EngineLoop.RunUntil(WaitingForSwipe, 15f));
+            BallController.Instance.OnTouchSwipeFinished(IntoTheGoal, SwipeMode.Shoot);
+            Assert.True(EngineLoop.RunUntil(() => Object.FindObjectOfType<LevelEndGUI>() != null, 30f));
+            Assert.True(SSHProgressData.Instance.IsLevelCleared(0));
         }
 
         // Plays the first sequence of the two-sequence level 3 into the goal, then waits for the second sequence's shot.

@@ -233,6 +233,11 @@ public class ReplayMNG : MonoBehaviour
 
     public void OnPlaybackFinished(GameObject recorded, bool forward)
     {
+        if (recorded.GetComponent<Rigidbody>() != null)
+        {
+            recorded.GetComponent<Rigidbody>().isKinematic = false;
+            recorded.GetComponent<Collider>().enabled = true;
+        }
         m_playingObjects--;
         if (m_playingObjects == 0 && Playing)
         {
