@@ -89,6 +89,32 @@ namespace Game.Tests
             Assert.True(SSHProgressData.Instance.IsLevelCleared(0));
         }
 
+        // J10: Exit on the pause popup at a level's first shot leaves for the map at no energy cost; a level launched then plays:
+        // its missed shot rewinds and waits for the retry, which nothing left from the match before ends.
+        [Fact]
+        public void ExitFromThePauseLeavesALevelThatCanBePlayedAgain()
+        {
+            SeedServer(energy: 16);
+            BootWithLevelsCleared(TutorialConfiguration.Instance.ConfigButtonUnlockLevel);
+            TapLevelThenPlay(2);
+            Assert.True(EngineLoop.RunUntil(WaitingForSwipe, 30f));
+            Object.FindObjectOfType<MatchUI>().transform.Find("UI/MatchUI/ButtonPauseContainer/ButtonPause").GetComponent<Button>().Press();
+            EngineLoop.Frame();
+            MatchUI.Popup01.Find("PauseMenu(Clone)/ButtonContainer/Button03").GetComponent<Button>().Press();
+            Assert.True(EngineLoop.RunUntil(() => OnTheMap(), 15f));
+            Assert.Equal(16, SSHProgressData.Instance.EnergyUnits);
+
+            bool rewound = false, timedOut = false;
+            SCEvents.Subscribe(SCEvents.SCEventTypes.RetryRewindFinished, () => rewound = true);
+            SCEvents.Subscribe(SCEvents.SCEventTypes.ReplayTimeOut, () => timedOut = true);
+            TapLevelThenPlay(0);
+            ShootAt(WideOfThePost);
+            Assert.True(EngineLoop.RunUntil(() => rewound, 20f));
+            EngineLoop.Run(6f);
+            Assert.False(timedOut);
+            Assert.True(WaitingForSwipe());
+        }
+
         // Plays the first sequence of the two-sequence level 3 into the goal, then waits for the second sequence's shot.
         // The engine's random generator is seeded when the retry window opens, just before the free retry roll.
         static void PlayLevelThreeToItsSecondShot(int randomSeedAtTheFail)

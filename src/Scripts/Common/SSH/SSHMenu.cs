@@ -209,9 +209,11 @@ public class SSHMenu : MonoBehaviour
         LevelManager.Instance.LaunchLevel(level);
     }
 
-    // Back from a match: the match scenes go, then the map comes back with its queued events, unless the level is relaunched.
+    // Back from a match (time running again, even if it left from the pause): the match scenes go, then the map comes back with
+    // its queued events, unless the level is relaunched.
     public void LoadMenu(bool relaunch, bool dontHideLoading)
     {
+        Time.timeScale = 1f;
         ShowLoading();
         if (!relaunch)
             SCEvents.Subscribe(SCEvents.SCEventTypes.MatchLoadingFinished, () =>

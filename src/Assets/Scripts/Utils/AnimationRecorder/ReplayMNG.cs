@@ -17,11 +17,13 @@ public class ReplayMNG : MonoBehaviour
 
     private static ReplayMNG s_instance;
 
+    // The match's manager (its Awake takes the place); objects leaving with the match still reach the old one, so none is made
+    // then to outlive the match.
     public static ReplayMNG Instance
     {
         get
         {
-            if (s_instance == null || !s_instance.gameObject.scene.isLoaded)
+            if (ReferenceEquals(s_instance, null))
             {
                 s_instance = FindObjectOfType<ReplayMNG>();
                 if (s_instance == null)
