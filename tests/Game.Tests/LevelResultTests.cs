@@ -11,6 +11,7 @@ namespace Game.Tests
     public class LevelResultTests : EngineTest
     {
         static readonly Vector3 IntoTheGoal = new Vector3(1.5f, 1f, 45.5f);
+        static readonly Vector3 IntoTheTopCorner = new Vector3(-3.2f, 2f, 45.5f);
         static readonly Vector3 WideOfThePost = new Vector3(8f, 1f, 45.5f);
         static readonly Vector3 Target = new Vector3(0f, 1.5f, 44f);
         static readonly Vector3 AtTheKeeper = new Vector3(0f, 1f, 45.5f);
@@ -35,14 +36,14 @@ namespace Game.Tests
             BootWithLevelsCleared(-1);
             TapLevelThenPlay(0);
 
-            ShootAt(IntoTheGoal);
+            ShootAt(IntoTheTopCorner);
             LevelEndGUI popup = null;
             Assert.True(EngineLoop.RunUntil(() => (popup = Object.FindObjectOfType<LevelEndGUI>()) != null, 30f));
             EngineLoop.Run(0.1f);
 
             bool[] stars = Enumerable.Range(0, 3).Select(c => SSHProgressData.Instance.IsLevelChallengeCompleted(0, c)).ToArray();
             Assert.True(SSHProgressData.Instance.IsLevelCleared(0));
-            Assert.True(stars[0]);
+            Assert.Equal(new[] { true, true, true }, stars);
             int earned = LevelManager.Instance.LastLevelPlayfabResponse.PopularityRangeEarn;
             Assert.True(earned > 0);
             Assert.Equal(earned, SSHPopularityMNG.Instance.CurrentPopularity);
@@ -67,8 +68,6 @@ namespace Game.Tests
         }
 
         // J07: the keeper saves a new player's first shot and the play rewinds to it; the retried shot scores and the level ends.
-        // (The rewound match camera takes its zoom from curves the view does not hold yet, so the retried shot is handed to the
-        // ball as a swipe into the goal hands it.)
         [Fact]
         public void ShotRetriedAfterAKeeperSaveScoresAndEndsTheLevel()
         {
@@ -83,8 +82,7 @@ namespace Game.Tests
             Assert.True(EngineLoop.RunUntil(() => rewound, 20f));
             Assert.True(saved);
 
-            Assert.True(EngineLoop.RunUntil(WaitingForSwipe, 15f));
-            BallController.Instance.OnTouchSwipeFinished(IntoTheGoal, SwipeMode.Shoot);
+            ShootAt(IntoTheGoal);
             Assert.True(EngineLoop.RunUntil(() => Object.FindObjectOfType<LevelEndGUI>() != null, 30f));
             Assert.True(SSHProgressData.Instance.IsLevelCleared(0));
         }
