@@ -153,13 +153,13 @@ public class SSHMenu : MonoBehaviour
             ShowPopularityPopup();
     }
 
-    // The penalty if there is one, else the likes that wait to be collected.
+    // The penalty if there is one, else the likes that wait to be collected (unless their popup is open already).
     void ShowPopularityPopup()
     {
         SSHProgressDataModels.SSHCurrentPopularity reward = SSHPopularityMNG.Instance.CurrentPopularityReward;
         if (m_popularityPenalty != null)
             PopupLauncher.PopularityLostPopup(MapUI.Popup01).GetComponent<PopularityRangeLostGUI>().Show(m_popularityPenalty);
-        else if (reward != null && reward.TotalCurrencyEarn > 0)
+        else if (reward != null && reward.TotalCurrencyEarn > 0 && MapUI.Popup01.GetComponentInChildren<PopularityCurrencyCollectGUI>() == null)
             PopupLauncher.PopularityCollectPopup(MapUI.Popup01).GetComponent<PopularityCurrencyCollectGUI>().Show(reward);
         m_popularityPenalty = null;
     }
