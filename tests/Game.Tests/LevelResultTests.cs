@@ -180,7 +180,8 @@ namespace Game.Tests
             Assert.Equal(1, loads);
         }
 
-        // J07: a miss after the level's first shot offers the retry at its price; paid with coins, the play rewinds to the shot, and no energy is spent.
+        // J07: a miss after the level's first shot offers the retry at its price; paid with coins, the play rewinds to the shot, and no energy is spent;
+        // the retried shot missed again is offered the retry again.
         [Fact]
         public void PaidRetryRewindsThePlayForCoins()
         {
@@ -195,7 +196,8 @@ namespace Game.Tests
             Assert.Equal(110, SSHProgressData.Instance.Coins);
             Assert.Equal(16, SSHProgressData.Instance.EnergyUnits);
             Assert.Null(MatchUI.Popup01.Find("PopUpRewind(Clone)"));
-            Assert.True(EngineLoop.RunUntil(WaitingForSwipe, 15f));
+            ShootAt(WideOfThePost);
+            RetryOffer();
         }
 
         // The free retry roll won: the offer shows Free! and the rewind costs no coins.

@@ -187,7 +187,8 @@ public class ReplayMNG : MonoBehaviour
         }
     }
 
-    // Rewinds the recorded play to the save point (within MaxReplayTime), then RetryRewindFinished.
+    // Rewinds the recorded play to the save point (within MaxReplayTime), then RetryRewindFinished; the sequence takes fails
+    // again once the rewind is over (ReplayOK).
     public void LaunchRetry()
     {
         m_retryTimeLeft = 0f;
@@ -199,6 +200,7 @@ public class ReplayMNG : MonoBehaviour
         }
         float multiplier = MaxReplayTime > 0f ? Mathf.Max(1f, m_recordedTime / MaxReplayTime) : 0f;
         Play(false, multiplier);
+        SequenceMNG.Instance.ReplayOK();
     }
 
     // The retry is not taken: the window closes (ReplayTimeOut) and the failed sequence ends.
