@@ -54,6 +54,11 @@ namespace PlayFab
                 case "OnCoinsObtained":
                     Add(wallet, "CO", Setting(title, (string)args["reason"]));
                     return "{}";
+                case "OnEnergyObtained":
+                    Energy(title, account, 0);
+                    int gained = (string)args["reason"] == "ENERGY_VIDEO_REWARD" ? Setting(title, "ENERGY_VIDEO_REWARD") : Setting(title, "MAX_ENERGY_UNITS");
+                    Energy(title, account, Math.Min(gained, Setting(title, "MAX_ENERGY_UNITS") - wallet["EN"]));
+                    return "{}";
                 case "ConsumeEnergy":
                     Energy(title, account, 0);
                     if (wallet["EN"] == 0)

@@ -73,6 +73,7 @@ namespace Game.Tests
             SeedServer();
             BootToMap();
             SSHProgressData.Instance.SetInitialPlayfabData("Ana");
+            SSHProgressData.Instance.SetEnergy(0);
             DateTime quitTime = DateTime.Now;
 
             EngineLoop.Quit();
@@ -80,10 +81,23 @@ namespace Game.Tests
             Assert.Equal(2, LocalNotificationProvider.Scheduled.Count);
             ScheduledNotification energy = LocalNotificationProvider.Scheduled[0];
             Assert.Equal("Ana, your energy is full. Time to play!", energy.Text);
-            Assert.InRange((energy.When - quitTime.AddMinutes(EnergyRecovery.GetRemainingTimeForFullRecovery())).TotalSeconds, -5, 5);
+            Assert.InRange((energy.When - quitTime.AddMinutes(72)).TotalSeconds, -5, 5);
             ScheduledNotification fans = LocalNotificationProvider.Scheduled[1];
             Assert.Equal("Ana, your fans are waiting for you!", fans.Text);
             Assert.InRange((fans.When - quitTime.AddDays(1)).TotalSeconds, -5, 5);
+        }
+
+        [Fact]
+        public void AtFullEnergyOnlyTheFansNotificationIsScheduled()
+        {
+            LocalNotificationProvider.Scheduled.Clear();
+            SeedServer();
+            BootToMap();
+            SSHProgressData.Instance.SetInitialPlayfabData("Ana");
+
+            EngineLoop.Quit();
+
+            Assert.Equal("Ana, your fans are waiting for you!", Assert.Single(LocalNotificationProvider.Scheduled).Text);
         }
 
         [Fact]

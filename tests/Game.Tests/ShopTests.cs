@@ -77,17 +77,25 @@ namespace Game.Tests
             Assert.Equal(0, SSHProgressData.Instance.PopularityCurrency);
         }
 
+        // The refill fills the bar and the server keeps it; a second one at full energy is refused.
         [Fact]
-        public void RefillingEnergyWithFullEnergyShowsTheRefusalAndKeepsTheCoins()
+        public void RefillingEnergyWithCoinsFillsTheBarTheServerKeepsItAndAFullBarIsRefused()
         {
-            SeedServer(catalogAndAccounts: DeviceAccount(1000, 0, 16));
+            SeedServer(catalogAndAccounts: DeviceAccount(150, 0, 10));
             BootToMap();
 
             Tap("EnergyCategory", 1);
             EngineLoop.Run(1f);
+            Assert.Equal(16, SSHProgressData.Instance.EnergyUnits);
+            Tap("EnergyCategory", 1);
+            EngineLoop.Run(1f);
 
             Assert.Contains("Your energy is already full.", PopupTexts(SSHMenu.Instance.MapUI.Popup02));
-            Assert.Equal(1000, SSHProgressData.Instance.Coins);
+            Assert.Equal(100, SSHProgressData.Instance.Coins);
+            Restart();
+            BootToMap();
+            Assert.Equal(16, SSHProgressData.Instance.EnergyUnits);
+            Assert.Equal(100, SSHProgressData.Instance.Coins);
         }
 
         [Fact]
