@@ -28,7 +28,7 @@ namespace Game.Tests
         }
 
         // J07: a goal in the level's last sequence saves the level's stars (kept across a restart), raises the player's popularity and shows the level-end popup
-        // with the stars; Home goes back to the map showing them.
+        // with the stars, their particles and the rank bar counting up to the next rank; Home goes back to the map showing the stars and the rank-up (J14, J18).
         [Fact]
         public void GoalInTheLastSequenceSavesStarsAndShowsTheLevelEnd()
         {
@@ -53,12 +53,15 @@ namespace Game.Tests
             Button[] buttons = popup.transform.Find("ContainerButtons").GetComponentsInChildren<Button>(true);
             Button home = buttons.First(b => b.transform.Find("IconHome").gameObject.activeSelf);
             Assert.True(EngineLoop.RunUntil(() => home.gameObject.activeInHierarchy, 20f));
+            Assert.Equal(3, popup.transform.Find("StarsContainer").GetComponentsInChildren<ParticleSystem>().Length);
+            Assert.Equal("20/20", popup.transform.Find("HeaderContainer/BaseRange/Slider/Text").GetComponent<Text>().text);
             home.Press();
 
             Assert.True(EngineLoop.RunUntil(() => OnTheMap(), 15f));
             string starsShown = string.Concat(stars.Select(s => s ? "*" : "."));
             EngineLoop.RunUntil(() => MapLevelStars(0) == starsShown, 15f);
             Assert.Equal(starsShown, MapLevelStars(0));
+            Assert.True(EngineLoop.RunUntil(() => SSHMenu.Instance.MapUI.Popup01.GetComponentInChildren<RankUpGUI>() != null, 5f));
             Assert.True(MapLevelButton(1).GetComponent<Button>().interactable);
 
             Restart();

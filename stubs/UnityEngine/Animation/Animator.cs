@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.Animator (Unity engine is not here): keeps its parameters; with a controller resource (runtimeAnimatorController) a trigger or Play
-// enters the listed state of that name and runs its StateMachineBehaviours (enter, update each frame, exit) and float curves over its length; no poses, IK or blending.
+// enters the listed state of that name and runs its StateMachineBehaviours (enter, update each frame, exit) and float curves over its length, and sends its
+// animation events to its object as the state's time passes them; no poses, IK or blending.
 using System;
 using System.Collections.Generic;
 
@@ -157,12 +158,17 @@ namespace UnityEngine
                 Params[curve.Parameter] = curve.Evaluate(t);
         }
 
-        // Each frame (scaled time; unscaled in UnscaledTime mode) the state runs on; at the end of its length it exits to the default state.
+        // Each frame (scaled time; unscaled in UnscaledTime mode) the state runs on, sending the events its time passed (SendMessage to the
+        // animator's object); at the end of its length it exits to the default state.
         internal override void EngineUpdate()
         {
             if (m_State == null || m_Playback)
                 return;
+            float from = m_StateTime;
             m_StateTime += updateMode == AnimatorUpdateMode.UnscaledTime ? Time.unscaledDeltaTime : Time.deltaTime;
+            foreach (AnimatorEvent e in m_State.Events)
+                if (e.Time >= from && e.Time < m_StateTime)
+                    gameObject.SendMessage(e.Method);
             if (!m_State.Loop && m_State.Length > 0f && m_StateTime >= m_State.Length)
             {
                 AnimatorState ended = m_State;

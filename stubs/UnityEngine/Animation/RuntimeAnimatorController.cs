@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.RuntimeAnimatorController (Unity engine is not here): a small JSON resource listing each state's name,
-// length in seconds (0 or Loop: it stays until another state is entered), StateMachineBehaviour type names and the float curves
-// (parameter name, [normalized time, value] keys) that drive animator parameters while the state runs.
+// length in seconds (0 or Loop: it stays until another state is entered), StateMachineBehaviour type names, the float curves
+// (parameter name, [normalized time, value] keys) that drive animator parameters while the state runs, and its animation events
+// (a time in seconds in the state and the method name sent to the animator's object).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -23,6 +24,13 @@ namespace UnityEngine
         public bool Loop;
         public List<string> Behaviours = new List<string>();
         public List<AnimatorCurve> Curves = new List<AnimatorCurve>();
+        public List<AnimatorEvent> Events = new List<AnimatorEvent>();
+    }
+
+    public class AnimatorEvent
+    {
+        public float Time;
+        public string Method;
     }
 
     public class AnimatorCurve
