@@ -179,6 +179,29 @@ namespace Game.Tests
             Assert.Equal(Agent.AgentStatus.SHOOTING, mate.CurrentAgentStatus);
         }
 
+        // J06: in level 1 a low ball swiped into the defender: he controls it and clears it, which fails the play; the free retry
+        // rewinds it to the hero's swipe.
+        [Fact]
+        public void BallSwipedIntoTheDefenderIsClearedAndThePlayFails()
+        {
+            SeedServer(energy: 16);
+            BootWithLevelsCleared(-1);
+            TapLevelThenPlay(0);
+            Record(SCEvents.SCEventTypes.AgentControl, SCEvents.SCEventTypes.BallOut, SCEvents.SCEventTypes.PlaySequenceFailed);
+            Assert.True(EngineLoop.RunUntil(WaitingForSwipe, 30f), string.Join("\n", m_errors));
+            Agent hero = SequenceMNG.Instance.PlayerAgent.GetComponent<Agent>();
+            Agent defender = SequenceMNG.Instance.DefenseAgents[0].GetComponent<Agent>();
+            m_events.Clear();
+
+            Swipe(BallController.Instance.CurrentBallPosition(), new Vector3(0f, 0f, 31f));
+
+            Assert.True(EngineLoop.RunUntil(() => m_events.Contains(SCEvents.SCEventTypes.PlaySequenceFailed), 10f), string.Join("\n", m_errors));
+            Assert.Equal(new[] { SCEvents.SCEventTypes.AgentControl, SCEvents.SCEventTypes.PlaySequenceFailed }, m_events);
+            Assert.Equal(defender, AIManager.Instance.LastAgentWithBall);
+            Assert.True(EngineLoop.RunUntil(WaitingForSwipe, 10f), string.Join("\n", m_errors));
+            Assert.Equal(hero, AIManager.Instance.AgentWithBall);
+        }
+
         // J09: the first goalkeeper minigame is a tutorial: time stops while the long shot flies; a swipe onto the shot makes the keeper catch it.
         [Fact]
         public void GoalkeeperMinigameSwipeOnTheShotSaves()

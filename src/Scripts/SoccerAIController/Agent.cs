@@ -2439,6 +2439,7 @@ namespace Telvano.SS.AI
                 else
                 {
                     SSCamera.Instance.FollowCharacterMode(transform, true, 0, true);
+                    BallController.Instance.BallCatchedByDefender = true;
                 }
 
                 if (IsInOffside)
