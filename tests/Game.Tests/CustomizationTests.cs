@@ -122,6 +122,29 @@ namespace Game.Tests
             Assert.Equal(200, SSHProgressData.Instance.PopularityCurrency);
         }
 
+        // J15: the colour picked for the hair worn is in the look saved on closing, and on the character after a restart; the item's name reads as words.
+        [Fact]
+        public void HairColourPickedIsInTheLookSaved()
+        {
+            SeedServer(likes: 300);
+            BootToMap();
+            OpenBusiness("PersonalizationButton");
+            PersonalizationGUI shop = Object.FindObjectOfType<PersonalizationGUI>();
+
+            Tap(ShopItem(shop, "Hair02"));
+            Assert.Equal("Hairstyle 2", shop.TextItemName.text);
+            Tap(shop.ButtonBuy.transform);
+            Tap(shop.ColorGrid.GetComponentsInChildren<ButtonColor>().First(color => color.ColorID == 1).transform);
+            Tap(shop.transform.Find("ButtonClose"));
+
+            Restart();
+            BootToMap();
+            OpenBusiness("PersonalizationButton");
+            EquippedVariant hair = CharacterCustomization.Instance.CurrentModel.EquippedItems.GetEquippedVariant(CustomizationItemType.Hair);
+            Assert.Equal("Hair02", hair.Id);
+            Assert.Equal(1, hair.Color);
+        }
+
         // J14: a new player's first collect waits, and no media action is sold meanwhile; the one owned raises the collect by its bonus and is used up by it.
         // One bought with coins then waits for the next collect; the server keeps the likes, the coins and the item.
         [Fact]

@@ -334,9 +334,10 @@ public class PersonalizationGUI : MonoBehaviour
 
         CharacterCustomization.Instance.CurrentModel.SetEquippedItemColor(color, m_itemSelected.Id, m_itemSelected.Variant);
 
-	    if (m_Outfit.Items.Contains(m_itemSelected.Id))
+	    if (IsItemEquipped(m_itemSelected.Id))
 	    {
             m_Outfit = CharacterCustomization.Instance.CurrentModel.EquippedItems.GetCustomizationOutfit();
+            m_Look = CharacterCustomization.Instance.CurrentModel.GetBasicLook();
             m_originalItem.Color = color;
 	    }
 	}
