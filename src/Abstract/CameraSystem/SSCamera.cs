@@ -184,6 +184,9 @@ namespace Telvano.SS.CameraSystem
         public SSCameraUserInput CameraInputYaw;
 
         Coroutine m_celebrationCoroutine;
+        Coroutine m_zoomCoroutine;
+        Coroutine m_yawCoroutine;
+        Coroutine m_blendCoroutine;
         private float m_correctedAgentSqrDist = 0;
 
 
@@ -412,7 +415,7 @@ namespace Telvano.SS.CameraSystem
             else
             {
                 Color c = fadeRect.color;
-                c.a = 0;
+                c.a = 1;
                 fadeRect.color = c;
             }
         }
@@ -1016,14 +1019,14 @@ namespace Telvano.SS.CameraSystem
                 SnapToTargetYawFactor = snapToTargetYaw;
                 if (TargetPos_BlendFactor < 0.9f)
                 {
-                    StopCoroutine("Lerp_TargetPosBlend");
-                    StartCoroutine(Lerp_TargetPosBlend(TargetPos_BlendFactor, 1, 0.5f));
+                    StopHandle(ref m_blendCoroutine);
+                    m_blendCoroutine = StartCoroutine(Lerp_TargetPosBlend(TargetPos_BlendFactor, 1, 0.5f));
                 }
                 RecoverDefaultZoom = recoverDefaultZoom;
             }
             else
             {
-                StopCoroutine("Lerp_TargetPosBlend");
+                StopHandle(ref m_blendCoroutine);
                 TargetPos_BlendFactor = 0;
 
                 if (CameraTarget.TargetB != null)
@@ -1111,6 +1114,7 @@ namespace Telvano.SS.CameraSystem
 
             yield return new WaitForSecondsRealtime(2);
 
+            m_celebrationCoroutine = null;
             StopAnimCoroutines();
 
             TimeScaleHelper.Instance.TimeOn();
@@ -1246,17 +1250,17 @@ namespace Telvano.SS.CameraSystem
                             {
                                 CameraTarget.TargetB.Add(choosen.transform);
 
-                                StopCoroutine("Lerp_TargetPosBlend");
+                                StopHandle(ref m_blendCoroutine);
                                 Debugger.Log("CAMERA", "OnChoosenOne Lerp_TargetPos in " + Mathf.Max(BallController.Instance.TimeToPathEnd, 1.0f));
-                                StartCoroutine(Lerp_TargetPosBlend(TargetPos_BlendFactor, 0.33f, Mathf.Max(BallController.Instance.TimeToPathEnd, 1.0f)));
+                                m_blendCoroutine = StartCoroutine(Lerp_TargetPosBlend(TargetPos_BlendFactor, 0.33f, Mathf.Max(BallController.Instance.TimeToPathEnd, 1.0f)));
                             }
                         }
                     }
                     else
                     {
-                        StopCoroutine("Lerp_TargetPosBlend");
+                        StopHandle(ref m_blendCoroutine);
                         Debugger.Log("CAMERA", "OnChoosenOne Lerp_TargetPos in " + Mathf.Max(BallController.Instance.TimeToPathEnd, 1.0f));
-                        StartCoroutine(Lerp_TargetPosBlend(TargetPos_BlendFactor, 0, Mathf.Max(BallController.Instance.TimeToPathEnd, 1.0f)));
+                        m_blendCoroutine = StartCoroutine(Lerp_TargetPosBlend(TargetPos_BlendFactor, 0, Mathf.Max(BallController.Instance.TimeToPathEnd, 1.0f)));
                     }
                 }
             }
@@ -1458,10 +1462,18 @@ namespace Telvano.SS.CameraSystem
         #region HELPERS
         void StopAnimCoroutines()
         {
-            StopCoroutine("CelebrationRoutine");
-            StopCoroutine("setZoomOverTime");
-            StopCoroutine("setYawOverTime");
-            StopCoroutine("Lerp_TargetPosBlend");
+            StopHandle(ref m_celebrationCoroutine);
+            StopHandle(ref m_zoomCoroutine);
+            StopHandle(ref m_yawCoroutine);
+            StopHandle(ref m_blendCoroutine);
+        }
+        private void StopHandle(ref Coroutine c)
+        {
+            if (c != null)
+            {
+                StopCoroutine(c);
+                c = null;
+            }
         }
         public bool IsInMargin(Transform target, Vector2 margin)
         {
@@ -1538,7 +1550,7 @@ namespace Telvano.SS.CameraSystem
             m_targetZoom = Mathf.Clamp(zoom, MinZoom, MaxZoom);
             if (time > 0)
             {
-                StartCoroutine(setZoomOverTime(time, delay));
+                m_zoomCoroutine = StartCoroutine(setZoomOverTime(time, delay));
             }
             else
             {
@@ -1611,7 +1623,7 @@ namespace Telvano.SS.CameraSystem
                 SnapToTargetYawFactor = 0;
                 if (time > 0)
                 {
-                    StartCoroutine(setYawOverTime(time, delay));
+                    m_yawCoroutine = StartCoroutine(setYawOverTime(time, delay));
                 }
                 else
                 {
