@@ -650,6 +650,7 @@ namespace Telvano.SS.Ball
             else
             {
                 Debug.LogError("ConfigureShootZone: No hay action point asignado para configurar la zona de disparo");
+                if (m_allowPass) return;
             }
 
             if (m_allowPass)
@@ -889,7 +890,7 @@ namespace Telvano.SS.Ball
                         m_lowShoot = true;
                     }
 
-                    if (!actionPoint.AllowShoot)
+                    if (actionPoint && !actionPoint.AllowShoot)
                     {
                         badShoot = true;
                     }
@@ -941,7 +942,7 @@ namespace Telvano.SS.Ball
             }
 
             //Send shoot
-            switch (actionPoint.ShootType)
+            switch (actionPoint ? actionPoint.ShootType : ActionPoint.ShotType.DEFAULT)
             {
                 case ActionPoint.ShotType.CROSSING_PASS:
                     {
@@ -1018,9 +1019,11 @@ namespace Telvano.SS.Ball
                 else
                 {
                     // Define direction and maxDistance to get same result as the curve from ball swipe.
-
-                    effectDirection = actionPoint.AutoPlayEffectDirection;
-                    maxEffectDistance = actionPoint.AutoPlayEffectMaxDist;
+                    if (actionPoint)
+                    {
+                        effectDirection = actionPoint.AutoPlayEffectDirection;
+                        maxEffectDistance = actionPoint.AutoPlayEffectMaxDist;
+                    }
 
                     m_ballCurve = this.BallCurves.CreateCurveWithEffectAndMaxEffectDistance(PathStartPoint, TargetPos, swipeMode, m_shootingAgent, m_lowShoot, freeKick, effectDirection, maxEffectDistance);
                 }
@@ -1254,7 +1257,7 @@ namespace Telvano.SS.Ball
             Quaternion ballRotation = Quaternion.identity;
             float delay = 0.0f;
 
-            if (!agent.CurrentActionPoint.IsSpecialShoot)
+            if (agent.CurrentActionPoint == null || !agent.CurrentActionPoint.IsSpecialShoot)
             {
                 Vector3 shootOffset = SCValues.SHOOT_01_OFFSET;
                 shootOffset *= -1;
@@ -1376,10 +1379,10 @@ namespace Telvano.SS.Ball
             float shootDistance = posAux.magnitude;
             ShootDistance = shootDistance;
             CalculateFinalPos(posAux);
-            m_shootingAgent.CurrentActionPoint.NotifyDesmarkingAgents();
+            if (m_shootingAgent.CurrentActionPoint) m_shootingAgent.CurrentActionPoint.NotifyDesmarkingAgents();
             m_shootingAgent.EnableIK(false);
 
-            if (m_shootingAgent.CurrentActionPoint.ShootType == ActionPoint.ShotType.TRAINING_SPECIAL)
+            if (m_shootingAgent.CurrentActionPoint && m_shootingAgent.CurrentActionPoint.ShootType == ActionPoint.ShotType.TRAINING_SPECIAL)
             {
                 StartCoroutine(m_shootingAgent.SpecialShoot(0.0f));
                 LaunchBall(SCValues.TRAINING_SPECIAL_EVENT_TIME);
@@ -1533,7 +1536,7 @@ namespace Telvano.SS.Ball
         public void LaunchBall()
         {
             StartPathMode(false);
-            m_shootingAgent.CurrentActionPoint.NotifyDesmarkingAgents();
+            if (m_shootingAgent.CurrentActionPoint) m_shootingAgent.CurrentActionPoint.NotifyDesmarkingAgents();
             if (OnBallLaunchedCallback != null)
             {
                 OnBallLaunchedCallback(SwipeMode);
