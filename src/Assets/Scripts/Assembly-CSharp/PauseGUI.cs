@@ -27,6 +27,11 @@ public class PauseGUI : MonoBehaviour
 	{
 		if(s_pausePopup != null)
 		{
+			PauseGUI gui = s_pausePopup.GetComponent<PauseGUI>();
+			if (gui != null)
+			{
+				Time.timeScale = gui.m_savedTimeScale;
+			}
 			GameObject.Destroy(s_pausePopup);
 		}
 		SSHMenu.Instance.EnableMultiTouch(true);
