@@ -303,7 +303,7 @@ namespace Telvano.SS.Ball
             }
 
             // Generate a Bezier Curve using the 3 given points
-            bPath = ShootCurveGeneration(vCurveStart, vCurveEnd, low, maxLengthHigh, midpointVOffset, midPointHOffset, effectDistancePower);
+            bPath = ShootCurveGeneration(vCurveStart, vCurveEnd, low, maxLengthHigh, midpointVOffset, midPointHOffset, effectDistancePower, swipeMode);
 
             return bPath;
         }
