@@ -908,7 +908,7 @@ namespace Telvano.SS.AI
                         Vector3 defenderPointDir = (BallController.Instance.PathStartPoint - ChasingDefender.TargetPosition).normalized;
 
                         float attackerPointDotProduct = Vector3.Dot(attackerDir, attackerPointDir);
-                        float defenderPointDotProduct = Vector3.Dot(attackerDir, defenderPointDir);
+                        float defenderPointDotProduct = Vector3.Dot(defenderDir, defenderPointDir);
 
                         if (attackerPointDotProduct <= 0 && defenderPointDotProduct > 0)
                         {
