@@ -258,7 +258,8 @@ public class PopularityCurrencyCollectGUI : MonoBehaviour
             },
             () =>
             {
-
+                Destroy(m_loadingPanel);
+                m_okButton.interactable = true;
             });
         },
         () =>
