@@ -203,6 +203,25 @@ namespace Game.Tests
             RetryOffer();
         }
 
+        // A retry paid while the server can't be reached rewinds the play, and the server takes its price once it is back.
+        [Fact]
+        public void RetryPaidWhileTheServerIsUnreachableIsChargedOnceItIsBack()
+        {
+            bool rewound = false;
+            Transform offer = MissAfterTheFirstShot(120, 1, () => rewound = true);
+            PlayFab.StandInServer.Unavailable = true;
+            offer.Find("CircleContainer").GetComponent<Button>().Press();
+            bool rewoundOffline = EngineLoop.RunUntil(() => rewound, 15f);
+            PlayFab.StandInServer.Unavailable = false;
+            Assert.True(rewoundOffline);
+            Assert.True(EngineLoop.RunUntil(() => PlayfabManager.Instance.LoggedIn, 10f));
+            EngineLoop.Run(1f);
+
+            Restart();
+            BootToMap();
+            Assert.Equal(110, SSHProgressData.Instance.Coins);
+        }
+
         // The free retry roll won: the offer shows Free! and the rewind costs no coins.
         [Fact]
         public void FreeRetryRewindsThePlayWithoutPaying()

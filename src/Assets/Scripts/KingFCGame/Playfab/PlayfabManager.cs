@@ -221,7 +221,7 @@ public class PlayfabManager : PlayfabManagerBase
             Debugger.Log("PLAYFAB", "GetSeasons SUCCESSFUL");
             if (onSuccess != null)
             {
-                onSuccess(JsonUtility.FromJson<SSHProgressDataModels.SSHRawSeasons>(result.FunctionResult.ToString()));
+                onSuccess(result.FunctionResult as SSHProgressDataModels.SSHRawSeasons);
             }
 
             ProcessNextEnqueuedRequest();
@@ -1209,7 +1209,7 @@ public class PlayfabManager : PlayfabManagerBase
         },
         error =>
         {
-            ErrorProcess(error.Error, () => ResetRetries());
+            ErrorProcess(error.Error, () => PayForRetry(season, onSuccess, onError));
             Debugger.Log("PLAYFAB", "PayForRetry FAILED: " + error.ErrorMessage);
         });
     }
@@ -1255,7 +1255,7 @@ public class PlayfabManager : PlayfabManagerBase
         },
         error =>
         {
-            ErrorProcess(error.Error, () => ResetRetries());
+            ErrorProcess(error.Error, () => UnlockNewSeason(season, onSuccess, onError));
             Debugger.Log("PLAYFAB", "UnlockNewSeason FAILED: " + error.ErrorMessage);
         });
     }
@@ -1283,7 +1283,7 @@ public class PlayfabManager : PlayfabManagerBase
         },
         error =>
         {
-            ErrorProcess(error.Error, () => ResetRetries());
+            ErrorProcess(error.Error, () => PayForNewSeason(season, onSuccess, onError));
             Debugger.Log("PLAYFAB", "PayForNewSeason FAILED: " + error.ErrorMessage);
         });
     }
