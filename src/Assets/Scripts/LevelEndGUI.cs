@@ -215,8 +215,16 @@ public class LevelEndGUI : MonoBehaviour
                 nextRange = ranges[1];
                 SSHEffects.NumberLerp((currentPopularityValue + firstPass), (currentPopularityValue + firstPass + secondPass), (current) =>
                 {
-                    text.text = string.Format("{0}/{1}", current, nextRange.MinPopularityRange);
-                    slider.value = (current - previousMinRange) / (float)(nextRange.MinPopularityRange - 1);
+                    if (nextRange == null)
+                    {
+                        text.text = string.Format("{0}/-", current);
+                        slider.value = 1;
+                    }
+                    else
+                    {
+                        text.text = string.Format("{0}/{1}", current, nextRange.MinPopularityRange);
+                        slider.value = (current - previousMinRange) / (float)(nextRange.MinPopularityRange - 1);
+                    }
                 }, 1f, null);
             });
             SSHMenu.Instance.SetPostMatchEvent(SSHMenu.PostMatchEvent.RANK_UP, -1);
