@@ -1127,6 +1127,12 @@ public class LevelManager : MatchCore
             },
             () =>
             {
+                // ServiceUnavailable logs out and queues FinishLevel again: its retry ends the wait; other errors end it with no gain
+                if (PlayfabManager.Instance.LoggedIn)
+                {
+                    LastLevelPlayfabResponse = new PlayfabManager.SSHFinishLevelResponse();
+                    playfabResponseObtained = true;
+                }
             });
 
         ParticlesCamera.Enable();
