@@ -52,7 +52,7 @@ public class PopularityRangeLostGUI : MonoBehaviour
 
         if (next != null)
         {
-            float rank = (float)(Singleton<SSHPopularityMNG>.Instance.CurrentPopularity - popularityInfo.TotalPenalty - current.MinPopularityRange) / (next.MinPopularityRange - current.MinPopularityRange);
+            float rank = (float)(Singleton<SSHPopularityMNG>.Instance.CurrentPopularity + popularityInfo.TotalPenalty - current.MinPopularityRange) / (next.MinPopularityRange - current.MinPopularityRange);
             float rankAfterLost = (float)(Singleton<SSHPopularityMNG>.Instance.CurrentPopularity - current.MinPopularityRange) / (float)(next.MinPopularityRange - current.MinPopularityRange);
 
             StartCoroutine(AnimateRankProgress(rank, rankAfterLost, next));
@@ -91,7 +91,7 @@ public class PopularityRangeLostGUI : MonoBehaviour
             m_rangeCurrentProgress.value = Mathf.Lerp(rankAfterLost, rankBeforeLost, current);
             yield return new WaitForEndOfFrame();
 
-        } while (current > rankAfterLost);
+        } while (current > 0f);
 
         m_okButton.gameObject.SetActive(true);
     }
