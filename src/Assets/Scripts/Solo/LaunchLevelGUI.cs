@@ -259,6 +259,7 @@ public class LaunchLevelGUI : MonoBehaviour
 		for (int i = 0; i < Dialogue.Count; i++)
 		{
 			yield return SetupCharacter(i, Dialogue, animator, character, CharacterContainer, currentChar);
+			currentChar = Dialogue[i].character;
 
 			NarrativeContainer.Find("Base/NarrativeText").GetComponent<Text>().text = String.Empty;
 			yield return DialogueText(i, NarrativeContainer, Dialogue);
