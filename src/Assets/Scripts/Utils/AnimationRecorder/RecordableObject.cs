@@ -358,7 +358,7 @@ public class RecordableObject : MonoBehaviour
                     m_tmpVector.z = ctransform.z;
 
 
-                    if (Dummy && !forward)
+                    if (Dummy)
                     {
                         Dummy.transform.position = m_tmpVector;
                         Dummy.transform.rotation = ctransform.rot;
@@ -380,7 +380,7 @@ public class RecordableObject : MonoBehaviour
         }
 
 
-        if (CurrentRecordingMode == RecordingMode.TRANSFORM || CurrentRecordingMode == RecordingMode.BOTH)
+        if ((CurrentRecordingMode == RecordingMode.TRANSFORM || CurrentRecordingMode == RecordingMode.BOTH) && m_frames.Count > 0)
         {
             CustomTransform ctransform = m_frames[0];
             Debugger.Log("REPLAY", this.gameObject.name + " index:" + 0 + " - ctransform:" + ctransform.ToString());
