@@ -200,7 +200,8 @@ namespace UnityEngine
 
         public bool IsInTransition(int layerIndex) { return false; }
 
-        public AnimatorTransitionInfo GetAnimatorTransitionInfo(int layerIndex) { return new AnimatorTransitionInfo(); }
+        // No state blends into another here, so there is never a next state.
+        public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(); }
 
         public void StartRecording(int frameCount)
         {
@@ -255,11 +256,5 @@ namespace UnityEngine
         public float normalizedTime { get; }
         public float length { get; }
         public int fullPathHash { get { return Animator.StateHash("Base Layer." + m_Name); } }
-    }
-
-    public struct AnimatorTransitionInfo
-    {
-        public int userNameHash { get { return 0; } }
-        public float normalizedTime { get { return 0f; } }
     }
 }

@@ -91,9 +91,9 @@ public class AgentStateHelper
 
 		if (m_animator.IsInTransition(0))
 		{
-			AnimatorTransitionInfo animTransInfo = m_animator.GetAnimatorTransitionInfo(0);
-			state.Anim = animTransInfo.userNameHash;
-			state.NormalizedTime = m_animator.GetAnimatorTransitionInfo(0).normalizedTime;
+			AnimatorStateInfo animTransInfo = m_animator.GetNextAnimatorStateInfo(0);
+			state.Anim = animTransInfo.fullPathHash;
+			state.NormalizedTime = animTransInfo.normalizedTime;
 		}
 		else
 		{
