@@ -280,7 +280,7 @@ public class MatchAvatarAspectConfigMNG : MonoBehaviour
         GameObject facialHair = null;
         GameObject facialHairPrefab = null;
 
-        if(IsDefinedFacialHair(facialHairStyle))
+        if(string.IsNullOrEmpty(facialHairStyle) || IsDefinedFacialHair(facialHairStyle.Replace("Beard", "Barba").Replace("Moustache", "Bigote")))
         {
             foreach (string facialHairName in FacialHairs)
             {
