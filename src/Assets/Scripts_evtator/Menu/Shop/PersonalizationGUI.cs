@@ -387,7 +387,7 @@ public class PersonalizationGUI : MonoBehaviour
         TextItemName.text = Localization.Get(item.Name);
 
         m_playfabItem = InventoryAndCatalogMNG.Instance.GetCatalogItem(item.Id);
-        int goodsPrice = (int)m_playfabItem.PopularityCost;
+        int goodsPrice = m_playfabItem != null ? (int)m_playfabItem.PopularityCost : 0;
         TextItemPrice.text = TextItemPriceLock.text = goodsPrice.ToString();
         
         UpdateButtons();
@@ -437,7 +437,7 @@ public class PersonalizationGUI : MonoBehaviour
     {
         int range = 0;
 
-        if (catalogItem.CustomData != null)
+        if (catalogItem != null && catalogItem.CustomData != null)
         {
             range = catalogItem.CustomData.MinRange;
         }
@@ -508,7 +508,7 @@ public class PersonalizationGUI : MonoBehaviour
                     int color = GetColor(item, j);
                     itemData.Init(item2.ID, "K_" + item.ID, j, color, range);
 
-                    itemsButtons.Add(item.ID, itemData);
+                    itemsButtons[item.ID] = itemData;
                 }
             }
         }
@@ -590,7 +590,7 @@ public class PersonalizationGUI : MonoBehaviour
 				ButtonLock.SetActive(false);
 				ButtonBuy.SetActive(true);
 
-                if (m_playfabItem.CustomData != null &&
+                if (m_playfabItem != null && m_playfabItem.CustomData != null &&
                     m_playfabItem.CustomData.MinRange > SSHPopularityMNG.Instance.GetCurrentRangeIndex())
                 {
                     ButtonLock.SetActive(true);
