@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using Telvano.Debugging;
 using Telvano.SoccerCORE;
 using Telvano.SS.Ball;
@@ -275,21 +276,21 @@ namespace Telvano.SS.AI
 
             jsonActionPoint.Add("ApplyPlayerLookAt", ApplyPlayerLookAt.ToString());
             jsonActionPoint.Add("ApplyMaxLowShootDistance", ApplyMaxLowShootDistance.ToString());
-            jsonActionPoint.Add("MaxLowShootDistance", MaxLowShootDistance.ToString());
+            jsonActionPoint.Add("MaxLowShootDistance", MaxLowShootDistance.ToString(CultureInfo.InvariantCulture));
             jsonActionPoint.Add("ApplyMinDistance", ApplyMinDistance.ToString());
-            jsonActionPoint.Add("MinDistance", MinDistance.ToString());
+            jsonActionPoint.Add("MinDistance", MinDistance.ToString(CultureInfo.InvariantCulture));
             jsonActionPoint.Add("ApplyMaxLowPassDistance", ApplyMaxLowPassDistance.ToString());
-            jsonActionPoint.Add("MaxLowPassDistance", MaxLowPassDistance.ToString());
+            jsonActionPoint.Add("MaxLowPassDistance", MaxLowPassDistance.ToString(CultureInfo.InvariantCulture));
             jsonActionPoint.Add("ApplyMaxDistance", ApplyMaxDistance.ToString());
-            jsonActionPoint.Add("MaxDistance", MaxDistance.ToString());
+            jsonActionPoint.Add("MaxDistance", MaxDistance.ToString(CultureInfo.InvariantCulture));
             jsonActionPoint.Add("ApplyAngle", ApplyAngle.ToString());
-            jsonActionPoint.Add("Angle", Angle.ToString());
+            jsonActionPoint.Add("Angle", Angle.ToString(CultureInfo.InvariantCulture));
            
-            jsonActionPoint.Add("PassShootBlend", PassPower.ToString());
+            jsonActionPoint.Add("PassShootBlend", PassPower.ToString(CultureInfo.InvariantCulture));
             
             jsonActionPoint.Add("AutoplayLowSoot", AutoplayLowSoot.ToString());
-            jsonActionPoint.Add("AutoPlayEffectDirection", AutoPlayEffectDirection.ToString());
-            jsonActionPoint.Add("AutoPlayEffectMaxDist", AutoPlayEffectMaxDist.ToString());
+            jsonActionPoint.Add("AutoPlayEffectDirection", AutoPlayEffectDirection.ToString(CultureInfo.InvariantCulture));
+            jsonActionPoint.Add("AutoPlayEffectMaxDist", AutoPlayEffectMaxDist.ToString(CultureInfo.InvariantCulture));
 
             JSONArray mustBeVisibleAgentsArray = new JSONArray();
             if (MustBeVisibleAgents != null)
@@ -303,7 +304,7 @@ namespace Telvano.SS.AI
             }
 
             jsonActionPoint.Add("MustBeVisibleAgents", mustBeVisibleAgentsArray);
-            jsonActionPoint.Add("MustBeVisibleAgentsWeight", MustBeVisibleWeight.ToString());
+            jsonActionPoint.Add("MustBeVisibleAgentsWeight", MustBeVisibleWeight.ToString(CultureInfo.InvariantCulture));
 
             JSONArray jsonDesmarkingAgentsArray = new JSONArray();
             if (DesmarkAgents != null)
@@ -353,10 +354,10 @@ namespace Telvano.SS.AI
                         jsonActionPoint.Add("MiniGameDefender", minigameController.Defender.GetComponent<Agent>().Id.ToString());
                         jsonActionPoint.Add("FightVictoryType", minigameController.FightVictoryType.ToString());
                         jsonActionPoint.Add("MinigameTestingMode", minigameController.MinigameTestingMode.ToString());
-                        jsonActionPoint.Add("MiniGameFightAttackerStat", minigameController.AttackerStat.ToString());
-                        jsonActionPoint.Add("MiniGameFightDefenderStat", minigameController.DefenderStat.ToString());
-                        jsonActionPoint.Add("MiniGameFightMinLimit", minigameController.MinLimit.ToString());
-                        jsonActionPoint.Add("MiniGameFightMaxLimit", minigameController.MaxLimit.ToString());
+                        jsonActionPoint.Add("MiniGameFightAttackerStat", minigameController.AttackerStat.ToString(CultureInfo.InvariantCulture));
+                        jsonActionPoint.Add("MiniGameFightDefenderStat", minigameController.DefenderStat.ToString(CultureInfo.InvariantCulture));
+                        jsonActionPoint.Add("MiniGameFightMinLimit", minigameController.MinLimit.ToString(CultureInfo.InvariantCulture));
+                        jsonActionPoint.Add("MiniGameFightMaxLimit", minigameController.MaxLimit.ToString(CultureInfo.InvariantCulture));
                         break;
                     case MinigameController.MinigameType.Goalkeeper:
                         break;
@@ -401,14 +402,14 @@ namespace Telvano.SS.AI
                 ? bool.Parse(jsonActionPoint["ApplyPlayerLookAt"])
                 : true;
             ApplyMaxLowShootDistance = bool.Parse(jsonActionPoint["ApplyMaxLowShootDistance"]);
-            MaxLowShootDistance = float.Parse(jsonActionPoint["MaxLowShootDistance"]);
+            MaxLowShootDistance = float.Parse(jsonActionPoint["MaxLowShootDistance"], CultureInfo.InvariantCulture);
 
             ApplyAngle = !string.IsNullOrEmpty(jsonActionPoint["ApplyAngle"])
                 ? bool.Parse(jsonActionPoint["ApplyAngle"])
                 : false;
 
             Angle = !string.IsNullOrEmpty(jsonActionPoint["Angle"])
-                ? float.Parse(jsonActionPoint["Angle"])
+                ? float.Parse(jsonActionPoint["Angle"], CultureInfo.InvariantCulture)
                 : SCPublicParams.Instance.SHOOTZONE_DEFUALT_ANGLE;
 
             ApplyMinDistance = !string.IsNullOrEmpty(jsonActionPoint["ApplyMinDistance"])
@@ -417,23 +418,23 @@ namespace Telvano.SS.AI
                     jsonActionPoint["ApplyMinHighShootDistance"]); // Variable por defecto si no existe la nueva
 
             MinDistance = !string.IsNullOrEmpty(jsonActionPoint["MinDistance"])
-                ? float.Parse(jsonActionPoint["MinDistance"])
+                ? float.Parse(jsonActionPoint["MinDistance"], CultureInfo.InvariantCulture)
                 : float.Parse(
-                    jsonActionPoint["MinHighShootDistance"]); // Variable por defecto si no existe la nueva
+                    jsonActionPoint["MinHighShootDistance"], CultureInfo.InvariantCulture); // Variable por defecto si no existe la nueva
 
             ApplyMaxLowPassDistance = bool.Parse(jsonActionPoint["ApplyMaxLowPassDistance"]);
-            MaxLowPassDistance = float.Parse(jsonActionPoint["MaxLowPassDistance"]);
+            MaxLowPassDistance = float.Parse(jsonActionPoint["MaxLowPassDistance"], CultureInfo.InvariantCulture);
 
             ApplyMaxDistance = !string.IsNullOrEmpty(jsonActionPoint["ApplyMaxDistance"])
                 ? bool.Parse(jsonActionPoint["ApplyMaxDistance"])
                 : false;
 
             MaxDistance = !string.IsNullOrEmpty(jsonActionPoint["MaxDistance"])
-                ? float.Parse(jsonActionPoint["MaxDistance"])
+                ? float.Parse(jsonActionPoint["MaxDistance"], CultureInfo.InvariantCulture)
                 : 32; // Variable por defecto si no existe la nueva
             
             PassPower = !string.IsNullOrEmpty(jsonActionPoint["PassShootBlend"])
-                ? float.Parse(jsonActionPoint["PassShootBlend"])
+                ? float.Parse(jsonActionPoint["PassShootBlend"], CultureInfo.InvariantCulture)
                 : 0f;
 
             // Configuración general 
@@ -447,11 +448,11 @@ namespace Telvano.SS.AI
 
 
             AutoPlayEffectDirection = !string.IsNullOrEmpty(jsonActionPoint["AutoPlayEffectDirection"])
-                ? float.Parse(jsonActionPoint["AutoPlayEffectDirection"])
+                ? float.Parse(jsonActionPoint["AutoPlayEffectDirection"], CultureInfo.InvariantCulture)
                 : 0f;
 
             AutoPlayEffectMaxDist = !string.IsNullOrEmpty(jsonActionPoint["AutoPlayEffectMaxDist"])
-                ? float.Parse(jsonActionPoint["AutoPlayEffectMaxDist"])
+                ? float.Parse(jsonActionPoint["AutoPlayEffectMaxDist"], CultureInfo.InvariantCulture)
                 : 0f;
 
             ForceGoalkeeperDificulty = !string.IsNullOrEmpty(jsonActionPoint["ForceGoalKeeperDificulty"])
@@ -468,7 +469,7 @@ namespace Telvano.SS.AI
                     MustBeVisibleAgents[i] = SequenceMNG.Instance.GetAgentById(agentId).GetComponent<Agent>();
                 }
                
-                MustBeVisibleWeight = string.IsNullOrEmpty(jsonActionPoint["MustBeVisibleAgentsWeight"]) ? 0.33f : float.Parse(jsonActionPoint["MustBeVisibleAgentsWeight"]);
+                MustBeVisibleWeight = string.IsNullOrEmpty(jsonActionPoint["MustBeVisibleAgentsWeight"]) ? 0.33f : float.Parse(jsonActionPoint["MustBeVisibleAgentsWeight"], CultureInfo.InvariantCulture);
             }
 
             JSONArray jsonDesmarkingAgentsArray = jsonActionPoint["DesmarkingAgents"].AsArray;
