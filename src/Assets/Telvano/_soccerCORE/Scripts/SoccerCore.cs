@@ -91,6 +91,7 @@ namespace Telvano.SoccerCORE
         {
             m_currentConfig = config;
             SequenceMNG.SequenceEndCallback = callback;
+            if (!string.IsNullOrEmpty(extraScene)) m_extraSceneToUnload = extraScene;
 
             if (config.sequenceType == SCSequenceType.PlayerGamePlay)
             {
@@ -249,7 +250,7 @@ namespace Telvano.SoccerCORE
 
         private static IEnumerator LoadCinematicSequence(bool goal)
         {
-            yield return m_coroutineLauncher.StartCoroutine(LoadMatch3DScenes());
+            yield return m_coroutineLauncher.StartCoroutine(LoadMatch3DScenes(m_extraSceneToUnload));
             if (!string.IsNullOrEmpty(m_currentConfig.sequenceJson))
             {
                 SSCamera.Instance.Initialized = false;
@@ -271,7 +272,7 @@ namespace Telvano.SoccerCORE
 
         private static IEnumerator LoadGoalkeeperSequence()
         {
-            yield return m_coroutineLauncher.StartCoroutine(LoadMatch3DScenes());
+            yield return m_coroutineLauncher.StartCoroutine(LoadMatch3DScenes(m_extraSceneToUnload));
             if (!string.IsNullOrEmpty(m_currentConfig.sequenceJson))
             {
                 SSCamera.Instance.Initialized = false;
@@ -389,7 +390,7 @@ namespace Telvano.SoccerCORE
             yield return 1;
 
             // Load extra scene
-            if (!string.IsNullOrEmpty(extraScene))
+            if (!string.IsNullOrEmpty(extraScene) && !SceneManager.GetSceneByName(extraScene).isLoaded)
             {
                 var asyncIter = SceneManager.LoadSceneAsync(extraScene, LoadSceneMode.Additive);
                 yield return asyncIter;
