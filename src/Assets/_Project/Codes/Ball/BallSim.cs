@@ -357,14 +357,14 @@ namespace Telvano.SS.Ball
                 {
                     if (!ReplayMNG.Instance.Playing && other.tag == "TAG_GOAL_TRIGGER")
                     {
-                        StopCoroutine("WaitAfterCollision");
+                        if (m_waitAfterCollisionCoroutine != null) StopCoroutine(m_waitAfterCollisionCoroutine);
                         MovementMode = BallMovementMode.Goal;
                         m_ballController.OnGoal();
                     }
 
                     if (!ReplayMNG.Instance.Playing && other.tag == "TAG_OUT_TRIGGER")
                     {
-                        StopCoroutine("WaitAfterCollision");
+                        if (m_waitAfterCollisionCoroutine != null) StopCoroutine(m_waitAfterCollisionCoroutine);
                         MovementMode = BallMovementMode.Out;
                         m_ballController.OnOut();
                     }
@@ -464,6 +464,7 @@ namespace Telvano.SS.Ball
                 {
                     var movementMagnitude = Mathf.Sqrt(movementSqrMagnitude);
                     var hitInfos = Physics.RaycastAll(previousPosition, movementThisStep, movementMagnitude, layer);
+                    System.Array.Sort(hitInfos, (a, b) => b.distance.CompareTo(a.distance));
 
                     for (int i = 0; i < hitInfos.Length; i++)
                     {
