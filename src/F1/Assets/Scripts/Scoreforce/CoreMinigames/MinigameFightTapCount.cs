@@ -203,7 +203,7 @@ public class MinigameFightTapCount : BaseMinigameFight
                 EnableMinigameIK();
 			}
 
-            yield return new WaitForSecondsRealtime(Time.deltaTime);
+            yield return null;
         }
     }
 
