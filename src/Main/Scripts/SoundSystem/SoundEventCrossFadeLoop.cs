@@ -32,13 +32,13 @@ namespace Telvano.TelvanoCore.Audio
                 float fadeDelta = 0;
                 while (fadeDelta < 1)
                 {
-                    playingSource.volume = RMath.EasedLerp(0, InitVolume, fadeDelta, Easing);
+                    playingSource.volume = RMath.EasedLerp(0, InitVolume, fadeDelta, Easing) * VolumeScalar;
 
                     fadeDelta = (Time.unscaledTime - timeStartFade) / FadeDuration;
                     yield return 1;
 
                 }
-                playingSource.volume = InitVolume;
+                playingSource.volume = InitVolume * VolumeScalar;
 
 
                 while (true)
@@ -67,7 +67,7 @@ namespace Telvano.TelvanoCore.Audio
                             yield return 1;
 
                         }
-                        waitSource.volume = InitVolume;
+                        waitSource.volume = InitVolume * VolumeScalar;
                         playingSource.volume = 0;
                         Singleton<SoundSystem>.Instance.StopAudioSource(playingSource);
                         RemoveAudioSource(playingSource);
