@@ -32,7 +32,7 @@ namespace Telvano.TelvanoCore.Audio
 
                 }
 
-                float waitTime = playingSource.clip.length - FadeDuration;
+                float waitTime = playingSource.clip.length - 2 * FadeDuration;
                 yield return new WaitForSecondsRealtime(waitTime);
                 timeStartFade = Time.unscaledTime;
 
