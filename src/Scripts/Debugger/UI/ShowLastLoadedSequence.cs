@@ -24,7 +24,7 @@ public class ShowLastLoadedSequence : MonoBehaviour
         if (GOinstance != null)
         {
             GOinstance.SetActive(true);
-            GOinstance.GetComponent<ShowLastLoadedSequence>().OnLoadedSequence();
+            GOinstance.GetComponentInChildren<ShowLastLoadedSequence>(true).OnLoadedSequence();
         }
     }
 
