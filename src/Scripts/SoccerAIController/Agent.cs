@@ -8,6 +8,7 @@ using SimpleJSON;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.SocialPlatforms.Impl;
 using Random = UnityEngine.Random;
@@ -1409,40 +1410,42 @@ namespace Telvano.SS.AI
                 destinationShootPoint = CurrentActionPoint.AutoplayShootPoint.position;
             }
 
+            ActionPoint shotPoint = CurrentActionPoint != null ? CurrentActionPoint : SavedNextPoint.NextPointCollider.GetComponent<ActionPoint>();
+
             if ((CurrentActionPoint != null && !CurrentActionPoint.AllowShoot)
                 || (SavedNextPoint.NextPointCollider != null && !SavedNextPoint.NextPointCollider.GetComponent<ActionPoint>().AllowShoot))
             {
                 // Si el agente no permite el tiro se hace un pase al tiempo
                 SwipeMode passMode = SwipeMode.Default;
 
-                if (CurrentActionPoint.ShootType == ActionPoint.ShotType.DEFAULT)
+                if (shotPoint.ShootType == ActionPoint.ShotType.DEFAULT)
                 {
                     passMode = SwipeMode.Default;
                 }
-                if (CurrentActionPoint.ShootType == ActionPoint.ShotType.CROSSING_PASS)
+                if (shotPoint.ShootType == ActionPoint.ShotType.CROSSING_PASS)
                 {
                     passMode = SwipeMode.Pass;
                 }
-                if (CurrentActionPoint.ShootType == ActionPoint.ShotType.FREEKICK)
+                if (shotPoint.ShootType == ActionPoint.ShotType.FREEKICK)
                 {
                     passMode = SwipeMode.Pass;
                 }
-                if (CurrentActionPoint.ShootType == ActionPoint.ShotType.CORNER)
+                if (shotPoint.ShootType == ActionPoint.ShotType.CORNER)
                 {
                     passMode = SwipeMode.Pass;
                 }
-                if (CurrentActionPoint.ShootType == ActionPoint.ShotType.PENALTY)
+                if (shotPoint.ShootType == ActionPoint.ShotType.PENALTY)
                 {
                     passMode = SwipeMode.Shoot;
                 }
 
                 BallController.Instance.AutoplayInitBallLaunch(this);
-                BallController.Instance.LaunchBall(destinationShootPoint, passMode, CurrentActionPoint.AutoplayLowSoot, false);
+                BallController.Instance.LaunchBall(destinationShootPoint, passMode, shotPoint.AutoplayLowSoot, false);
             }
             else
             {
                 BallController.Instance.AutoplayInitBallLaunch(this);
-                BallController.Instance.LaunchBall(destinationShootPoint, SwipeMode.Shoot, CurrentActionPoint.AutoplayLowSoot, false);
+                BallController.Instance.LaunchBall(destinationShootPoint, SwipeMode.Shoot, shotPoint.AutoplayLowSoot, false);
 
                 if (IsInMinigameMode)
                     IsInMinigameMode = false;
@@ -1481,36 +1484,37 @@ namespace Telvano.SS.AI
 
             // Lanzamos la bola con los datos obtenidos.
             // Si no se permite ningún disparo el agente le pega un toque dejandola lista para disparar al tiempo
+            ActionPoint shotPoint = CurrentActionPoint != null ? CurrentActionPoint : SavedNextPoint.NextPointCollider.GetComponent<ActionPoint>();
             if ((CurrentActionPoint != null && !CurrentActionPoint.AllowShoot)
                 || (SavedNextPoint.NextPointCollider != null && !SavedNextPoint.NextPointCollider.GetComponent<ActionPoint>().AllowShoot))
             {
                 // Si el agente no permite el tiro se hace un pase al tiempo
                 SwipeMode passMode = SwipeMode.Default;
 
-                if (CurrentActionPoint.ShootType == ActionPoint.ShotType.DEFAULT)
+                if (shotPoint.ShootType == ActionPoint.ShotType.DEFAULT)
                 {
                     passMode = SwipeMode.Default;
                 }
-                if (CurrentActionPoint.ShootType == ActionPoint.ShotType.CROSSING_PASS)
+                if (shotPoint.ShootType == ActionPoint.ShotType.CROSSING_PASS)
                 {
                     passMode = SwipeMode.Pass;
                 }
-                if (CurrentActionPoint.ShootType == ActionPoint.ShotType.FREEKICK)
+                if (shotPoint.ShootType == ActionPoint.ShotType.FREEKICK)
                 {
                     passMode = SwipeMode.Shoot;
                 }
-                if (CurrentActionPoint.ShootType == ActionPoint.ShotType.CORNER)
+                if (shotPoint.ShootType == ActionPoint.ShotType.CORNER)
                 {
                     passMode = SwipeMode.Pass;
                 }
-                if (CurrentActionPoint.ShootType == ActionPoint.ShotType.PENALTY)
+                if (shotPoint.ShootType == ActionPoint.ShotType.PENALTY)
                 {
                     passMode = SwipeMode.Shoot;
                 }
 
                 BallController.Instance.AutoplayInitBallLaunch(this);
                 SetAgentWithoutBall();
-                BallController.Instance.LaunchBall(destinationShootPoint, passMode, CurrentActionPoint.AutoplayLowSoot, false);
+                BallController.Instance.LaunchBall(destinationShootPoint, passMode, shotPoint.AutoplayLowSoot, false);
             }
             else
             {
@@ -1518,7 +1522,7 @@ namespace Telvano.SS.AI
 
                 SetAgentWithoutBall();
 
-                BallController.Instance.LaunchBall(destinationShootPoint, SwipeMode.Shoot, CurrentActionPoint.AutoplayLowSoot, false);
+                BallController.Instance.LaunchBall(destinationShootPoint, SwipeMode.Shoot, shotPoint.AutoplayLowSoot, false);
                 AIManager.Instance.EnemyGoalkeeper.CalcularParadaErronea(destinationShootPoint);
             }
 
@@ -2547,7 +2551,7 @@ namespace Telvano.SS.AI
             agent.Add("rol", ((int)Rol).ToString());
             {
                 Rect zone = GetComponent<MovementZone>().Area;
-                agent.Add("zone", zone.x + "," + zone.y + "," + zone.width + "," + zone.height);
+                agent.Add("zone", zone.x.ToString(CultureInfo.InvariantCulture) + "," + zone.y.ToString(CultureInfo.InvariantCulture) + "," + zone.width.ToString(CultureInfo.InvariantCulture) + "," + zone.height.ToString(CultureInfo.InvariantCulture));
             }
 
             if (AgentType == SCTypes.AgentType.Atacante)
@@ -2585,10 +2589,10 @@ namespace Telvano.SS.AI
             {
                 Rect zone = new Rect();
                 string[] parts = jsonAgent["zone"].Value.Split(',');
-                zone.x = float.Parse(parts[0]);
-                zone.y = float.Parse(parts[1]);
-                zone.width = float.Parse(parts[2]);
-                zone.height = float.Parse(parts[3]);
+                zone.x = float.Parse(parts[0], CultureInfo.InvariantCulture);
+                zone.y = float.Parse(parts[1], CultureInfo.InvariantCulture);
+                zone.width = float.Parse(parts[2], CultureInfo.InvariantCulture);
+                zone.height = float.Parse(parts[3], CultureInfo.InvariantCulture);
                 GetComponent<MovementZone>().Area = zone;
             }
 
