@@ -9,6 +9,7 @@ namespace Telvano.RTween
 
         private Vector3 targetPos;
         private Vector3 initPos;
+        private bool relativeApplied;
         public bool IsLocal;
         public bool Relative = true;
 
@@ -16,8 +17,9 @@ namespace Telvano.RTween
         {
 
 
-            if (Relative)
+            if (Relative && !relativeApplied)
             {
+                relativeApplied = true;
                 To = RMath.TransformPointUnscaled(this.transform, To);
                 From = RMath.TransformPointUnscaled(this.transform, From);
 
@@ -41,13 +43,13 @@ namespace Telvano.RTween
             Vector3 newTo;
             if (Relative)
             {
-                newFrom = RMath.TransformPointUnscaled(this.transform, To);
-                newTo = RMath.TransformPointUnscaled(this.transform, From);
+                newFrom = From;
+                newTo = To;
             }
             else
             {
-                newFrom = To;
-                newTo = From;
+                newFrom = From;
+                newTo = To;
             }
             targetPos = Vector3.Lerp(newFrom, newTo, deltaValue);
 
