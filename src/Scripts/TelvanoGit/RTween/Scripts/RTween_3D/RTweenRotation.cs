@@ -16,7 +16,7 @@ namespace Telvano.RTween
         public override void Init()
         {
 
-            initRot = transform.rotation;
+            initRot = transform.rotation * Quaternion.Inverse(Quaternion.AngleAxis(targetRot, Axis));
             if (playOnInit)
             {
                 Play();
