@@ -90,7 +90,7 @@ namespace Telvano.RTween
         {
             StopAllCoroutines();
             firstLoop = false;
-            delta = 0;
+            delta = reverse ? 1 : 0;
             StartCoroutine(Animation(Duration, reverse, Delay));
         }
 
@@ -98,7 +98,6 @@ namespace Telvano.RTween
         {
             StopAllCoroutines();
             firstLoop = true;
-            this.InitDelta = delta;
             float progress;
 
             if (!reversing)
