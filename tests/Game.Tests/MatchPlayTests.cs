@@ -14,6 +14,7 @@ namespace Game.Tests
     {
         readonly List<string> m_errors = new List<string>();
         readonly List<SCEvents.SCEventTypes> m_events = new List<SCEvents.SCEventTypes>();
+        readonly System.Globalization.CultureInfo m_culture = System.Globalization.CultureInfo.CurrentCulture;
 
         public MatchPlayTests()
         {
@@ -23,6 +24,7 @@ namespace Game.Tests
         public new void Dispose()
         {
             Application.logMessageReceived -= OnLog;
+            System.Globalization.CultureInfo.CurrentCulture = m_culture;
             base.Dispose();
         }
 
@@ -120,12 +122,17 @@ namespace Game.Tests
         }
 
         // The goalkeeper reaches every shot on IMPOSSIBLE: it catches the ball before the line and the sequence fails.
-        [Fact]
-        public void GoalkeeperCatchesAReachableShot()
+        // He stands where the sequence puts him also where the device writes decimals with a comma.
+        [Theory]
+        [InlineData("en-US")]
+        [InlineData("es-ES")]
+        public void GoalkeeperCatchesAReachableShot(string culture)
         {
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo(culture);
             Record(SCEvents.SCEventTypes.BallLaunched, SCEvents.SCEventTypes.GoalkeeperCatch, SCEvents.SCEventTypes.BallGoal, SCEvents.SCEventTypes.PlaySequenceFailed);
             Launch("MatchShotKeeper.json", difficulty: SoccerCore.SCSequenceDifficulty.IMPOSSIBLE);
             Assert.True(EngineLoop.RunUntil(WaitingForSwipe, 5f), string.Join("\n", m_errors));
+            Assert.Equal(44.5f, AIManager.Instance.EnemyGoalkeeper.transform.position.z, 1);
 
             Swipe(BallController.Instance.CurrentBallPosition(), new Vector3(1.5f, 1f, 45.5f));
 

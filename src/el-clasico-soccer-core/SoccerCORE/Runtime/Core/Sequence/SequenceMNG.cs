@@ -635,12 +635,12 @@ public class SequenceMNG : MonoBehaviour {
                 porteroIA.transform.localRotation = ParseQuaternion((string)data["goalkeeperRot"]);
 
             if (!string.IsNullOrEmpty((string)data["goalkeeperFactorFallo"])) {
-                porteroIA.FactorFallo = float.Parse((string)data["goalkeeperFactorFallo"]);
+                porteroIA.FactorFallo = float.Parse((string)data["goalkeeperFactorFallo"], System.Globalization.CultureInfo.InvariantCulture);
                 porteroIA.FactorFalloDefault = porteroIA.FactorFallo;
             }
 
             if (!string.IsNullOrEmpty((string)data["goalkeeperFactorPosicionamiento"]))
-                porteroIA.FactorPosicionamiento = float.Parse((string)data["goalkeeperFactorPosicionamiento"]);
+                porteroIA.FactorPosicionamiento = float.Parse((string)data["goalkeeperFactorPosicionamiento"], System.Globalization.CultureInfo.InvariantCulture);
         }
 
         if (!string.IsNullOrEmpty((string)data["ballPosition"]))
@@ -723,25 +723,25 @@ public class SequenceMNG : MonoBehaviour {
                     RTweenPosition tween = m_lastAddedTrainingElement.AddComponent<RTweenPosition>();
                     tween.From = ParseVector3(trainingElements[i]["tween"]["from"].Value);
                     tween.To = ParseVector3(trainingElements[i]["tween"]["to"].Value);
-                    tween.Duration = float.Parse(trainingElements[i]["tween"]["duration"].Value);
+                    tween.Duration = float.Parse(trainingElements[i]["tween"]["duration"].Value, System.Globalization.CultureInfo.InvariantCulture);
                     tween.loop = trainingElements[i]["tween"]["loop"].AsBool;
 
                     if (!string.IsNullOrEmpty(trainingElements[i]["tween"]["initDelta"].ToString()))
-                        tween.InitDelta = float.Parse(trainingElements[i]["tween"]["initDelta"].Value);
+                        tween.InitDelta = float.Parse(trainingElements[i]["tween"]["initDelta"].Value, System.Globalization.CultureInfo.InvariantCulture);
                 }
 
                 // SETTING TWEEN ROTATION
                 if (!string.IsNullOrEmpty(trainingElements[i]["tweenRotation"].ToString()))
                 {
                     RTweenRotation tween = m_lastAddedTrainingElement.AddComponent<RTweenRotation>();
-                    tween.From = float.Parse(trainingElements[i]["tweenRotation"]["from"].Value);
-                    tween.To = float.Parse(trainingElements[i]["tweenRotation"]["to"].Value);
+                    tween.From = float.Parse(trainingElements[i]["tweenRotation"]["from"].Value, System.Globalization.CultureInfo.InvariantCulture);
+                    tween.To = float.Parse(trainingElements[i]["tweenRotation"]["to"].Value, System.Globalization.CultureInfo.InvariantCulture);
                     tween.Axis = ParseVector3(trainingElements[i]["tweenRotation"]["axis"].Value);
-                    tween.Duration = float.Parse(trainingElements[i]["tweenRotation"]["duration"].Value);
+                    tween.Duration = float.Parse(trainingElements[i]["tweenRotation"]["duration"].Value, System.Globalization.CultureInfo.InvariantCulture);
                     tween.loop = trainingElements[i]["tweenRotation"]["loop"].AsBool;
 
                     if (!string.IsNullOrEmpty(trainingElements[i]["tweenRotation"]["initDelta"].ToString()))
-                        tween.InitDelta = float.Parse(trainingElements[i]["tweenRotation"]["initDelta"].Value);
+                        tween.InitDelta = float.Parse(trainingElements[i]["tweenRotation"]["initDelta"].Value, System.Globalization.CultureInfo.InvariantCulture);
                 }
 
                 // SETTING TWEEN SCALE
@@ -750,11 +750,11 @@ public class SequenceMNG : MonoBehaviour {
                     RTweenScale tween = m_lastAddedTrainingElement.AddComponent<RTweenScale>();
                     tween.From = ParseVector3(trainingElements[i]["tweenScale"]["from"].Value);
                     tween.To = ParseVector3(trainingElements[i]["tweenScale"]["to"].Value);
-                    tween.Duration = float.Parse(trainingElements[i]["tweenScale"]["duration"].Value);
+                    tween.Duration = float.Parse(trainingElements[i]["tweenScale"]["duration"].Value, System.Globalization.CultureInfo.InvariantCulture);
                     tween.loop = trainingElements[i]["tweenScale"]["loop"].AsBool;
 
                     if (!string.IsNullOrEmpty(trainingElements[i]["tweenScale"]["initDelta"].ToString()))
-                        tween.InitDelta = float.Parse(trainingElements[i]["tweenScale"]["initDelta"].Value);
+                        tween.InitDelta = float.Parse(trainingElements[i]["tweenScale"]["initDelta"].Value, System.Globalization.CultureInfo.InvariantCulture);
                 }
             }
         }
@@ -846,8 +846,8 @@ public class SequenceMNG : MonoBehaviour {
         PorteroIA porteroIA = GameObject.FindObjectOfType<PorteroIA>();
         string goalKeeperPos = porteroIA.transform.position.ToString();
         string goalKeeperRot = porteroIA.transform.localRotation.ToString();
-        string goalKeeperFactorFallo = porteroIA.FactorFallo.ToString();
-        string goalKeeperFactorPosicionamiento = porteroIA.FactorPosicionamiento.ToString();
+        string goalKeeperFactorFallo = porteroIA.FactorFallo.ToString(System.Globalization.CultureInfo.InvariantCulture);
+        string goalKeeperFactorPosicionamiento = porteroIA.FactorPosicionamiento.ToString(System.Globalization.CultureInfo.InvariantCulture);
 
         JSONArray trainingElements = new JSONArray();
         if (m_trainingRoot.childCount > 0)
@@ -917,9 +917,9 @@ public class SequenceMNG : MonoBehaviour {
 
                     tween.Add("from", trElement.GetComponent<RTweenPosition>().From.ToString());
                     tween.Add("to", trElement.GetComponent<RTweenPosition>().To.ToString());
-                    tween.Add("duration", trElement.GetComponent<RTweenPosition>().Duration.ToString());
+                    tween.Add("duration", trElement.GetComponent<RTweenPosition>().Duration.ToString(System.Globalization.CultureInfo.InvariantCulture));
                     tween.Add("loop", trElement.GetComponent<RTweenPosition>().loop.ToString());
-                    tween.Add("initDelta", trElement.GetComponent<RTweenPosition>().InitDelta.ToString());
+                    tween.Add("initDelta", trElement.GetComponent<RTweenPosition>().InitDelta.ToString(System.Globalization.CultureInfo.InvariantCulture));
 
                     element.Add("tween", tween);
                 }
@@ -929,12 +929,12 @@ public class SequenceMNG : MonoBehaviour {
                 {
                     JSONClass tween = new JSONClass();
 
-                    tween.Add("from", trElement.GetComponent<RTweenRotation>().From.ToString());
-                    tween.Add("to", trElement.GetComponent<RTweenRotation>().To.ToString());
+                    tween.Add("from", trElement.GetComponent<RTweenRotation>().From.ToString(System.Globalization.CultureInfo.InvariantCulture));
+                    tween.Add("to", trElement.GetComponent<RTweenRotation>().To.ToString(System.Globalization.CultureInfo.InvariantCulture));
                     tween.Add("axis", trElement.GetComponent<RTweenRotation>().Axis.ToString());
-                    tween.Add("duration", trElement.GetComponent<RTweenRotation>().Duration.ToString());
+                    tween.Add("duration", trElement.GetComponent<RTweenRotation>().Duration.ToString(System.Globalization.CultureInfo.InvariantCulture));
                     tween.Add("loop", trElement.GetComponent<RTweenRotation>().loop.ToString());
-                    tween.Add("initDelta", trElement.GetComponent<RTweenRotation>().InitDelta.ToString());
+                    tween.Add("initDelta", trElement.GetComponent<RTweenRotation>().InitDelta.ToString(System.Globalization.CultureInfo.InvariantCulture));
 
                     element.Add("tweenRotation", tween);
                 }
@@ -946,9 +946,9 @@ public class SequenceMNG : MonoBehaviour {
 
                     tween.Add("from", trElement.GetComponent<RTweenScale>().From.ToString());
                     tween.Add("to", trElement.GetComponent<RTweenScale>().To.ToString());
-                    tween.Add("duration", trElement.GetComponent<RTweenScale>().Duration.ToString());
+                    tween.Add("duration", trElement.GetComponent<RTweenScale>().Duration.ToString(System.Globalization.CultureInfo.InvariantCulture));
                     tween.Add("loop", trElement.GetComponent<RTweenScale>().loop.ToString());
-                    tween.Add("initDelta", trElement.GetComponent<RTweenScale>().InitDelta.ToString());
+                    tween.Add("initDelta", trElement.GetComponent<RTweenScale>().InitDelta.ToString(System.Globalization.CultureInfo.InvariantCulture));
 
                     element.Add("tweenScale", tween);
                 }
@@ -1372,18 +1372,21 @@ public class SequenceMNG : MonoBehaviour {
     public static Vector3 ParseVector3(string vector)
     {
         string[] values = vector.Substring(1, vector.Length - 2).Split(',');
-        return new Vector3(float.Parse(values[0]), float.Parse(values[1]), float.Parse(values[2]));
+        System.Globalization.CultureInfo ci = System.Globalization.CultureInfo.InvariantCulture;
+        return new Vector3(float.Parse(values[0], ci), float.Parse(values[1], ci), float.Parse(values[2], ci));
     }
 
     public static Quaternion ParseQuaternion(string quaternion)
     {
         string[] values = quaternion.Substring(1, quaternion.Length - 2).Split(',');
-        return new Quaternion(float.Parse(values[0]), float.Parse(values[1]), float.Parse(values[2]), float.Parse(values[3]));
+        System.Globalization.CultureInfo ci = System.Globalization.CultureInfo.InvariantCulture;
+        return new Quaternion(float.Parse(values[0], ci), float.Parse(values[1], ci), float.Parse(values[2], ci), float.Parse(values[3], ci));
     }
 
     public static string QuaternionToString(Quaternion quaternion)
     {
-        return "(" + quaternion.x + "," + quaternion.y + "," + quaternion.z + "," + quaternion.w + ")";
+        System.Globalization.CultureInfo ci = System.Globalization.CultureInfo.InvariantCulture;
+        return "(" + quaternion.x.ToString(ci) + "," + quaternion.y.ToString(ci) + "," + quaternion.z.ToString(ci) + "," + quaternion.w.ToString(ci) + ")";
     }
 
     private static void SetLabelColor(GameObject go, int i) {
