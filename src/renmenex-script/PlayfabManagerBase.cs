@@ -311,6 +311,7 @@ namespace RenmeNex
         private void OnPlayfabFacebookAuthComplete(PlayFab.ClientModels.LoginResult result)
         {
             Debugger.Log(DebuggerCategories.PLAYFAB, "PlayFab Facebook Auth Complete.");
+            PlayfabId = result.PlayFabId;
             UpdateLoggedIn(true);
 
             if (m_onLoggedInSuccessCallbackRef != null)
