@@ -70,6 +70,31 @@ namespace Game.Tests
             Assert.Equal(earned, SSHPopularityMNG.Instance.CurrentPopularity);
         }
 
+        // J07: a win that takes the player into the highest rank shows the rank bar full, with no next rank to count to, there and in the map's rank-up.
+        [Fact]
+        public void GoalIntoTheHighestRankShowsTheRankBarFull()
+        {
+            SeedServer(catalogAndAccounts: DeviceAccount(120, 35, 16, "\"Statistics\":{\"PopularityValue\":290}"));
+            BootWithLevelsCleared(-1);
+            TapLevelThenPlay(0);
+
+            ShootAt(IntoTheTopCorner);
+            LevelEndGUI popup = null;
+            Assert.True(EngineLoop.RunUntil(() => (popup = Object.FindObjectOfType<LevelEndGUI>()) != null, 30f));
+            EngineLoop.Run(0.1f);
+            Button home = popup.transform.Find("ContainerButtons").GetComponentsInChildren<Button>(true).First(b => b.transform.Find("IconHome").gameObject.activeSelf);
+            Assert.True(EngineLoop.RunUntil(() => home.gameObject.activeInHierarchy, 20f));
+            Text bar = popup.transform.Find("HeaderContainer/BaseRange/Slider/Text").GetComponent<Text>();
+            EngineLoop.RunUntil(() => bar.text == SSHPopularityMNG.Instance.CurrentPopularity + "/-", 5f);
+            Assert.Equal(SSHPopularityMNG.Instance.CurrentPopularity + "/-", bar.text);
+            home.Press();
+
+            RankUpGUI rankUp = null;
+            Assert.True(EngineLoop.RunUntil(() => (rankUp = SSHMenu.Instance.MapUI.Popup01.GetComponentInChildren<RankUpGUI>()) != null, 20f));
+            EngineLoop.Frame();
+            Assert.Equal(SSHPopularityMNG.Instance.CurrentPopularity + "/∞", rankUp.transform.Find("RankSlider/Label").GetComponent<Text>().text);
+        }
+
         // J07: the keeper saves a new player's first shot and the play rewinds to it; the retried shot scores and the level ends.
         [Fact]
         public void ShotRetriedAfterAKeeperSaveScoresAndEndsTheLevel()

@@ -49,8 +49,16 @@ public class RankUpGUI : MonoBehaviour
         SSHPopularityRange currentRange = r[0];
         SSHPopularityRange nextRange = r[1];
 
-        m_sliderText.text = string.Format("{0}/{1}", Singleton<SSHPopularityMNG>.Instance.CurrentPopularity, nextRange.MinPopularityRange);
-        m_newRankSlider.value = (float)(Singleton<SSHPopularityMNG>.Instance.CurrentPopularity - currentRange.MinPopularityRange) / (nextRange.MinPopularityRange - currentRange.MinPopularityRange);
+        if (nextRange != null)
+        {
+            m_sliderText.text = string.Format("{0}/{1}", Singleton<SSHPopularityMNG>.Instance.CurrentPopularity, nextRange.MinPopularityRange);
+            m_newRankSlider.value = (float)(Singleton<SSHPopularityMNG>.Instance.CurrentPopularity - currentRange.MinPopularityRange) / (nextRange.MinPopularityRange - currentRange.MinPopularityRange);
+        }
+        else
+        {
+            m_sliderText.text = string.Format("{0}/{1}", Singleton<SSHPopularityMNG>.Instance.CurrentPopularity, "∞");
+            m_newRankSlider.value = 1;
+        }
 
         FillUnlockedItems();
     }
