@@ -26,7 +26,7 @@ namespace Telvano.TelvanoCore.Audio
                 float fadeDelta = 0;
                 while (fadeDelta < 1 && playingSource.isPlaying)
                 {
-                    playingSource.volume = RMath.EasedLerp(0, InitVolume, fadeDelta, Easing);
+                    playingSource.volume = RMath.EasedLerp(0, InitVolume, fadeDelta, Easing) * VolumeScalar;
 
                     fadeDelta = (Time.unscaledTime - timeStartFade) / FadeDuration;
                     yield return 1;
