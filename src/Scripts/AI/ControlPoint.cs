@@ -154,10 +154,10 @@ namespace Telvano.SS.AI
                         jsonControlPoint.Add("MiniGameDefender", m_minigame.Defender.GetComponent<Agent>().Id.ToString());
                         jsonControlPoint.Add("FightVictoryType", m_minigame.FightVictoryType.ToString());
                         jsonControlPoint.Add("MinigameTestingMode", m_minigame.MinigameTestingMode.ToString());
-                        jsonControlPoint.Add("MiniGameFightAttackerStat", m_minigame.AttackerStat.ToString());
-                        jsonControlPoint.Add("MiniGameFightDefenderStat", m_minigame.DefenderStat.ToString());
-                        jsonControlPoint.Add("MiniGameFightMinLimit", m_minigame.MinLimit.ToString());
-                        jsonControlPoint.Add("MiniGameFightMaxLimit", m_minigame.MaxLimit.ToString());
+                        jsonControlPoint.Add("MiniGameFightAttackerStat", m_minigame.AttackerStat.ToString(System.Globalization.CultureInfo.InvariantCulture));
+                        jsonControlPoint.Add("MiniGameFightDefenderStat", m_minigame.DefenderStat.ToString(System.Globalization.CultureInfo.InvariantCulture));
+                        jsonControlPoint.Add("MiniGameFightMinLimit", m_minigame.MinLimit.ToString(System.Globalization.CultureInfo.InvariantCulture));
+                        jsonControlPoint.Add("MiniGameFightMaxLimit", m_minigame.MaxLimit.ToString(System.Globalization.CultureInfo.InvariantCulture));
                         break;
 
                     default:

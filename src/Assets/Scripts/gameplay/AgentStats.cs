@@ -57,21 +57,21 @@ public class AgentStats : MonoBehaviour
     {
         var stats = new JSONClass();
 
-        stats.Add("Power", ShootMultiplier.ToString());
-        stats.Add("Technique", EffectMultiplier.ToString());
-        stats.Add("FreeKicks", FreeKicksMultiplier.ToString());
-        stats.Add("Strength", AnticipationMultiplier.ToString());
-        stats.Add("Speed", SpeedMultiplier.ToString());
+        stats.Add("Power", ShootMultiplier.ToString(System.Globalization.CultureInfo.InvariantCulture));
+        stats.Add("Technique", EffectMultiplier.ToString(System.Globalization.CultureInfo.InvariantCulture));
+        stats.Add("FreeKicks", FreeKicksMultiplier.ToString(System.Globalization.CultureInfo.InvariantCulture));
+        stats.Add("Strength", AnticipationMultiplier.ToString(System.Globalization.CultureInfo.InvariantCulture));
+        stats.Add("Speed", SpeedMultiplier.ToString(System.Globalization.CultureInfo.InvariantCulture));
 
         return stats;
     }
 
     public void SetupFromJson(JSONClass statsJson)
     {
-        ShootMultiplier = float.Parse(statsJson["Power"]);
-        EffectMultiplier = float.Parse(statsJson["Technique"]);
-        FreeKicksMultiplier = float.Parse(statsJson["FreeKicks"]);
-        AnticipationMultiplier = float.Parse(statsJson["Strength"]);
-        SpeedMultiplier = float.Parse(statsJson["Speed"]);
+        ShootMultiplier = float.Parse(statsJson["Power"], System.Globalization.CultureInfo.InvariantCulture);
+        EffectMultiplier = float.Parse(statsJson["Technique"], System.Globalization.CultureInfo.InvariantCulture);
+        FreeKicksMultiplier = float.Parse(statsJson["FreeKicks"], System.Globalization.CultureInfo.InvariantCulture);
+        AnticipationMultiplier = float.Parse(statsJson["Strength"], System.Globalization.CultureInfo.InvariantCulture);
+        SpeedMultiplier = float.Parse(statsJson["Speed"], System.Globalization.CultureInfo.InvariantCulture);
     }
 }
