@@ -1678,7 +1678,7 @@ namespace Telvano.SS.AI
 
                 if (height < SCPublicParams.Instance.VOLEY_MIN_HEIGHT)
                 {
-                    animDelay = 0.272f;
+                    animDelay = SCValues.SHOOT_01_EVENT_TIME;
                     offsetPos = SCValues.SHOOT_01_OFFSET;
                 }
                 else if (height >= SCPublicParams.Instance.VOLEY_MIN_HEIGHT && height <= SCPublicParams.Instance.VOLEY_MAX_HEIGHT)
@@ -1688,7 +1688,7 @@ namespace Telvano.SS.AI
                         SequenceMNG.Instance.SequenceResultData.volleyGoal = true;
                     }
 
-                    animDelay = 0.5f;
+                    animDelay = SCValues.VOLEY_SHOOT_TIME;
 
                     if (angle > 0.0f)
                     {
@@ -1721,12 +1721,12 @@ namespace Telvano.SS.AI
                             SequenceMNG.Instance.SequenceResultData.scissorKickGoal = true;
                         }
 
-                        animDelay = 0.72f;
+                        animDelay = SCValues.CHILENA_SHOOT_TIME;
                         shootVerticalDirection = -1f;
 
                         finalAngle = 180;
                         offsetPos = SCValues.OFFSET_CHILENA;
-                        ballYOffset = 1.8f;
+                        ballYOffset = SCValues.CHILENA_Y_OFFSET;
 
                         CurrentAgentShootMode = AgentShootMode.CHILENA_SHOOT;
 
@@ -1742,15 +1742,15 @@ namespace Telvano.SS.AI
 
                         if (height <= 1.9f)
                         {
-                            animDelay = 0.49f;
+                            animDelay = SCValues.HEAD_SHOOT_TIME;
                             offsetPos = SCValues.OFFSET_HEADSHOOT;
-                            ballYOffset = 1.7f;
+                            ballYOffset = SCValues.HEADSHOOT_Y_OFFSET;
                         }
                         else
                         {
-                            animDelay = 0.4f;
+                            animDelay = SCValues.HEAD_SHOOT_JUMPING_TIME;
                             offsetPos = SCValues.OFFSET_HEADSHOOT_JUMPING;
-                            ballYOffset = 2.1f;
+                            ballYOffset = SCValues.HEADSHOOT_JUMPING_Y_OFFSET;
                         }
 
                         shootVerticalDirection = 1f;

@@ -26,8 +26,8 @@ namespace Telvano.SS.AI
             {
                 float speed;
                 Vector3 ballworldposition = Ball.BallController.Instance.CurrentBallPosition();
-                float x = RMath.Remap(ballworldposition.x, - 29F, c_FIELD_WIDTH, m_agent.MovementZone.MinX, m_agent.MovementZone.MaxX);
-                float z = RMath.Remap(ballworldposition.z, -45, c_FIELD_LENGTH, m_agent.MovementZone.MinZ, m_agent.MovementZone.MaxZ);
+                float x = RMath.Remap(ballworldposition.x, -c_FIELD_WIDTH, c_FIELD_WIDTH, m_agent.MovementZone.MinX, m_agent.MovementZone.MaxX);
+                float z = RMath.Remap(ballworldposition.z, -c_FIELD_LENGTH, c_FIELD_LENGTH, m_agent.MovementZone.MinZ, m_agent.MovementZone.MaxZ);
                 if (Ball.BallController.Instance.Ball.MovementMode == Ball.BallMovementMode.Animation)
                 {
                     speed = 3;
