@@ -91,9 +91,9 @@ public class AgentStateHelper
 
 		if (m_animator.IsInTransition(0))
 		{
-			AnimatorStateInfo animTransInfo = m_animator.GetNextAnimatorStateInfo(0);
-			state.Anim = animTransInfo.fullPathHash;
-			state.NormalizedTime = animTransInfo.normalizedTime;
+			AnimatorStateInfo nextStateInfo = m_animator.GetNextAnimatorStateInfo(0);
+			state.Anim = nextStateInfo.fullPathHash;
+			state.NormalizedTime = nextStateInfo.normalizedTime;
 		}
 		else
 		{
