@@ -29,7 +29,7 @@ public class BallPostBounce : MonoBehaviour {
             debugPointsRoot.transform.DestroyAllChildren();
 
         // Anticipar el rebote de la pelota usando como verlocity la ultima de la pelota en el path
-        transform.position = (Vector3)BallController.Instance.PathEndPoint;
+        transform.position = BallController.Instance.PathEndPoint;
         AnticipatedBounce();
     }
 
@@ -41,7 +41,7 @@ public class BallPostBounce : MonoBehaviour {
         float pathDuration = BallController.Instance.PathDuration;
         float pathFramesLength = pathDuration / Time.fixedDeltaTime;
 
-        Vector3 velocity = ((BallController.Instance.PathEndPoint - (Vector3)BallController.Instance.transform.position) / Time.fixedDeltaTime);
+        Vector3 velocity = ((BallController.Instance.PathEndPoint - BallController.Instance.transform.position) / Time.fixedDeltaTime);
         velocity /= pathFramesLength;
         velocity = velocity.magnitude * BallController.Instance.GetFinalDirection();
 
