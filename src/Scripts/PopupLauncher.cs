@@ -452,14 +452,12 @@ public class PopupLauncher
 
     public static GameObject LockUIPopUp(Transform parent)
     {
-        GameObject lockUi = GameObject.Instantiate(AssetReferences.Instance.LockUI, parent);
-        return lockUi;
+        return GameObject.Instantiate(AssetReferences.Instance.LockUI, parent);
     }
 
     public static ScreenPrizeGUI ShowScreenPrizePopUp(Transform parent)
     {
-        ScreenPrizeGUI screenPrizeGUI = GameObject.Instantiate(AssetReferences.Instance.ScreenPrize, parent).GetComponent<ScreenPrizeGUI>();
-        return screenPrizeGUI;
+        return GameObject.Instantiate(AssetReferences.Instance.ScreenPrize, parent).GetComponent<ScreenPrizeGUI>();
     }
 
     public static SeasonUnlockedMessage ShowUnlockedSeasonMessagePopup(Transform parent, int season, Action buttonAction = null)

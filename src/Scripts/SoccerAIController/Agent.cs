@@ -753,9 +753,7 @@ namespace Telvano.SS.AI
 
             Telvano.Debugging.Debugger.Log("AGENT", "d: " + distance + " t: " + normalizedTime + " t1:" + normalizedAcceleration + " ballPoint.BallTimeToReach:" + ballPoint.BallTimeToReach + " BallController.Instance.PathDuration:" + BallController.Instance.PathDuration + " BallController.Instance.TimeToPathEnd:" + BallController.Instance.TimeToPathEnd);
 
-            float resultSpeed = CalculateSpeed(distance, CurrentSpeed, normalizedTime, normalizedAcceleration);
-
-            return resultSpeed;
+            return CalculateSpeed(distance, CurrentSpeed, normalizedTime, normalizedAcceleration);
         }
 
         public float CalculateSpeedToReachBallPointWithOffset(BallController.BallPoint ballPoint, Vector3 ballPointWithOffset)
@@ -765,9 +763,7 @@ namespace Telvano.SS.AI
 
             float distance = Vector3.Distance(m_transform.position, ballPointWithOffset);
 
-            float resultSpeed = CalculateSpeed(distance, CurrentSpeed, normalizedTime, normalizedAcceleration);
-
-            return resultSpeed;
+            return CalculateSpeed(distance, CurrentSpeed, normalizedTime, normalizedAcceleration);
         }
 
         private float CalculateSpeed(float distance, float currentSpeed, float totalTime, float lerpTime)

@@ -30,8 +30,7 @@ namespace Telvano.SS.Ball
         {
             screenPos = camera.WorldToScreenPoint(screenPos);
             Plane plane = new Plane(Vector3.up, new Vector3(0f, 0f, 0f));
-            Vector3 dest = RMath.GetPlaneIntersection(screenPos, plane, camera);
-            return dest;
+            return RMath.GetPlaneIntersection(screenPos, plane, camera);
         }
 
         private void CalculateEffect(Vector3 vCurveStart, Vector3 vCurveEnd, bool low, bool headshoot)

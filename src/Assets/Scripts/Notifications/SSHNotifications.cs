@@ -50,8 +50,7 @@ public class SSHNotifications : NotificationsMNG
         if (Application.platform == RuntimePlatform.Android)
             energyNotification = energyNotification.Replace("%", "%%");
         Debugger.Log("HIGHLIGHTS", "ScheduleFullEnergy -> minutes: " + minutes + " when: " + System.DateTime.Now.AddMinutes(minutes));
-        TelvanoNotificationData res = new TelvanoNotificationData(energyNotification, "Soccer Star 2017 ", "", System.DateTime.Now.AddMinutes(minutes));
-        return res;
+        return new TelvanoNotificationData(energyNotification, "Soccer Star 2017 ", "", System.DateTime.Now.AddMinutes(minutes));
     }
 
     TelvanoNotificationData GetFansNotification()
@@ -60,8 +59,7 @@ public class SSHNotifications : NotificationsMNG
         if (string.IsNullOrEmpty(SSHProgressData.Instance.PlayerName))
             return null;
         string fansNotification = Localization.Get("K_NotificationFansWaiting").Replace("$PlayerName", SSHProgressData.Instance.PlayerName);
-        TelvanoNotificationData res= new TelvanoNotificationData(fansNotification, "Soccer Star Hero", "", System.DateTime.Now.AddDays(days));
-        return res;
+        return new TelvanoNotificationData(fansNotification, "Soccer Star Hero", "", System.DateTime.Now.AddDays(days));
     }
 
     void SaveSentNotificationIds(List<TelvanoNotificationData> notifications)
