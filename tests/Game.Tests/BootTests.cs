@@ -28,7 +28,7 @@ namespace Game.Tests
         // A new player's first likes wait to be collected, on the map's popup layer.
         const string LikesToCollect = "PopularityRangeCollectPopup(Clone)";
 
-        // J01/J03: login, title data, progress, then the map with its HUD (wallet, rank bar, name) and levels; a tab switches page;
+        // Login, title data, progress, then the map with its HUD (wallet, rank bar, name) and levels; a tab switches page;
         // the progress is the same after a restart, and nothing throws.
         [Fact]
         public void BootShowsTheMapAsSavedAndKeepsItAcrossARestart()

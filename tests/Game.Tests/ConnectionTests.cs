@@ -25,7 +25,7 @@ namespace Game.Tests
             EngineLoop.Frame();
         }
 
-        // J21: with the server unavailable the boot login fails, the no-connection popup shows, and a retry once it is back logs in.
+        // With the server unavailable the boot login fails, the no-connection popup shows, and a retry once it is back logs in.
         [Fact]
         public void UnavailableServerShowsPopupAndRetryRecovers()
         {

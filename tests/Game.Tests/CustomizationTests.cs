@@ -49,7 +49,7 @@ namespace Game.Tests
             EngineLoop.Run(0.5f);
         }
 
-        // J02: a new player back on the menu after the first level picks a character, a nation (by its name) and a name, and reaches the map with them.
+        // A new player back on the menu after the first level picks a character, a nation (by its name) and a name, and reaches the map with them.
         [Fact]
         public void NewPlayerPicksCharacterNationAndNameThenReachesTheMap()
         {
@@ -92,7 +92,7 @@ namespace Game.Tests
                 model => model.Value.GetString().Contains("\"Nation\":\"Spain\""));
         }
 
-        // J15: an item bought with likes in personalization is owned, equipped and coloured, saved with the look on closing, and the same after a restart.
+        // An item bought with likes in personalization is owned, equipped and coloured, saved with the look on closing, and the same after a restart.
         [Fact]
         public void ItemBoughtWithLikesIsEquippedColouredAndSaved()
         {
@@ -122,7 +122,7 @@ namespace Game.Tests
             Assert.Equal(200, SSHProgressData.Instance.PopularityCurrency);
         }
 
-        // J15: the colour picked for the hair worn is in the look saved on closing, and on the character after a restart; the item's name reads as words.
+        // The colour picked for the hair worn is in the look saved on closing, and on the character after a restart; the item's name reads as words.
         [Fact]
         public void HairColourPickedIsInTheLookSaved()
         {
@@ -145,7 +145,7 @@ namespace Game.Tests
             Assert.Equal(1, hair.Color);
         }
 
-        // J14: a new player's first collect waits, and no media action is sold meanwhile; the one owned raises the collect by its bonus and is used up by it.
+        // A new player's first collect waits, and no media action is sold meanwhile; the one owned raises the collect by its bonus and is used up by it.
         // One bought with coins then waits for the next collect; the server keeps the likes, the coins and the item.
         [Fact]
         public void CollectUsesTheOwnedMediaActionAndTheNextOneIsBoughtWithCoins()

@@ -28,7 +28,7 @@ namespace Game.Tests
             return node.ToJsonString();
         }
 
-        // J23: the launcher exports the scene's play to JSON, plays it from that JSON, and the play exports back the same layout.
+        // The launcher exports the scene's play to JSON, plays it from that JSON, and the play exports back the same layout.
         [Fact]
         public void LauncherPlaysTheScenesSequenceFromJsonAndExportsItBack()
         {

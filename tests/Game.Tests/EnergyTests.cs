@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // J13: EnergyRecovery's timer and the server's energy, the map's energy bar, unlimited energy, local notifications.
+    // EnergyRecovery's timer and the server's energy, the map's energy bar, unlimited energy, local notifications.
     public class EnergyTests : EngineTest
     {
         static Transform Bar(string child)

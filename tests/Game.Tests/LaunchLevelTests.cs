@@ -60,7 +60,7 @@ namespace Game.Tests
             return placed;
         }
 
-        // J04: a level button, then Play, loads the match scenes and places the agents, points, goalkeeper and ball of the level's first sequence.
+        // A level button, then Play, loads the match scenes and places the agents, points, goalkeeper and ball of the level's first sequence.
         [Fact]
         public void PlayLoadsMatchScenesAndPlacesTheFirstSequence()
         {
@@ -82,7 +82,7 @@ namespace Game.Tests
             Assert.Equal(0, LevelManager.Instance.GetLaunchedLevelIndex());
         }
 
-        // J04: every level of the map's seasons has its asset: its teams are known and each of its sequences has its play.
+        // Every level of the map's seasons has its asset: its teams are known and each of its sequences has its play.
         [Fact]
         public void EveryLevelHasItsTeamsAndSequences()
         {

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // J07 (sequence and level result, miss, retry) and J08 (training level), played from the map with the player's swipes.
+    // Sequence and level results, misses and retries, and the training level, played from the map with the player's swipes.
     public class LevelResultTests : EngineTest
     {
         static readonly Vector3 IntoTheGoal = new Vector3(1.5f, 1f, 45.5f);
@@ -27,8 +27,8 @@ namespace Game.Tests
                 && !SceneManager.GetSceneByName("MatchGamePlay").isLoaded;
         }
 
-        // J07: a goal in the level's last sequence saves the level's stars (kept across a restart), raises the player's popularity and shows the level-end popup
-        // with the stars, their particles and the rank bar counting up to the next rank; Home goes back to the map showing the stars and the rank-up (J14, J18).
+        // A goal in the level's last sequence saves the level's stars (kept across a restart), raises the player's popularity and shows the level-end popup
+        // with the stars, their particles and the rank bar counting up to the next rank; Home goes back to the map showing the stars and the rank-up.
         [Fact]
         public void GoalInTheLastSequenceSavesStarsAndShowsTheLevelEnd()
         {
@@ -70,7 +70,7 @@ namespace Game.Tests
             Assert.Equal(earned, SSHPopularityMNG.Instance.CurrentPopularity);
         }
 
-        // J07: a win that takes the player into the highest rank shows the rank bar full, with no next rank to count to, there and in the map's rank-up.
+        // A win that takes the player into the highest rank shows the rank bar full, with no next rank to count to, there and in the map's rank-up.
         [Fact]
         public void GoalIntoTheHighestRankShowsTheRankBarFull()
         {
@@ -95,7 +95,7 @@ namespace Game.Tests
             Assert.Equal(SSHPopularityMNG.Instance.CurrentPopularity + "/∞", rankUp.transform.Find("RankSlider/Label").GetComponent<Text>().text);
         }
 
-        // J07: the keeper saves a new player's first shot and the play rewinds to it; the retried shot scores and the level ends.
+        // The keeper saves a new player's first shot and the play rewinds to it; the retried shot scores and the level ends.
         [Fact]
         public void ShotRetriedAfterAKeeperSaveScoresAndEndsTheLevel()
         {
@@ -115,7 +115,7 @@ namespace Game.Tests
             Assert.True(SSHProgressData.Instance.IsLevelCleared(0));
         }
 
-        // J10: Exit on the pause popup at a level's first shot leaves for the map at no energy cost; a level launched then plays:
+        // Exit on the pause popup at a level's first shot leaves for the map at no energy cost; a level launched then plays:
         // its missed shot rewinds and waits for the retry, which nothing left from the match before ends.
         [Fact]
         public void ExitFromThePauseLeavesALevelThatCanBePlayedAgain()
@@ -169,7 +169,7 @@ namespace Game.Tests
             return offer;
         }
 
-        // J07: a miss on the level's first shot has no retry offer: it costs one energy unit (the first time with the energy tutorial) and the play starts again.
+        // A miss on the level's first shot has no retry offer: it costs one energy unit (the first time with the energy tutorial) and the play starts again.
         [Fact]
         public void MissWithEnergyLeftCostsEnergyAndReplaysTheSequence()
         {
@@ -208,7 +208,7 @@ namespace Game.Tests
             Assert.Equal(1, loads);
         }
 
-        // J07: a miss after the level's first shot offers the retry at its price; paid with coins, the play rewinds to the shot, and no energy is spent;
+        // A miss after the level's first shot offers the retry at its price; paid with coins, the play rewinds to the shot, and no energy is spent;
         // the retried shot missed again is offered the retry again.
         [Fact]
         public void PaidRetryRewindsThePlayForCoins()
@@ -277,7 +277,7 @@ namespace Game.Tests
             Assert.NotNull(MatchUI.Popup01.Find("PopUpRewind(Clone)"));
         }
 
-        // J08: the training level gives a point per shot through the target: two of three shots make two stars and clear the level.
+        // The training level gives a point per shot through the target: two of three shots make two stars and clear the level.
         [Fact]
         public void TrainingGivesAStarPerTargetHit()
         {

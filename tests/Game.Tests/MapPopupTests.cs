@@ -21,7 +21,7 @@ namespace Game.Tests
             get { return SSHMenu.Instance.MapUI.Popup02; }
         }
 
-        // J18: a played level ends; back on the map its events come in the code's order: the level's new stars, the mark, then the next level's popup.
+        // A played level ends; back on the map its events come in the code's order: the level's new stars, the mark, then the next level's popup.
         [Fact]
         public void AfterALevelTheMapShowsItsStarsThenTheNextLevelPopup()
         {

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // J05 (shoot with a swipe), J06 (match AI) and J09 (minigames) through the match scenes that SoccerCore.LaunchSequence loads,
+    // Shooting with a swipe, the match AI and the minigames through the match scenes that SoccerCore.LaunchSequence loads,
     // with the sequences in Data/ (action point children are local positions, as the sequence editor writes them).
     public class MatchPlayTests : EngineTest, System.IDisposable
     {
@@ -70,7 +70,7 @@ namespace Game.Tests
             });
         }
 
-        // J05: the player's agent runs its action point, the shot freezes time; a swipe from the ball into the goal launches the ball along its curve into the goal.
+        // The player's agent runs its action point, the shot freezes time; a swipe from the ball into the goal launches the ball along its curve into the goal.
         [Fact]
         public void SwipeFromBallIntoGoalScores()
         {
@@ -141,7 +141,7 @@ namespace Game.Tests
             Assert.True(AIManager.Instance.EnemyGoalkeeper.GoalKeeperBallOwner);
         }
 
-        // J06: in an autoplay sequence the trees play it out: the starter passes from its action point, the teammate the ball runs to
+        // In an autoplay sequence the trees play it out: the starter passes from its action point, the teammate the ball runs to
         // is chosen as chaser, intercepts and controls it, runs its own action point and shoots into the goal.
         [Fact]
         public void AgentsPassInterceptControlAndShoot()
@@ -164,7 +164,7 @@ namespace Game.Tests
         }
     
 
-        // J06 from the player's swipe: in level 1 a swipe from the ball onto the team-mate passes to him; he controls it, runs to his
+        // From the player's swipe: in level 1 a swipe from the ball onto the team-mate passes to him; he controls it, runs to his
         // action point and shoots, so time stops again for the player's swipe from his ball.
         [Fact]
         public void SwipeOntoTheTeamMatePassesToHim()
@@ -186,7 +186,7 @@ namespace Game.Tests
             Assert.Equal(Agent.AgentStatus.SHOOTING, mate.CurrentAgentStatus);
         }
 
-        // J06: in level 1 a low ball swiped into the defender: he controls it and clears it, which fails the play; the free retry
+        // In level 1 a low ball swiped into the defender: he controls it and clears it, which fails the play; the free retry
         // rewinds it to the hero's swipe.
         [Fact]
         public void BallSwipedIntoTheDefenderIsClearedAndThePlayFails()
@@ -209,7 +209,7 @@ namespace Game.Tests
             Assert.Equal(hero, AIManager.Instance.AgentWithBall);
         }
 
-        // J09: the first goalkeeper minigame is a tutorial: time stops while the long shot flies; a swipe onto the shot makes the keeper catch it.
+        // The first goalkeeper minigame is a tutorial: time stops while the long shot flies; a swipe onto the shot makes the keeper catch it.
         [Fact]
         public void GoalkeeperMinigameSwipeOnTheShotSaves()
         {
@@ -246,7 +246,7 @@ namespace Game.Tests
             Assert.Equal(0, PlayerPrefs.GetInt("GOALKEEPER_MINIGAME_TUTORIAL"));
         }
 
-        // J09: the attacker runs into a tap-count fight at a control point; tapping faster than the defender keeps the ball.
+        // The attacker runs into a tap-count fight at a control point; tapping faster than the defender keeps the ball.
         [Fact]
         public void FightMinigameWonByTapping()
         {

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // J10: what shows the match: the HUD, the cut-scenes, the pause popup, the camera modes and the effects.
+    // What shows the match: the HUD, the cut-scenes, the pause popup, the camera modes and the effects.
     public class MatchPresentationTests : EngineTest
     {
         public MatchPresentationTests()
@@ -51,7 +51,7 @@ namespace Game.Tests
             EngineLoop.Frame();
         }
 
-        // J10: in a loaded match the HUD shows the score and the sequence's minute; the shot waits in interaction mode, the camera
+        // In a loaded match the HUD shows the score and the sequence's minute; the shot waits in interaction mode, the camera
         // follows the ball swiped at goal in its shot mode, the scoreboard counts the goal, its effect spawns and the camera celebrates.
         [Fact]
         public void GoalShowsOnTheHudAndTheCameraFollowsAndCelebratesIt()
@@ -71,7 +71,7 @@ namespace Game.Tests
             Assert.True(EngineLoop.RunUntil(() => SSCamera.Instance.CurrentMode == CameraMode.CELEBRATION, 3f));
         }
 
-        // J20: the match score, hidden in the first levels, shows in the level after MatchScoreUnlockLevel.
+        // The match score, hidden in the first levels, shows in the level after MatchScoreUnlockLevel.
         [Fact]
         public void MatchScoreShowsAfterItsUnlockLevel()
         {

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // J09 in the map's levels: the penalty the player keeps (a goalkeeper sequence) and the fight on the way to the shot.
+    // The minigames in the map's levels: the penalty the player keeps (a goalkeeper sequence) and the fight on the way to the shot.
     public class MinigameLevelTests : EngineTest
     {
         const int PenaltyLevel = 7;

@@ -39,7 +39,7 @@ namespace Game.Tests
             return value;
         }
 
-        // J19: the settings popup sets the effects and music volumes on the mixer; closing saves them, and a restart applies them again.
+        // The settings popup sets the effects and music volumes on the mixer; closing saves them, and a restart applies them again.
         [Fact]
         public void VolumesChangedInSettingsAreAppliedAndKeptAcrossARestart()
         {

@@ -20,7 +20,7 @@ namespace Game.Tests
             return string.Join(" ", t.Find("LabelPosition").GetComponent<Text>().text, t.Find("LabelName").GetComponent<Text>().text, t.Find("LabelScore").GetComponent<Text>().text, look);
         }
 
-        // J17: the avatar opens the profile, its ranking button the leaderboard: the server's players by popularity, then another player's profile and stats.
+        // The avatar opens the profile, its ranking button the leaderboard: the server's players by popularity, then another player's profile and stats.
         [Fact]
         public void ProfileOpensTheRankingOfTheServersPlayers()
         {

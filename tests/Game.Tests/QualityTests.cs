@@ -17,7 +17,7 @@ namespace Game.Tests
             return ShopTests.Find("GlobalCanvas/FPS").GetComponent<Text>();
         }
 
-        // J22: a quality button of the debug panel sets the quality, and the FPS label shows it with the frame time and rate.
+        // A quality button of the debug panel sets the quality, and the FPS label shows it with the frame time and rate.
         [Fact]
         public void QualityButtonSetsQualityShownByFpsLabel()
         {

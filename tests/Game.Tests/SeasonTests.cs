@@ -39,7 +39,7 @@ namespace Game.Tests
             get { return SSHMenu.Instance.MapUI.Popup02; }
         }
 
-        // J16: with enough stars the chapter button unlocks the next season; the unlocked message, the map animation, then the next level's popup; kept after a restart.
+        // With enough stars the chapter button unlocks the next season; the unlocked message, the map animation, then the next level's popup; kept after a restart.
         [Fact]
         public void EnoughStarsUnlockTheNextSeasonAndItStaysUnlocked()
         {

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // J12: the shop page of the map, filled from the ShopContent asset, and its buttons through Shop.Buy.
+    // The shop page of the map, filled from the ShopContent asset, and its buttons through Shop.Buy.
     public class ShopTests : EngineTest
     {
         internal const string ShopPath = "MainNavigationCanvas/Pages/Tabs/Content/ShopCanvas/ShopScreen/ShopContainer/ShopPages/ShopTabs/ShopScrollContent/";

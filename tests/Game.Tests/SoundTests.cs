@@ -94,7 +94,7 @@ namespace Game.Tests
             Assert.InRange(back.volume, 0.8f, 0.834f);
         }
 
-        // J11: in a loaded match the swiped goal makes the narrator pick a clip tagged Goal, with none of the tags its filters
+        // In a loaded match the swiped goal makes the narrator pick a clip tagged Goal, with none of the tags its filters
         // exclude (the other results, the tutorial), and play it on the voice bus at full volume.
         [Fact]
         public void GoalMakesTheNarratorPlayAGoalClipOnTheVoiceBus()

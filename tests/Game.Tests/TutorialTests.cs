@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // J20: the swipe tutorials and the energy tutorial as TutorialConfiguration places them, played from the map.
+    // The swipe tutorials and the energy tutorial as TutorialConfiguration places them, played from the map.
     public class TutorialTests : EngineTest
     {
         static readonly Vector3 IntoTheGoal = new Vector3(1.5f, 1f, 45.5f);

@@ -8,7 +8,7 @@ namespace Game.Tests
 {
     public class TweenTests : EngineTest
     {
-        // J24: a tween added as the sequence loader adds it starts on SequenceLoaded, moves From -> To over Duration and fires its end.
+        // A tween added as the sequence loader adds it starts on SequenceLoaded, moves From -> To over Duration and fires its end.
         [Fact]
         public void PositionTweenStartsOnSequenceLoadedAndReachesTo()
         {
