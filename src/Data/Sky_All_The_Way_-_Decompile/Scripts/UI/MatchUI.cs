@@ -189,8 +189,8 @@ public class MatchUI : MonoBehaviour
 			m_scoreText.text = "0-0";
 			TeamColoursUISetup();
 		}
-		Button button = m_UI.Find("MatchUI/ButtonPauseContainer/ButtonPause").GetComponent<Button>();
-		button.onClick.AddListener(delegate
+		Button pauseButton = m_UI.Find("MatchUI/ButtonPauseContainer/ButtonPause").GetComponent<Button>();
+		pauseButton.onClick.AddListener(delegate
 		{
 			ShowPausePopup();
 		});
@@ -213,9 +213,9 @@ public class MatchUI : MonoBehaviour
 				ReplayMNG.Instance.PauseRetryTimeout();
 			}
 		});
-		Button button2 = m_coins.transform.Find("Button").GetComponent<Button>();
-		button2.onClick.RemoveAllListeners();
-		button2.onClick.AddListener(delegate
+		Button coinsButton = m_coins.transform.Find("Button").GetComponent<Button>();
+		coinsButton.onClick.RemoveAllListeners();
+		coinsButton.onClick.AddListener(delegate
 		{
 			SSHSound.Button();
 			DeltaDnaData.SetCurrentScreen(DeltaDnaTypes.Screens.CoinsShop_Match);
@@ -243,32 +243,32 @@ public class MatchUI : MonoBehaviour
 	private void TeamColoursUISetup()
 	{
 		LevelManager.ClothesData teamClothesConfiguration = LevelManager.Instance.GetTeamClothesConfiguration();
-		SCTypes.TipoEquipacion clothesType;
-		SCTypes.TipoEquipacion clothesType2;
-		Color shirtColor;
-		Color shirtColor2;
-		Color shirtColor3;
-		Color shirtColor4;
+		SCTypes.TipoEquipacion teamAClothesType;
+		SCTypes.TipoEquipacion teamBClothesType;
+		Color teamAShirtColor1;
+		Color teamAShirtColor2;
+		Color teamBShirtColor1;
+		Color teamBShirtColor2;
 		if (!m_levelData.Visitor)
 		{
-			clothesType = teamClothesConfiguration.friendClothesType;
-			shirtColor = teamClothesConfiguration.friendShirtColor1;
-			shirtColor2 = teamClothesConfiguration.friendShirtColor2;
-			clothesType2 = teamClothesConfiguration.enemyClothesType;
-			shirtColor3 = teamClothesConfiguration.enemyShirtColor1;
-			shirtColor4 = teamClothesConfiguration.enemyShirtColor2;
+			teamAClothesType = teamClothesConfiguration.friendClothesType;
+			teamAShirtColor1 = teamClothesConfiguration.friendShirtColor1;
+			teamAShirtColor2 = teamClothesConfiguration.friendShirtColor2;
+			teamBClothesType = teamClothesConfiguration.enemyClothesType;
+			teamBShirtColor1 = teamClothesConfiguration.enemyShirtColor1;
+			teamBShirtColor2 = teamClothesConfiguration.enemyShirtColor2;
 		}
 		else
 		{
-			clothesType = teamClothesConfiguration.enemyClothesType;
-			shirtColor = teamClothesConfiguration.enemyShirtColor1;
-			shirtColor2 = teamClothesConfiguration.enemyShirtColor2;
-			clothesType2 = teamClothesConfiguration.friendClothesType;
-			shirtColor3 = teamClothesConfiguration.friendShirtColor1;
-			shirtColor4 = teamClothesConfiguration.friendShirtColor2;
+			teamAClothesType = teamClothesConfiguration.enemyClothesType;
+			teamAShirtColor1 = teamClothesConfiguration.enemyShirtColor1;
+			teamAShirtColor2 = teamClothesConfiguration.enemyShirtColor2;
+			teamBClothesType = teamClothesConfiguration.friendClothesType;
+			teamBShirtColor1 = teamClothesConfiguration.friendShirtColor1;
+			teamBShirtColor2 = teamClothesConfiguration.friendShirtColor2;
 		}
-		SetupShirtSprites(clothesType, clothesType2);
-		SetupUIShirtColors(shirtColor, shirtColor2, shirtColor3, shirtColor4);
+		SetupShirtSprites(teamAClothesType, teamBClothesType);
+		SetupUIShirtColors(teamAShirtColor1, teamAShirtColor2, teamBShirtColor1, teamBShirtColor2);
 		m_UI.Find("MatchUI/ScoreMatch/TimerContainer").gameObject.SetActive(value: true);
 	}
 
@@ -430,70 +430,70 @@ public class MatchUI : MonoBehaviour
 	private void SetupStartScore()
 	{
 		string finalScore = m_levelData.FinalScore;
-		int num = 0;
-		int num2 = 0;
-		int num3 = 0;
-		bool flag = true;
+		int expectedPlayerGoals = 0;
+		int expectedOpponentGoals = 0;
+		int opponentGoalsBeforePlay = 0;
+		bool beforeFirstPlay = true;
 		foreach (Level.LevelSequence sequence in m_levelData.Sequences)
 		{
 			if (sequence.sequenceType == SoccerCore.SCSequenceType.PlayerGamePlay)
 			{
-				num++;
-				flag = false;
+				expectedPlayerGoals++;
+				beforeFirstPlay = false;
 			}
 			if (sequence.sequenceType == SoccerCore.SCSequenceType.GoalCinematic)
 			{
-				num2++;
-				if (flag)
+				expectedOpponentGoals++;
+				if (beforeFirstPlay)
 				{
-					num3++;
+					opponentGoalsBeforePlay++;
 				}
 			}
 		}
-		int num4;
-		int num5;
-		int num6;
-		int num7;
+		int localScoreMinusExpected;
+		int visitorScoreMinusExpected;
+		int localStartScore;
+		int visitorStartScore;
 		if (m_levelData.Visitor)
 		{
-			num4 = int.Parse(m_levelData.FinalScore.Split('-')[0]) - num2;
-			num5 = int.Parse(m_levelData.FinalScore.Split('-')[1]) - num;
-			num6 = num3;
-			num7 = 0;
+			localScoreMinusExpected = int.Parse(m_levelData.FinalScore.Split('-')[0]) - expectedOpponentGoals;
+			visitorScoreMinusExpected = int.Parse(m_levelData.FinalScore.Split('-')[1]) - expectedPlayerGoals;
+			localStartScore = opponentGoalsBeforePlay;
+			visitorStartScore = 0;
 		}
 		else
 		{
-			num4 = int.Parse(m_levelData.FinalScore.Split('-')[0]) - num;
-			num5 = int.Parse(m_levelData.FinalScore.Split('-')[1]) - num2;
-			num7 = num3;
-			num6 = 0;
+			localScoreMinusExpected = int.Parse(m_levelData.FinalScore.Split('-')[0]) - expectedPlayerGoals;
+			visitorScoreMinusExpected = int.Parse(m_levelData.FinalScore.Split('-')[1]) - expectedOpponentGoals;
+			visitorStartScore = opponentGoalsBeforePlay;
+			localStartScore = 0;
 		}
-		if (num4 < 0)
+		if (localScoreMinusExpected < 0)
 		{
-			num4 = 0;
+			localScoreMinusExpected = 0;
 			UnityEngine.Debug.LogError("Puntuacion final de local menor que goles esperados");
 		}
-		if (num5 < 0)
+		if (visitorScoreMinusExpected < 0)
 		{
-			num5 = 0;
+			visitorScoreMinusExpected = 0;
 			UnityEngine.Debug.LogError("Puntuacion final de visitante menor que goles esperados");
 		}
-		m_scoreText.text = num6 + "-" + num7;
+		m_scoreText.text = localStartScore + "-" + visitorStartScore;
 	}
 
 	private void OnGoalLocal()
 	{
-		int num = int.Parse(m_scoreText.text.Split('-')[0]) + 1;
-		int num2 = int.Parse(m_scoreText.text.Split('-')[1]);
-		m_scoreText.text = num + "-" + num2;
+		int localScore = int.Parse(m_scoreText.text.Split('-')[0]) + 1;
+		int visitorScore = int.Parse(m_scoreText.text.Split('-')[1]);
+		m_scoreText.text = localScore + "-" + visitorScore;
 		m_pauseButtonContainer.SetActive(value: false);
 	}
 
 	private void OnGoalVisitor()
 	{
-		int num = int.Parse(m_scoreText.text.Split('-')[0]);
-		int num2 = int.Parse(m_scoreText.text.Split('-')[1]) + 1;
-		m_scoreText.text = num + "-" + num2;
+		int localScore = int.Parse(m_scoreText.text.Split('-')[0]);
+		int visitorScore = int.Parse(m_scoreText.text.Split('-')[1]) + 1;
+		m_scoreText.text = localScore + "-" + visitorScore;
 		m_pauseButtonContainer.SetActive(value: false);
 	}
 
@@ -552,21 +552,21 @@ public class MatchUI : MonoBehaviour
 
 	private void CheckFlow()
 	{
-		bool flag = SSHFlow.EnergyUnlocked;
+		bool showEnergy = SSHFlow.EnergyUnlocked;
 		if (!SSHFlow.FirstEnergyLevelCleared && LevelManager.Instance.GetLaunchedLevelIndex() < TutorialConfiguration.Instance.EnergyUnlockLevel)
 		{
-			flag = false;
+			showEnergy = false;
 		}
 		Debugger.Log("HIGHLIGHTS", "---------------------------------");
 		Debugger.Log("HIGHLIGHTS", "SSHFlow.EnergyUnlocked:" + SSHFlow.EnergyUnlocked);
 		Debugger.Log("HIGHLIGHTS", "SSHFlow.FirstEnergyLevelCleared:" + SSHFlow.FirstEnergyLevelCleared);
 		Debugger.Log("HIGHLIGHTS", "LevelManager.GetLaunchedLevelIndex():" + LevelManager.Instance.GetLaunchedLevelIndex());
 		Debugger.Log("HIGHLIGHTS", "TutorialConfiguration.Instance.EnergyUnlockLevel:" + TutorialConfiguration.Instance.EnergyUnlockLevel);
-		Debugger.Log("HIGHLIGHTS", "showEnergy:" + flag);
+		Debugger.Log("HIGHLIGHTS", "showEnergy:" + showEnergy);
 		Debugger.Log("HIGHLIGHTS", "---------------------------------");
 		m_stars.SetActive(m_stars.activeSelf && SSHFlow.StarCounterEnabled);
 		m_coins.SetActive(m_coins.activeSelf && SSHFlow.CoinsCounterEnabled);
-		m_energy.SetActive(m_energy.activeSelf && flag);
+		m_energy.SetActive(m_energy.activeSelf && showEnergy);
 		m_scoreMatch.SetActive(m_scoreMatch.activeSelf && SSHFlow.MatchScoreUnlocked);
 	}
 
@@ -608,8 +608,8 @@ public class MatchUI : MonoBehaviour
 
 	private bool IsOutOfField(Vector3 position)
 	{
-		float num = 0.1f;
-		return position.x + num > AIManager.Instance.FieldBoundsMaxX || position.x - num < AIManager.Instance.FieldBoundsMinX || position.z + num > AIManager.Instance.FieldBoundsMaxZ || position.z - num < AIManager.Instance.FieldBoundsMinZ;
+		float margin = 0.1f;
+		return position.x + margin > AIManager.Instance.FieldBoundsMaxX || position.x - margin < AIManager.Instance.FieldBoundsMinX || position.z + margin > AIManager.Instance.FieldBoundsMaxZ || position.z - margin < AIManager.Instance.FieldBoundsMinZ;
 	}
 
 	private void OnGoalkeeperCatch()
@@ -741,12 +741,12 @@ public class MatchUI : MonoBehaviour
 
 	public static void SetupShirtSprites(SCTypes.TipoEquipacion ShirtTypeA, SCTypes.TipoEquipacion ShirtTypeB)
 	{
-		string path = "ColorReplacement/t" + ShirtTypeA.ToString().Split('-')[0];
-		string path2 = "ColorReplacement/t" + ShirtTypeB.ToString().Split('-')[0];
-		Texture2D texture = Resources.Load<Texture2D>(path);
-		Texture2D texture2 = Resources.Load<Texture2D>(path2);
-		AssetReferences.Instance.TeamAShirt.SetTexture("_MainTex", texture);
-		AssetReferences.Instance.TeamBShirt.SetTexture("_MainTex", texture2);
+		string teamAPath = "ColorReplacement/t" + ShirtTypeA.ToString().Split('-')[0];
+		string teamBPath = "ColorReplacement/t" + ShirtTypeB.ToString().Split('-')[0];
+		Texture2D teamATexture = Resources.Load<Texture2D>(teamAPath);
+		Texture2D teamBTexture = Resources.Load<Texture2D>(teamBPath);
+		AssetReferences.Instance.TeamAShirt.SetTexture("_MainTex", teamATexture);
+		AssetReferences.Instance.TeamBShirt.SetTexture("_MainTex", teamBTexture);
 	}
 
 	public static void SetupUIShirtColors(Color TeamAColor1, Color TeamAColor2, Color TeamBColor1, Color TeamBColor2)
