@@ -27,12 +27,9 @@ namespace Game.Tests
                 && !SceneManager.GetSceneByName("MatchGamePlay").isLoaded;
         }
 
-        // A goal in the level's last sequence saves the level's stars (kept across a restart), raises the player's popularity and shows the level-end popup
-        // with the stars, their particles and the rank bar counting up to the next rank; Home goes back to the map showing the stars and the rank-up.
-        [Fact]
-        public void GoalInTheLastSequenceSavesStarsAndShowsTheLevelEnd()
+        // A new player's level 1 played from the map and scored: its level-end popup, once it shows.
+        LevelEndGUI ScoreLevelOne()
         {
-            SeedServer(energy: 16);
             BootWithLevelsCleared(-1);
             TapLevelThenPlay(0);
 
@@ -40,6 +37,16 @@ namespace Game.Tests
             LevelEndGUI popup = null;
             Assert.True(EngineLoop.RunUntil(() => (popup = Object.FindObjectOfType<LevelEndGUI>()) != null, 30f));
             EngineLoop.Run(0.1f);
+            return popup;
+        }
+
+        // A goal in the level's last sequence saves the level's stars (kept across a restart), raises the player's popularity and shows the level-end popup
+        // with the stars, their particles and the rank bar counting up to the next rank; Home goes back to the map showing the stars and the rank-up.
+        [Fact]
+        public void GoalInTheLastSequenceSavesStarsAndShowsTheLevelEnd()
+        {
+            SeedServer(energy: 16);
+            LevelEndGUI popup = ScoreLevelOne();
 
             bool[] stars = Enumerable.Range(0, 3).Select(c => SSHProgressData.Instance.IsLevelChallengeCompleted(0, c)).ToArray();
             Assert.True(SSHProgressData.Instance.IsLevelCleared(0));
@@ -75,13 +82,7 @@ namespace Game.Tests
         public void GoalIntoTheHighestRankShowsTheRankBarFull()
         {
             SeedServer(catalogAndAccounts: DeviceAccount(120, 35, 16, "\"Statistics\":{\"PopularityValue\":290}"));
-            BootWithLevelsCleared(-1);
-            TapLevelThenPlay(0);
-
-            ShootAt(IntoTheTopCorner);
-            LevelEndGUI popup = null;
-            Assert.True(EngineLoop.RunUntil(() => (popup = Object.FindObjectOfType<LevelEndGUI>()) != null, 30f));
-            EngineLoop.Run(0.1f);
+            LevelEndGUI popup = ScoreLevelOne();
             Button home = popup.transform.Find("ContainerButtons").GetComponentsInChildren<Button>(true).First(b => b.transform.Find("IconHome").gameObject.activeSelf);
             Assert.True(EngineLoop.RunUntil(() => home.gameObject.activeInHierarchy, 20f));
             Text bar = popup.transform.Find("HeaderContainer/BaseRange/Slider/Text").GetComponent<Text>();
