@@ -39,19 +39,7 @@ namespace Telvano.RTween
         public override void GoTo(float lerpDelta)
         {
             float deltaValue = GetEasedDelta(0, 1, lerpDelta);
-            Vector3 newFrom;
-            Vector3 newTo;
-            if (Relative)
-            {
-                newFrom = From;
-                newTo = To;
-            }
-            else
-            {
-                newFrom = From;
-                newTo = To;
-            }
-            targetPos = Vector3.Lerp(newFrom, newTo, deltaValue);
+            targetPos = Vector3.Lerp(From, To, deltaValue);
 
             transform.position = targetPos;
         }
