@@ -100,6 +100,27 @@ namespace Game.Tests
             Assert.Equal("Ana, your fans are waiting for you!", Assert.Single(LocalNotificationProvider.Scheduled).Text);
         }
 
+        // Sent to the background, the game hands its notifications to the device; back in front, it takes them back; a quit from the background leaves one set.
+        [Fact]
+        public void BackgroundingTheGameSchedulesTheNotificationsAndComingBackCancelsThem()
+        {
+            LocalNotificationProvider.Scheduled.Clear();
+            SeedServer();
+            BootToMap();
+            SSHProgressData.Instance.SetInitialPlayfabData("Ana");
+            SSHNotifications notifications = UnityEngine.Object.FindObjectOfType<SSHNotifications>();
+
+            notifications.SendMessage("OnApplicationPause", true);
+            Assert.Equal("Ana, your fans are waiting for you!", Assert.Single(LocalNotificationProvider.Scheduled).Text);
+
+            notifications.SendMessage("OnApplicationPause", false);
+            Assert.Empty(LocalNotificationProvider.Scheduled);
+
+            notifications.SendMessage("OnApplicationPause", true);
+            EngineLoop.Quit();
+            Assert.Single(LocalNotificationProvider.Scheduled);
+        }
+
         [Fact]
         public void APlayerWithoutANameGetsNoNotifications()
         {
