@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Audio mixers (Unity engine is not here): plain holders of exposed parameters and snapshots; no sound is mixed.
+// Stand-in for UnityEngine.Audio mixers (Unity engine is not here): plain holders of exposed parameters, groups and snapshots; no sound is mixed.
 using System.Collections.Generic;
 
 namespace UnityEngine.Audio
@@ -7,6 +7,7 @@ namespace UnityEngine.Audio
     {
         readonly Dictionary<string, float> m_Floats = new Dictionary<string, float>();
         readonly Dictionary<string, AudioMixerSnapshot> m_Snapshots = new Dictionary<string, AudioMixerSnapshot>();
+        readonly Dictionary<string, AudioMixerGroup> m_Groups = new Dictionary<string, AudioMixerGroup>();
 
         public bool SetFloat(string name, float value)
         {
@@ -22,6 +23,17 @@ namespace UnityEngine.Audio
                 m_Snapshots[name] = s = new AudioMixerSnapshot { name = name, audioMixer = this };
             return s;
         }
+
+        public AudioMixerGroup[] FindMatchingGroups(string subPath)
+        {
+            if (!m_Groups.TryGetValue(subPath, out AudioMixerGroup g))
+                m_Groups[subPath] = g = new AudioMixerGroup { name = subPath };
+            return new[] { g };
+        }
+    }
+
+    public class AudioMixerGroup : Object
+    {
     }
 
     public class AudioMixerSnapshot : Object

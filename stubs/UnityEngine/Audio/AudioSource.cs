@@ -13,6 +13,7 @@ namespace UnityEngine
         public bool loop { get; set; }
         public float time { get; set; }
         public bool isPlaying { get; private set; }
+        public Audio.AudioMixerGroup outputAudioMixerGroup { get; set; }
 
         public void Play()
         {

@@ -6,7 +6,7 @@ using UnityEngine.Audio;
 namespace Telvano.TelvanoCore.Audio
 {
     // Each bus is a child object named after it: its first AudioSource is the main one, the rest are free for sound events.
-    // The settings' volumes go to the mixer's exposed parameters "<Bus>Volume" in decibels.
+    // Each bus's sources play through the mixer's group of the same name, whose exposed parameter "<Bus>Volume" takes the settings' volume in decibels.
     public class SoundSystem : Singleton<SoundSystem>
     {
         public AudioMixer Mixer;
@@ -22,9 +22,14 @@ namespace Telvano.TelvanoCore.Audio
             {
                 GameObject holder = new GameObject(bus.ToString());
                 holder.transform.SetParent(transform);
+                AudioMixerGroup group = Mixer.FindMatchingGroups(bus.ToString())[0];
                 List<AudioSource> sources = new List<AudioSource>();
                 for (int i = 0; i < SourcesPerBus; i++)
-                    sources.Add(holder.AddComponent<AudioSource>());
+                {
+                    AudioSource source = holder.AddComponent<AudioSource>();
+                    source.outputAudioMixerGroup = group;
+                    sources.Add(source);
+                }
                 m_sources[bus] = sources;
             }
             gameObject.AddComponent<Internal.SoundSystemHelper>();
