@@ -923,6 +923,7 @@ namespace RenmeNex
             {
                 PlayfabDataModelBase.TagsListModel tagsList = JsonUtility.FromJson<PlayfabDataModelBase.TagsListModel>(result.FunctionResult.ToString());
                 Debugger.Log(DebuggerCategories.PLAYFAB, "GetTags SUCCESSFUL");
+                if (onSuccess != null) onSuccess(new List<string>(tagsList.Tags));
                 ProcessNextEnqueuedRequest();
             }, error =>
             {
